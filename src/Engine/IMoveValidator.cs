@@ -1,0 +1,7 @@
+namespace Engine
+{
+	public interface IMoveValidator
+	{
+		void ValidateMove(Move move, Rules rules);
+	}
+}

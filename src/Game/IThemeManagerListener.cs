@@ -1,0 +1,7 @@
+namespace Game
+{
+	public interface IThemeManagerListener
+	{
+		void ThemeChanged(Theme newTheme);
+	}
+}

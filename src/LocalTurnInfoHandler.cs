@@ -1,0 +1,6 @@
+/// <summary>
+/// Handler for LocalTurnInfoView prefab
+/// </summary>
+public class LocalTurnInfoHandler : BaseTurnInfoHandler
+{
+}

@@ -1,0 +1,20 @@
+using cyteria.bellevo.framework;
+
+/// <summary>
+/// No behaviour; it only binds the landing page prefab to its view.
+/// </summary>
+public class MELandingPageHandler : BaseViewHandler
+{
+    
+}
+
+public class MELandingPageView : ModalView
+{
+    public override string PrefabName
+    {
+        get
+        {
+            return "MastersEdition/MELandingPage";
+        }
+    }
+}

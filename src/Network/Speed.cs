@@ -1,0 +1,16 @@
+namespace Network
+{
+	/// <summary>
+	/// Timer speeds follow the untimed ones; appending keeps existing values stable.
+	/// </summary>
+	public enum Speed
+	{
+		speedSlow,
+		speedMedium,
+		speedFast,
+		speedTurbo,
+		speedTimerFast,
+		speedTimerFaster,
+		speedTimerFastest
+	};
+}
