@@ -1,5 +1,4 @@
 using cyteria.bellevo.framework;
-using Game.Analytics.Transport;
 using UnityEngine;
 
 /// <summary>

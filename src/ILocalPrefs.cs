@@ -1,5 +1,4 @@
 using System;
-using cyteria.utility;
 
 /// <summary>
 /// Wrapper for platform's implementations of local storage for quickly 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using cyteria.bellevo.framework;
 using SimpleJSON;
-using Messaging;
 
 namespace cyteria.bellevo.framework
 {

@@ -5,9 +5,7 @@ using Game;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using strange.extensions.dispatcher.eventdispatcher.api;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
-using DG.Tweening;
 
 namespace cyteria.bellevo.framework {
     /// <summary>

@@ -1,6 +1,3 @@
-using ECSGameClient;
-using ECSGameClient.API;
-using ECSGameClient.Communication;
 using UnityEngine;
 
 namespace cyteria.bellevo.framework

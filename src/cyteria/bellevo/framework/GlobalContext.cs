@@ -1,10 +1,7 @@
-using cyteria.bellevo.framework.Ads;
 using strange.extensions.command.api;
 using strange.extensions.command.impl;
 using strange.extensions.context.api;
 using strange.extensions.context.impl;
-using strange.extensions.context.impl.CrossStrange;
-using strange.extensions.controller.impl;
 using strange.extensions.injector.api;
 using UnityEngine;
 

@@ -1,0 +1,28 @@
+namespace Game
+{
+	/// <summary>
+	/// The build's flavour: the free, Calvirel-brand Android build for Google Play, released live.
+	/// </summary>
+	public static class DefineConstants
+	{
+		public static readonly bool IsAutomationMode = false;
+
+		public static readonly bool IsFree = true;
+
+		public static readonly bool IsPaid = false;
+
+		public static readonly bool IsCalvirel = true;
+
+		public static readonly bool IsRalrelia = false;
+
+		public static readonly bool IsAndroid = true;
+
+		public static readonly bool IsIOS = false;
+
+		public static readonly bool IsGooglePlay = true;
+
+		public static readonly bool IsAmazon = false;
+
+		public static readonly bool IsLive = true;
+	}
+}

@@ -1,0 +1,1 @@
+// Stand-in placeholder: replaced by the platform stand-ins.
