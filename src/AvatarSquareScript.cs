@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using cyteria.bellevo.framework;
-using BrideLioUtils;
 
 using Network;
 

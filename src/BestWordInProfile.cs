@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using cyteria.bellevo.framework;
 using Widgets;
-using Utils.UIUtils;
+using static Utils.UIUtils;
 
 public class BestWordInProfile : MonoBehaviour, ILoggable
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using System;
 using Game;
 using Network;
-using Widgets.ChatMessage;
+using static Widgets.ChatMessage;
 using Engine;
 
 /// <summary>

@@ -3,7 +3,6 @@ using cyteria.bellevo.framework;
 using Engine;
 using Utils;
 using Game;
-using Utils.UI;
 using UnityEngine;
 using Systems;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using cyteria.bellevo.framework;
-using cyteria.bellevo.framework.utils;
 using UnityEngine;
 using Game;
 using UnityEngine.UI;

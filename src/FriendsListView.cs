@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using System.Collections;
-using UI.Popup;
 using Game;
 using UnityEngine.UI;
 using Utils;
 using cyteria.bellevo.framework;
-using Variables;
 
 internal class FriendsListView : ModalView, FastScrollContent.IFastScrollDelegate, NetworkRefreshableScrollRect.ILabelsOffsetObserver
 {

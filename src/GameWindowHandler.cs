@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Widgets;
 using System.Collections.Generic;
-using Matcher;
 using Engine;
 using Utils;
 using Elements;
@@ -21,8 +20,8 @@ public class GameWindowHandler : BaseViewHandler, ISwipeReciever, ISwipeIgnore,I
 
     #region Inspector variables
    
-    public Board Board;
-    public Rack Rack;
+    public Widgets.Board Board;
+    public Widgets.Rack Rack;
     public RectTransform Header;
     public RectTransform Footer;
 

@@ -15,6 +15,7 @@ using Network;
 using Widgets;
 
 using LayoutMode = GameWindowState.LayoutMode;
+using Tile = Widgets.Tile;
 
 public class GameWindowState : Singleton<GameWindowState>, ILoggable
 {

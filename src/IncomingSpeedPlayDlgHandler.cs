@@ -2,7 +2,6 @@ using Game;
 using Network;
 using UnityEngine;
 using UnityEngine.UI;
-using Network.MayhemCode;
 using cyteria.bellevo.framework;
 
 /// <summary>

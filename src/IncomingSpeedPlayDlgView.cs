@@ -1,6 +1,5 @@
 using Game;
 using Network;
-using Network.MayhemCode;
 using cyteria.bellevo.framework;
 
 public class IncomingSpeedPlayDlgView : PopupView

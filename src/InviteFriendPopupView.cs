@@ -1,8 +1,6 @@
 using System;
-using Models;
 using Network;
 using Game;
-using Scv;
 using Audio;
 using cyteria.bellevo.framework;
 

@@ -9,10 +9,7 @@ using Network;
 using Utils;
 using Audio;
 using RemoteConstants;
-using Game.Events;
 using Resources = UnityEngine.Resources;
-using TBWOTD;
-using Controls;
 using System;
 using Ads;
 

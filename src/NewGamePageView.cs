@@ -1,9 +1,6 @@
-using Analytics;
 using Audio;
 using cyteria.bellevo.framework;
 using Game;
-using MiniJSON;
-using Mit;
 using MTX;
 using RemoteConstants;
 using Systems;

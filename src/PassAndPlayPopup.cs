@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Analytics;
 using Audio;
-using Framework.UI;
 using Game;
-using Mit;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

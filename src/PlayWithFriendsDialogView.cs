@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Dictionary;
 using cyteria.bellevo.framework;
-using EntryScene;
 using Game;
 using Systems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using Dictionary;
 using cyteria.bellevo.framework;
-using EntryScene;
 using Game;
 
 /// <summary>

@@ -3,7 +3,6 @@ using Network;
 using strange.extensions.mediation.impl;
 using Game;
 using cyteria.bellevo.framework;
-using Game.RankedPlay;
 
 public class ProfileDlgView : ModalView
 {

@@ -9,7 +9,6 @@ using Network;
 
 using strange.extensions.mediation.impl;
 using Game.Extensions;
-using Facebook.Unity;
 using Systems;
 
 

@@ -9,6 +9,8 @@ using Game;
 using UnityEngine;
 using Utils;
 using Widgets;
+using Board = Widgets.Board;
+using Tile = Widgets.Tile;
 
 /// <summary>
 /// Scales each tile of the first word in turn, then shows and pulses a badge with the total score

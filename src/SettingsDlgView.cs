@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Xml.XPath;
 using Network;
 using cyteria.bellevo.framework;
-using cyteria.bellevo.datamodel;
 
 /// <summary>
 /// Dialog shell whose only job is to push the settings page as its first view when created.

@@ -1,5 +1,4 @@
 using cyteria.bellevo.framework;
-using Game.Logic;
 using Network;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,9 +4,6 @@ using DG.Tweening;
 using cyteria.bellevo.framework;
 using Engine;
 using Game;
-using Game.Achievements;
-using Game.Achievements.GoldenWordsAchievement;
-using Game.GoldenWords;
 using Network;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using cyteria.bellevo.framework;
-using Localization;
 using System;
 using UnityEngine;
 using SimpleJSON;

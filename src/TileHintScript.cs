@@ -1,5 +1,5 @@
 using System.Collections;
-using cyteria.bellevo.framework.ViewManager;
+using static cyteria.bellevo.framework.ViewManager;
 using UnityEngine;
 using UnityEngine.UI;
 

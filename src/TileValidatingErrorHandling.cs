@@ -4,7 +4,6 @@ using System.Linq;
 using Elements;
 using Engine;
 using cyteria.bellevo.framework;
-using cyteria.bellevo.framework.utils;
 using Utils;
 
 /// <summary>

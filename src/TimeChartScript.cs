@@ -1,4 +1,3 @@
-using Net.Engine.GameReporting;
 using Engine;
 using Game;
 using Network;
@@ -7,7 +6,6 @@ using Widgets;
 using cyteria.bellevo.framework;
 using RemoteConstants;
 using System;
-using UI.GameWindow.InGameMenu;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using Game;
 using cyteria.bellevo.framework;
-using cyteria.bellevo.ralrelia.scrabble;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,12 +3,7 @@ using UnityEngine.UI;
 using Game;
 using Engine;
 using Widgets;
-using Localization;
 using cyteria.bellevo.framework;
-using Net.Engine.GameReporting;
-using Game.Achievements;
-using UI.Popups;
-using CompleteInAppPurchase;
 
 public class TurnInfoBadgeNoAds : MonoBehaviour
 {

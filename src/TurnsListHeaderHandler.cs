@@ -1,5 +1,4 @@
 using cyteria.bellevo.framework;
-using Game.Models.Results;
 using UnityEngine;
 
 /// <summary>

@@ -11,7 +11,6 @@ using Widgets;
 using Game;
 using Systems;
 using JetBrains.Annotations;
-using AGS = AssetBundles.AssetBundleManagerHelper;
 
 /// <summary>
 /// One collapsible section of the match list; the GameInfoType picks the prefab, the saved collapse

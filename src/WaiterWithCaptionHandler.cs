@@ -1,5 +1,4 @@
 using cyteria.bellevo.framework;
-using cyteria.bellevo.framework.utils;
 using UnityEngine;
 using UnityEngine.UI;
 

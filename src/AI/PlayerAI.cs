@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using Dictionary;
 using cyteria.bellevo.framework;
 using Elements;

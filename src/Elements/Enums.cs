@@ -29,6 +29,11 @@ namespace Elements
 	public enum BoardRepresentation
 	{
 		Normal = 0,
+		/// <summary>
+		/// Standard and Regular are other names for Normal.
+		/// </summary>
+		Standard = Normal,
+		Regular = Normal,
 		Inverted = 1,
 		/// <summary>
 		/// Inverted + 1 = 2, the number of representations.

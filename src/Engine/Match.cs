@@ -185,8 +185,8 @@ namespace Engine
 			_matchTimeLimit = 0;
 			_matchTurnLimit = 0;
 			// Both limits start at 0 and keep that value when the level has no such parameter.
-			LevelInfo.GetParam("TimeLimit", out _matchTimeLimit);
-			LevelInfo.GetParam("NumberOfTurns", out _matchTurnLimit);
+			LevelInfo.GetParam("TimeLimit", ref _matchTimeLimit);
+			LevelInfo.GetParam("NumberOfTurns", ref _matchTurnLimit);
 
 			foreach (var tile in _tilePool)
 			{
@@ -452,7 +452,7 @@ namespace Engine
 			if (_levelLoader != null)
 			{
 				var bagContent = string.Empty;
-				_levelLoader.GetParam("BagContent", out bagContent);
+				_levelLoader.GetParam("BagContent", ref bagContent);
 				_tilePool.AddTileDistribution(_matchSettings.MatchLanguage, bagContent);
 				foreach (var tile in _tilePool)
 				{
@@ -495,7 +495,7 @@ namespace Engine
 		private bool LoadLevel(MatchProperties props)
 		{
 			var matchTimeLimit = 0;
-			if (_levelLoader.GetParam("TimeLimit", out matchTimeLimit) && matchTimeLimit > 0)
+			if (_levelLoader.GetParam("TimeLimit", ref matchTimeLimit) && matchTimeLimit > 0)
 			{
 				MatchTimer = new ThreadSafeStopwatch();
 			}
@@ -516,14 +516,14 @@ namespace Engine
 			var playerStartScore = 0;
 			var aiStartScore = 0;
 			// Missing start scores leave 0, so both players' points are reset to 0 either way.
-			LevelInfo.GetParam<int>("PlayerStartScore", out playerStartScore);
-			LevelInfo.GetParam<int>("AiStartScore", out aiStartScore);
+			LevelInfo.GetParam<int>("PlayerStartScore", ref playerStartScore);
+			LevelInfo.GetParam<int>("AiStartScore", ref aiStartScore);
 			_matchData.SetPlayerPoints(0, playerStartScore);
 			_matchData.SetPlayerPoints(1, aiStartScore);
 
 			// load current player
 			var localPlayerHasFirst = true;
-			if (_levelLoader.GetParam("PlayerHasFirstTurn", out localPlayerHasFirst) && !localPlayerHasFirst)
+			if (_levelLoader.GetParam("PlayerHasFirstTurn", ref localPlayerHasFirst) && !localPlayerHasFirst)
 			{
 				_matchData.SetCurrentPlayer(_matchData.GetPlayerByIndex(1).PlayerId);
 			}

@@ -211,7 +211,7 @@ namespace Engine
             SynchronizeIndex();
         }
 
-		public void AddPlayer(string playerId, Elements.PlayerType playerType)
+		public void AddPlayer(string playerId, PlayerType playerType)
 		{
             Player player = new Player(playerType, playerId);
 			_players.Add(player);

@@ -46,6 +46,20 @@ namespace Engine
         meDifficulty9,
         meDifficulty10,
         meDifficultyEnd = meDifficulty10,
+        /// <summary>
+        /// Other names of the AI range 2..6, used as range bounds: AIEasy to AIHard and
+        /// RemoteAIBest to RemoteAINovice.
+        /// </summary>
+        playerTypeAIEasy = playerTypeAIStart,
+        playerTypeAIHard = playerTypeAIEnd,
+        playerTypeRemoteAIBest = playerTypeAIStart,
+        playerTypeRemoteAINovice = playerTypeAIEnd,
+        /// <summary>
+        /// Computer players of other kinds (18 and 19), outside every range above; AI turns are
+        /// also given to these.
+        /// </summary>
+        playerTypeAIDaySim = meDifficultyEnd + 1,
+        playerTypeAIWindow,
     };
     
     /// <summary>

@@ -20,6 +20,10 @@ namespace Game
     {
       matchResumingStayMainMenu,
       matchResumingGoToGameScene,
+      /// <summary>
+      /// Shows the resumed match in the game window unless the portrait main menu is up.
+      /// </summary>
+      matchResumingStayInCurrentMenu,
     }
 
     public class GameSetupData

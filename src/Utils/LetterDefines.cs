@@ -242,7 +242,7 @@ namespace Utils
         /// table. Letters missing from the table, such as special letters or the blank, fall back
         /// to the MetaLetter list.
         /// </summary>
-        public static int GetPointsFromLetter(char letter, cyteria.bellevo.framework.LangID language)
+        public static int GetPointsFromLetter(this char letter, cyteria.bellevo.framework.LangID language)
         {
             // The tables are rewritten on every call; this is idempotent, so repeated calls give
             // the same result.

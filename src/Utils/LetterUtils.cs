@@ -27,7 +27,7 @@ namespace Utils
         /// Builds or returns the cached tile definitions for a language. List order follows the
         /// Generate method, so English is A-Z then the blank.
         /// </summary>
-        public static ReadOnlyCollection<MetaLetter> CreateMetaLetters(cyteria.bellevo.framework.LangID language)
+        public static ReadOnlyCollection<MetaLetter> CreateMetaLetters(this cyteria.bellevo.framework.LangID language)
         {
             if (_cache.ContainsKey(language))
             {
@@ -99,7 +99,7 @@ namespace Utils
         /// Only CH, LL and RR are expanded. Ñ and the German and Portuguese letters stay single
         /// characters in the output.
         /// </summary>
-        public static string ReplaceAllSpecialCharacters(string str)
+        public static string ReplaceAllSpecialCharacters(this string str)
         {
             //=============================
             // Replace all Special Characters of other languages with

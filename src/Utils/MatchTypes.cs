@@ -59,6 +59,27 @@ namespace Utils
 		gameModeMasterEdition = 6,
 		gameModeCount = 7,
 		gameOnlineModeCount = 2,
+		/// <summary>
+		/// Other names of the modes above. Range checks use them as bounds: Local to PassAndPlay
+		/// is offline, Mayhem to RandomMaster and ByEmail to RealTime are the online range, and
+		/// MasterOnline to MasterEdition are the modes whose exchanges are not refilled from the bag.
+		/// </summary>
+		gameModeSoloVsHAL = gameModeVsAI,
+		gameModeCPU = gameModeVsAI,
+		gameModeLocal = gameModeOfflineStart,
+		gameModeOnline = gameModeOnlineGuest,
+		gameModeOnlineMayhem = gameModeOnlineStart,
+		gameModeOnlineRandomMaster = gameModeOnlineEnd,
+		gameModeOnlineBuddyListNewGame = gameModeOnlineEnd,
+		gameModeByEmail = gameModeOnlineStart,
+		gameModeRealTime = gameModeOnlineEnd,
+		gameModeMasterOnline = gameModeOnlineStart,
+		/// <summary>
+		/// Teacher and tutorial matches read their end from the stored completion status; they
+		/// lie outside every range above.
+		/// </summary>
+		gameModeTeacher = 8,
+		gameModeTutorial = 9,
 	}
 
 	/// <summary>
@@ -67,6 +88,10 @@ namespace Utils
 	public enum MatchSetupMode
 	{
 		setupClassic = 0,
+		/// <summary>
+		/// The setup of a match started without choosing one: classic rules.
+		/// </summary>
+		defaultMatchSetup = setupClassic,
 		setup75Points = 1,
 		setup150Points = 2,
 		setup8Round = 3,

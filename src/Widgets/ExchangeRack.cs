@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using cyteria.bellevo.framework;
-using cyteria.bellevo.framework.Signal;
 using UnityEngine;
 using Utils;
 

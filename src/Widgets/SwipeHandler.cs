@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.Logic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using cyteria.bellevo.framework.Audio;
 using UnityEngine;
 using Random = System.Random;
 

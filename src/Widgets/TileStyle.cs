@@ -3,13 +3,6 @@ using UnityEngine;
 
 namespace Widgets
 {
-    public enum TileBackgroundType
-    {
-        Normal,
-        Joker,
-        Valuable
-    }
-
     /// <summary>
     /// Serialized so the element list can be edited in the inspector as part of a style.
     /// </summary>

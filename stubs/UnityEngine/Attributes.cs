@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (host program): attributes (inspector, serialization, AOT, JetBrains annotations shipped in UnityEngine.dll) and UnityEngine.Assertions.
+// Stand-in for the Unity engine (host program): attributes (inspector, serialization, AOT) and UnityEngine.Assertions.
 using System;
 
 namespace UnityEngine
@@ -73,15 +73,6 @@ namespace AOT
     {
         public MonoPInvokeCallbackAttribute(Type type) { }
     }
-}
-
-namespace JetBrains.Annotations
-{
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed partial class PureAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed partial class NotNullAttribute : Attribute { }
 }
 
 namespace UnityEngine.Assertions

@@ -7,17 +7,17 @@ using System.Reflection;
 namespace UnityEngine
 {
     // Which fields Unity would serialize.
-    internal static class Serialized
+    internal static partial class Serialized
     {
         internal static bool IsField(FieldInfo f)
         {
-            if (f.IsStatic || f.IsLiteral || f.IsInitOnly || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
         }
 
         internal static bool IsContainerOrSerializable(Type t)
         {
-            return t.IsArray || IsList(t) || (t.IsClass && t.IsSerializable && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t));
+            return t.IsArray || IsList(t) || (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t));
         }
 
         internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
@@ -38,7 +38,7 @@ namespace UnityEngine
         }
     }
 
-    internal static class Cloner
+    internal static partial class Cloner
     {
         internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
         {

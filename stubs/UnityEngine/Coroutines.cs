@@ -98,7 +98,7 @@ namespace UnityEngine
     }
 
     // Runs the coroutines of all behaviours; called by PlayerLoop.
-    internal static class Coroutines
+    internal static partial class Coroutines
     {
         internal enum Wait { NextFrame, Seconds, EndOfFrame, Coroutine, Async }
 
@@ -224,9 +224,9 @@ namespace UnityEngine
     }
 
     // Invoke / InvokeRepeating.
-    internal static class Invoker
+    internal static partial class Invoker
     {
-        class Entry { public MonoBehaviour owner; public string method; public double due; public float repeat; public bool cancelled; }
+        partial class Entry { public MonoBehaviour owner; public string method; public double due; public float repeat; public bool cancelled; }
 
         static readonly List<Entry> s_entries = new List<Entry>();
 

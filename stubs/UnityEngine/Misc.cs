@@ -51,7 +51,7 @@ namespace UnityEngine
     // ---- canvas ----
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
-    /// <summary>A root canvas (no canvas above it) sizes its RectTransform to the screen and sits at the screen centre, so world positions are screen pixels.</summary>
+    /// <summary>Added to a scene root object, a canvas sizes its RectTransform to the screen and puts it at the screen centre, so world positions are screen pixels.</summary>
     [RequireComponent(typeof(RectTransform))]
     public sealed partial class Canvas : Behaviour
     {
@@ -95,7 +95,7 @@ namespace UnityEngine
         internal override void OnAttached()
         {
             var rt = m_gameObject.MakeRectTransform();
-            if (transform.parent == null)
+            if (transform.parent == null && !m_gameObject.m_isAsset)
             {
                 rt.m_anchorMin = Vector2.zero;
                 rt.m_anchorMax = Vector2.zero;
@@ -182,7 +182,6 @@ namespace UnityEngine
     /// <summary>deviceUniqueIdentifier: env UNITY_DEVICE_ID, default a fixed id derived from the machine name.</summary>
     public sealed partial class SystemInfo
     {
-
         public static string deviceUniqueIdentifier
         {
             get
@@ -209,9 +208,7 @@ namespace UnityEngine
         public AnimatorControllerParameterType type { get; set; }
     }
 
-    public partial class RuntimeAnimatorController : Object
-    {
-    }
+    public partial class RuntimeAnimatorController : Object { }
 
     public partial struct AnimatorStateInfo
     {

@@ -52,7 +52,7 @@ namespace UnityEngine
     }
 
     // Finds messages by name on a behaviour's type (any access level, base classes included), cached per type.
-    internal static class Messages
+    internal static partial class Messages
     {
         static readonly ConcurrentDictionary<(Type, string, int), MethodInfo> s_cache = new ConcurrentDictionary<(Type, string, int), MethodInfo>();
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -119,7 +119,7 @@ namespace UnityEngine
     }
 
     // Unity's rules for Awake/OnEnable/OnDisable/OnDestroy.
-    internal static class Lifecycle
+    internal static partial class Lifecycle
     {
         internal static void Wake(MonoBehaviour mb)
         {

@@ -172,7 +172,7 @@ namespace UnityEngine
         /// <summary>
         /// Runs frames until condition() is true (checked before each frame), or timeoutSeconds of
         /// game clock passed. realTime=false moves the clock forward one frame time per frame
-        /// without sleeping. Returns whether the condition became true.
+        /// without sleeping (real time while a WWW request is pending). Returns whether the condition became true.
         /// </summary>
         public static bool RunUntil(Func<bool> condition, double timeoutSeconds = 30, bool realTime = false)
         {
@@ -191,9 +191,11 @@ namespace UnityEngine
             get { int fps = Application.targetFrameRate; return 1f / (fps > 0 ? fps : 60); }
         }
 
+        // Fast mode (realTime false) moves the clock one frame time per frame without sleeping, but
+        // runs in real time while a WWW request is in flight, so network waits and timeouts stay real.
         static void RunFrame(bool realTime)
         {
-            if (!realTime) { Step(FrameTime); return; }
+            if (!realTime && WWW.PendingCount == 0) { Step(FrameTime); return; }
             double start = Time.RealNow;
             Step();
             double left = FrameTime - (Time.RealNow - start);

@@ -13,7 +13,7 @@ namespace UnityEngine
 
     public partial class PlayerPrefs
     {
-        class Store
+        partial class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
             public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();

@@ -20,6 +20,10 @@ namespace UnityEngine
     {
         static readonly HttpClient s_client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = true, UseCookies = false }) { Timeout = Timeout.InfiniteTimeSpan };
         static CancellationTokenSource s_all = new CancellationTokenSource();
+        static int s_pending;
+
+        /// <summary>Requests not finished yet (PlayerLoop's fast mode runs in real time while any is).</summary>
+        public static int PendingCount { get { return Volatile.Read(ref s_pending); } }
 
         readonly CancellationTokenSource m_cts;
         volatile bool m_done;
@@ -40,6 +44,7 @@ namespace UnityEngine
             m_cts = CancellationTokenSource.CreateLinkedTokenSource(s_all.Token);
             var hdrs = headers != null ? new Dictionary<string, string>(headers) : new Dictionary<string, string>();
             var body = postData != null ? (byte[])postData.Clone() : null;
+            Interlocked.Increment(ref s_pending);
             Task.Run(() => Fetch(url, body, hdrs, m_cts.Token));
         }
 
@@ -92,7 +97,11 @@ namespace UnityEngine
             }
             catch (OperationCanceledException) { m_error = "Request aborted"; }
             catch (Exception e) { m_error = e.InnerException != null ? e.Message + " (" + e.InnerException.Message + ")" : e.Message; }
-            finally { m_done = true; }
+            finally
+            {
+                m_done = true;
+                Interlocked.Decrement(ref s_pending);
+            }
         }
 
         public bool isDone { get { return m_done; } }

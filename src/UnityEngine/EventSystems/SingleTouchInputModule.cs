@@ -1,6 +1,5 @@
 using System;
 using cyteria.bellevo.framework;
-using Game.Logic;
 using UnityEngine;
 
 namespace UnityEngine.EventSystems

@@ -269,17 +269,6 @@ namespace UnityEngine.UI
             set { Set(value); }
         }
 
-        public float normalizedValue
-        {
-            get
-            {
-                if (Mathf.Approximately(minValue, maxValue))
-                    return 0;
-                return Mathf.InverseLerp(minValue, maxValue, value);
-            }
-            set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-        }
-
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }
@@ -310,41 +299,21 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>value is kept within 0..1 (in steps when numberOfSteps > 1); a change fires onValueChanged.</summary>
+    /// <summary>value is kept within 0..1; a change fires onValueChanged.</summary>
     public partial class Scrollbar : Selectable
     {
         [Serializable]
         public class ScrollEvent : UnityEvent<float> { }
 
         [SerializeField] private float m_Value;
-        [SerializeField] private float m_Size = 0.2f;
-        [SerializeField] private int m_NumberOfSteps = 0;
         [SerializeField] private ScrollEvent m_OnValueChanged = new ScrollEvent();
 
         protected Scrollbar() { }
 
         public float value
         {
-            get
-            {
-                float val = m_Value;
-                if (m_NumberOfSteps > 1)
-                    val = Mathf.Round(val * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1);
-                return val;
-            }
+            get { return m_Value; }
             set { Set(value); }
-        }
-
-        public float size
-        {
-            get { return m_Size; }
-            set { m_Size = Mathf.Clamp01(value); }
-        }
-
-        public int numberOfSteps
-        {
-            get { return m_NumberOfSteps; }
-            set { if (SetPropertyUtility.SetStruct(ref m_NumberOfSteps, value)) Set(m_Value); }
         }
 
         public ScrollEvent onValueChanged

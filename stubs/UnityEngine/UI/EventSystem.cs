@@ -173,13 +173,6 @@ namespace UnityEngine.EventSystems
         {
             get { return pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera; }
         }
-
-        public override string ToString()
-        {
-            return "<b>Position</b>: " + position + "\n<b>delta</b>: " + delta + "\n<b>eligibleForClick</b>: " + eligibleForClick
-                + "\n<b>pointerEnter</b>: " + pointerEnter + "\n<b>pointerPress</b>: " + pointerPress + "\n<b>pointerDrag</b>: " + pointerDrag
-                + "\n<b>Use Drag Threshold</b>: " + useDragThreshold;
-        }
     }
 
     public partial struct RaycastResult
@@ -219,13 +212,6 @@ namespace UnityEngine.EventSystems
             worldNormal = Vector3.zero;
             worldPosition = Vector3.zero;
             screenPosition = Vector2.zero;
-        }
-
-        public override string ToString()
-        {
-            if (!isValid)
-                return "";
-            return "Name: " + gameObject + "\nmodule: " + module + "\ndistance: " + distance + "\ndepth: " + depth;
         }
     }
 
@@ -391,7 +377,6 @@ namespace UnityEngine.EventSystems
         private bool m_SelectionGuard;
         private BaseEventData m_DummyData;
 
-        [SerializeField] private bool m_sendNavigationEvents = true;
         [SerializeField] private int m_DragThreshold = 5;
 
         protected EventSystem() { }
@@ -408,12 +393,6 @@ namespace UnityEngine.EventSystems
                     m_EventSystems.Insert(0, value);
                 }
             }
-        }
-
-        public bool sendNavigationEvents
-        {
-            get { return m_sendNavigationEvents; }
-            set { m_sendNavigationEvents = value; }
         }
 
         public int pixelDragThreshold
@@ -441,11 +420,6 @@ namespace UnityEngine.EventSystems
         public bool alreadySelecting
         {
             get { return m_SelectionGuard; }
-        }
-
-        public bool isFocused
-        {
-            get { return true; }
         }
 
         public void UpdateModules()
@@ -615,11 +589,6 @@ namespace UnityEngine.EventSystems
                 module.ActivateModule();
             m_CurrentInputModule = module;
         }
-
-        public override string ToString()
-        {
-            return "<b>Selected:</b>" + currentSelectedGameObject;
-        }
     }
 
     public abstract partial class BaseRaycaster : UIBehaviour
@@ -639,11 +608,6 @@ namespace UnityEngine.EventSystems
         {
             RaycasterManager.RemoveRaycasters(this);
             base.OnDisable();
-        }
-
-        public override string ToString()
-        {
-            return "Name: " + gameObject + "\neventCamera: " + eventCamera + "\nsortOrderPriority: " + sortOrderPriority + "\nrenderOrderPriority: " + renderOrderPriority;
         }
     }
 

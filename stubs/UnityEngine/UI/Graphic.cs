@@ -216,11 +216,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual Material materialForRendering
-        {
-            get { return material; }
-        }
-
         public virtual Texture mainTexture
         {
             get { return s_WhiteTexture; }
@@ -338,8 +333,6 @@ namespace UnityEngine.UI
             vh.AddTriangle(2, 3, 0);
         }
 
-        public virtual void SetNativeSize() { }
-
         /// <summary>Asks the ICanvasRaycastFilter components on this object and its parents, as the engine does.</summary>
         public virtual bool Raycast(Vector2 sp, Camera eventCamera)
         {
@@ -424,11 +417,6 @@ namespace UnityEngine.UI
         {
             CrossFadeColor(new Color(1f, 1f, 1f, alpha), duration, ignoreTimeScale, true, false);
         }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
     }
 
     public abstract partial class MaskableGraphic : Graphic
@@ -501,7 +489,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public partial class Mask : UIBehaviour, ICanvasRaycastFilter
     {
-        [SerializeField] private bool m_ShowMaskGraphic = true;
         [NonSerialized] private RectTransform m_RectTransform;
 
         protected Mask() { }
@@ -514,22 +501,6 @@ namespace UnityEngine.UI
                     m_RectTransform = (transform as RectTransform) ?? GetComponent<RectTransform>();
                 return m_RectTransform;
             }
-        }
-
-        public bool showMaskGraphic
-        {
-            get { return m_ShowMaskGraphic; }
-            set { m_ShowMaskGraphic = value; }
-        }
-
-        public Graphic graphic
-        {
-            get { return GetComponent<Graphic>(); }
-        }
-
-        public virtual bool MaskEnabled()
-        {
-            return IsActive() && graphic != null;
         }
 
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)

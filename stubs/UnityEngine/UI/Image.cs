@@ -13,24 +13,12 @@ namespace UnityEngine.UI
             Filled
         }
 
-        public enum FillMethod
-        {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
-            Radial360
-        }
-
         [SerializeField] private Sprite m_Sprite;
         [NonSerialized] private Sprite m_OverrideSprite;
         [SerializeField] private Type m_Type = Type.Simple;
-        [SerializeField] private bool m_PreserveAspect = false;
         [SerializeField] private bool m_FillCenter = true;
-        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] private float m_FillAmount = 1.0f;
         [SerializeField] private bool m_FillClockwise = true;
-        [SerializeField] private int m_FillOrigin;
 
         protected Image()
         {
@@ -68,16 +56,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set
-            {
-                if (SetPropertyUtility.SetStruct(ref m_PreserveAspect, value))
-                    SetVerticesDirty();
-            }
-        }
-
         public bool fillCenter
         {
             get { return m_FillCenter; }
@@ -85,19 +63,6 @@ namespace UnityEngine.UI
             {
                 if (SetPropertyUtility.SetStruct(ref m_FillCenter, value))
                     SetVerticesDirty();
-            }
-        }
-
-        public FillMethod fillMethod
-        {
-            get { return m_FillMethod; }
-            set
-            {
-                if (SetPropertyUtility.SetStruct(ref m_FillMethod, value))
-                {
-                    SetVerticesDirty();
-                    m_FillOrigin = 0;
-                }
             }
         }
 
@@ -118,16 +83,6 @@ namespace UnityEngine.UI
             set
             {
                 if (SetPropertyUtility.SetStruct(ref m_FillClockwise, value))
-                    SetVerticesDirty();
-            }
-        }
-
-        public int fillOrigin
-        {
-            get { return m_FillOrigin; }
-            set
-            {
-                if (SetPropertyUtility.SetStruct(ref m_FillOrigin, value))
                     SetVerticesDirty();
             }
         }
@@ -177,19 +132,6 @@ namespace UnityEngine.UI
                     return 1;
                 return spritePixelsPerUnit / referencePixelsPerUnit;
             }
-        }
-
-        /// <summary>Sizes the rect to the sprite's pixel size.</summary>
-        public override void SetNativeSize()
-        {
-            var s = overrideSprite;
-            if (s == null || rectTransform == null)
-                return;
-            float w = s.rect.width / pixelsPerUnit;
-            float h = s.rect.height / pixelsPerUnit;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(w, h);
-            SetAllDirty();
         }
 
         public virtual void CalculateLayoutInputHorizontal() { }

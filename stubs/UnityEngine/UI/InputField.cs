@@ -49,7 +49,6 @@ namespace UnityEngine.UI
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private OnValidateInput m_OnValidateInput;
-        [SerializeField] private bool m_ReadOnly = false;
         [SerializeField] protected string m_Text = string.Empty;
 
         protected int m_CaretPosition = 0;
@@ -186,27 +185,6 @@ namespace UnityEngine.UI
             set { m_KeyboardType = value; }
         }
 
-        public bool multiLine
-        {
-            get { return m_LineType == LineType.MultiLineNewline || m_LineType == LineType.MultiLineSubmit; }
-        }
-
-        public char asteriskChar
-        {
-            get { return m_AsteriskChar; }
-            set
-            {
-                if (SetPropertyUtility.SetStruct(ref m_AsteriskChar, value))
-                    UpdateLabel();
-            }
-        }
-
-        public bool readOnly
-        {
-            get { return m_ReadOnly; }
-            set { m_ReadOnly = value; }
-        }
-
         public int caretPosition
         {
             get { return m_CaretSelectPosition; }
@@ -284,19 +262,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void MoveTextStart(bool shift)
-        {
-            if (shift)
-            {
-                selectionFocusPosition = 0;
-            }
-            else
-            {
-                selectionAnchorPosition = 0;
-                selectionFocusPosition = 0;
-            }
-        }
-
         protected virtual void LateUpdate()
         {
             if (!isFocused || m_Keyboard == null)
@@ -325,16 +290,11 @@ namespace UnityEngine.UI
                 onEndEdit.Invoke(m_Text);
         }
 
-        public void ForceLabelUpdate()
-        {
-            UpdateLabel();
-        }
-
         protected void UpdateLabel()
         {
             if (m_TextComponent != null)
             {
-                string shown = m_InputType == InputType.Password ? new string(asteriskChar, m_Text.Length) : m_Text;
+                string shown = m_InputType == InputType.Password ? new string(m_AsteriskChar, m_Text.Length) : m_Text;
                 m_TextComponent.text = shown;
             }
             if (m_Placeholder != null)

@@ -12,7 +12,6 @@ namespace UnityEngine.EventSystems
     {
         protected List<RaycastResult> m_RaycastResultCache = new List<RaycastResult>();
 
-        private AxisEventData m_AxisEventData;
         private EventSystem m_EventSystem;
         private BaseEventData m_BaseEventData;
 
@@ -51,20 +50,6 @@ namespace UnityEngine.EventSystems
                 return candidates[i];
             }
             return new RaycastResult();
-        }
-
-        protected static MoveDirection DetermineMoveDirection(float x, float y)
-        {
-            return DetermineMoveDirection(x, y, 0.6f);
-        }
-
-        protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone)
-        {
-            if (x * x + y * y < deadZone * deadZone)
-                return MoveDirection.None;
-            if (Mathf.Abs(x) > Mathf.Abs(y))
-                return x > 0 ? MoveDirection.Right : MoveDirection.Left;
-            return y > 0 ? MoveDirection.Up : MoveDirection.Down;
         }
 
         protected static GameObject FindCommonRoot(GameObject g1, GameObject g2)
@@ -122,16 +107,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        protected virtual AxisEventData GetAxisEventData(float x, float y, float moveDeadZone)
-        {
-            if (m_AxisEventData == null)
-                m_AxisEventData = new AxisEventData(eventSystem);
-            m_AxisEventData.Reset();
-            m_AxisEventData.moveVector = new Vector2(x, y);
-            m_AxisEventData.moveDir = DetermineMoveDirection(x, y, moveDeadZone);
-            return m_AxisEventData;
-        }
-
         protected virtual BaseEventData GetBaseEventData()
         {
             if (m_BaseEventData == null)
@@ -154,7 +129,6 @@ namespace UnityEngine.EventSystems
         public const int kMouseLeftId = -1;
         public const int kMouseRightId = -2;
         public const int kMouseMiddleId = -3;
-        public const int kFakeTouchesId = -4;
 
         protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
 
@@ -522,14 +496,6 @@ namespace UnityEngine.EventSystems
                     RemovePointerData(pointer);
                 }
             }
-        }
-
-        public override string ToString()
-        {
-            var sb = new System.Text.StringBuilder("<b>Pointer Input Module of type: </b>" + GetType());
-            foreach (var pointer in m_PointerData)
-                sb.AppendLine("<B>Pointer:</b> " + pointer.Key).AppendLine(pointer.Value.ToString());
-            return sb.ToString();
         }
     }
 

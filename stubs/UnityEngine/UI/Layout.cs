@@ -344,13 +344,6 @@ namespace UnityEngine.UI
             rect.SetInsetAndSizeFromParentEdge(axis == 0 ? RectTransform.Edge.Left : RectTransform.Edge.Top, pos, size);
         }
 
-        protected void SetChildAlongAxis(RectTransform rect, int axis, float pos)
-        {
-            if (rect == null)
-                return;
-            SetChildAlongAxis(rect, axis, pos, axis == 0 ? rect.sizeDelta.x : rect.sizeDelta.y);
-        }
-
         protected void SetProperty<T>(ref T currentValue, T newValue)
         {
             if ((currentValue == null && newValue == null) || (currentValue != null && currentValue.Equals(newValue)))
@@ -511,23 +504,12 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public partial class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
-
-        [SerializeField] private ScaleMode m_UiScaleMode = ScaleMode.ConstantPixelSize;
         [SerializeField] protected float m_ReferencePixelsPerUnit = 100;
-        [SerializeField] protected float m_ScaleFactor = 1;
         [SerializeField] protected Vector2 m_ReferenceResolution = new Vector2(800, 600);
-        [SerializeField] protected ScreenMatchMode m_ScreenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
-        [SerializeField] protected float m_MatchWidthOrHeight = 0;
 
         protected CanvasScaler() { }
 
-        public ScaleMode uiScaleMode { get { return m_UiScaleMode; } set { m_UiScaleMode = value; } }
         public float referencePixelsPerUnit { get { return m_ReferencePixelsPerUnit; } set { m_ReferencePixelsPerUnit = value; } }
-        public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = Mathf.Max(0.01f, value); } }
         public Vector2 referenceResolution { get { return m_ReferenceResolution; } set { m_ReferenceResolution = value; } }
-        public ScreenMatchMode screenMatchMode { get { return m_ScreenMatchMode; } set { m_ScreenMatchMode = value; } }
-        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = value; } }
     }
 }

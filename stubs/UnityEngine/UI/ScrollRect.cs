@@ -12,20 +12,13 @@ namespace UnityEngine.UI
     /// SetContentAnchoredPosition or the game's own code.
     /// </summary>
     [RequireComponent(typeof(RectTransform))]
-    public partial class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
+    public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
     {
         public enum MovementType
         {
             Unrestricted,
             Elastic,
             Clamped
-        }
-
-        public enum ScrollbarVisibility
-        {
-            Permanent,
-            AutoHide,
-            AutoHideAndExpandViewport
         }
 
         [Serializable]
@@ -37,19 +30,14 @@ namespace UnityEngine.UI
         [SerializeField] private MovementType m_MovementType = MovementType.Elastic;
         [SerializeField] private float m_Elasticity = 0.1f;
         [SerializeField] private bool m_Inertia = true;
-        [SerializeField] private float m_DecelerationRate = 0.135f;
-        [SerializeField] private float m_ScrollSensitivity = 1.0f;
         [SerializeField] private RectTransform m_Viewport;
         [SerializeField] private Scrollbar m_HorizontalScrollbar;
         [SerializeField] private Scrollbar m_VerticalScrollbar;
-        [SerializeField] private ScrollbarVisibility m_HorizontalScrollbarVisibility;
-        [SerializeField] private ScrollbarVisibility m_VerticalScrollbarVisibility;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         private Vector2 m_NormalizedPosition = new Vector2(0, 1);
         private Vector2 m_Velocity;
         private bool m_Dragging;
-        [NonSerialized] private RectTransform m_Rect;
 
         protected ScrollRect() { }
 
@@ -59,27 +47,11 @@ namespace UnityEngine.UI
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
         public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
         public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-        public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
-        public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
         public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar; } set { m_HorizontalScrollbar = value; } }
         public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar; } set { m_VerticalScrollbar = value; } }
-        public ScrollbarVisibility horizontalScrollbarVisibility { get { return m_HorizontalScrollbarVisibility; } set { m_HorizontalScrollbarVisibility = value; } }
-        public ScrollbarVisibility verticalScrollbarVisibility { get { return m_VerticalScrollbarVisibility; } set { m_VerticalScrollbarVisibility = value; } }
         public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
-
-        protected RectTransform viewRect
-        {
-            get
-            {
-                if (m_Viewport != null)
-                    return m_Viewport;
-                if (m_Rect == null)
-                    m_Rect = (transform as RectTransform) ?? GetComponent<RectTransform>();
-                return m_Rect;
-            }
-        }
 
         public Vector2 normalizedPosition
         {
@@ -157,13 +129,6 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnScroll(PointerEventData data) { }
-
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left)
-                return;
-            m_Velocity = Vector2.zero;
-        }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {

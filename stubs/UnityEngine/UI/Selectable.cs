@@ -128,8 +128,6 @@ namespace UnityEngine.UI
             Disabled
         }
 
-        private static readonly List<Selectable> s_List = new List<Selectable>();
-
         [SerializeField] private Transition m_Transition = Transition.ColorTint;
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] private SpriteState m_SpriteState;
@@ -145,11 +143,6 @@ namespace UnityEngine.UI
         private bool hasSelection { get; set; }
 
         protected Selectable() { }
-
-        public static List<Selectable> allSelectables
-        {
-            get { return s_List; }
-        }
 
         public Transition transition
         {
@@ -252,7 +245,6 @@ namespace UnityEngine.UI
         protected override void OnEnable()
         {
             base.OnEnable();
-            s_List.Add(this);
             m_CurrentSelectionState = hasSelection ? SelectionState.Highlighted : SelectionState.Normal;
             InternalEvaluateAndTransitionToSelectionState(true);
         }
@@ -264,7 +256,6 @@ namespace UnityEngine.UI
 
         protected override void OnDisable()
         {
-            s_List.Remove(this);
             InstantClearState();
             base.OnDisable();
         }

@@ -308,7 +308,6 @@ namespace UnityEngine.UI
         [SerializeField] private int m_MinSize = 10;
         [SerializeField] private int m_MaxSize = 40;
         [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
-        [SerializeField] private bool m_AlignByGeometry = false;
         [SerializeField] private bool m_RichText = true;
         [SerializeField] private HorizontalWrapMode m_HorizontalOverflow = HorizontalWrapMode.Wrap;
         [SerializeField] private VerticalWrapMode m_VerticalOverflow = VerticalWrapMode.Truncate;
@@ -425,12 +424,6 @@ namespace UnityEngine.UI
             set { if (m_Alignment != value) { m_Alignment = value; SetVerticesDirty(); SetLayoutDirty(); } }
         }
 
-        public bool alignByGeometry
-        {
-            get { return m_AlignByGeometry; }
-            set { if (m_AlignByGeometry != value) { m_AlignByGeometry = value; SetVerticesDirty(); } }
-        }
-
         public int fontSize
         {
             get { return m_FontSize; }
@@ -494,7 +487,6 @@ namespace UnityEngine.UI
             settings.resizeTextMinSize = m_MinSize;
             settings.resizeTextMaxSize = m_MaxSize;
             settings.textAnchor = m_Alignment;
-            settings.alignByGeometry = m_AlignByGeometry;
             settings.scaleFactor = pixelsPerUnit;
             settings.color = color;
             settings.font = font;

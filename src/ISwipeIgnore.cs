@@ -1,0 +1,6 @@
+/// <summary>
+/// Marker for a component whose object (and children) the swipe handler ignores.
+/// </summary>
+public interface ISwipeIgnore
+{
+}
