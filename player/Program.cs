@@ -1,6 +1,7 @@
 using System.Globalization;
 using cyteria.bellevo.framework;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// The start: builds the scene as the Unity player would load it (the UI root carrying the
@@ -32,6 +33,7 @@ public static class Program
     public static GameObject CreateScene()
     {
         new GameObject("_Systems");
+        new GameObject("EventSystem", typeof(EventSystem), typeof(SingleTouchInputModule));
         GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
         canvas.AddComponent<StartupContextView>();
         return canvas;

@@ -115,7 +115,7 @@ public abstract class BaseTurnInfoView : ModalView
 		if (MatchAttached.IsOnline && NetworkState.IsConnectedToNetwork() && !NetworkState.IsConnectedToMayhem())
 		{
 			var onlineMatch = MatchAttached as OnlineMatch;
-			if (onlineMatch != null && onlineMatch.MayhemMatch != null && onlineMatch.MayhemMatch.MatchData.MatchDataSrc == MayhemMatchDataSrc.MayhemMatchDataSrcSelf) {
+			if (onlineMatch != null && onlineMatch.MayhemMatch != null && onlineMatch.MayhemMatch.MatchData.MatchDataSrc == MatchDataSource.CachedStorage) {
 				var networkClient = Singleton<NetworkClient>.Instance;
 				if (networkClient.MayhemSocialClientManager != null) {
 					Singleton<NetworkErrorsStateSignals>.Instance.NetworkUserNotLogged.Post(Authenticator.ANONYMOUS);

@@ -640,7 +640,7 @@ public class ChatDlgHandler : BaseViewHandler, ILoggable
         {
             var user = Singleton<NetworkClient>.Instance.MainLoggedInClient.LoggedUser;
             var messageInfo = new ChatMessage.ChatMessageInfo(user.DisplayName, text, DateTime.UtcNow.ToString(),
-                user.ProfilePictureUrl, _userMessage ? ChatMessage.ChatMessageLayout.Right : ChatMessage.ChatMessageLayout.Left);
+                user.ProfilePictureUrl, _userMessage ? ChatMessage.ChatMessageLayout.TextAfterIcon : ChatMessage.ChatMessageLayout.IconAfterText);
             Handler.AddMessage(messageInfo);
             _userMessage = !_userMessage;
         }

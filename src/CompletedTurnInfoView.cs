@@ -117,7 +117,7 @@ public class CompletedTurnInfoView : BaseTurnInfoView
 		Handler.RivalName.text = opponentPlayerName;
 
 		// set avatar
-		Authenticator authMethod = opponentUser.IsFacebookUser ? Authenticator.FB : (opponentUser.IsOriginUser ? Authenticator.ORIGIN : Authenticator.EMAIL );
+		Authenticator authMethod = opponentUser.IsFacebookUser ? Authenticator.FACEBOOK : (opponentUser.IsOriginUser ? Authenticator.ORIGIN : Authenticator.ANONYMOUS );
 		var avatar = Handler.Avatar;
 		avatar.UpdateSocialAvatar(authMethod, opponentPlayerName, opponentUser.PictureProfileURL);
 

@@ -228,13 +228,12 @@ public class EndOfGameHandler : BasePopupHandler
 
     private void UpdateTilesLeftCounter(int playerIndex)
     {
-        // The digits and their targets come from MaxPoints, not from the tile count, and the row
-        // always shows the final modifier.
-        int digitsCount = GetDigitsCount(_scoreCounterInfos[playerIndex].MaxPoints);
+        // The digits step toward MaxTilesLeft, and the row always shows the final modifier.
+        int digitsCount = GetDigitsCount(_scoreCounterInfos[playerIndex].MaxTilesLeft);
         int oldNumber = _scoreCounterInfos[playerIndex].CurrentTilesLeft;
 
         int[] currentDigits = GetDigits(_scoreCounterInfos[playerIndex].CurrentTilesLeft, digitsCount);
-        int[] maxDigits = GetDigits(_scoreCounterInfos[playerIndex].MaxPoints, digitsCount);
+        int[] maxDigits = GetDigits(_scoreCounterInfos[playerIndex].MaxTilesLeft, digitsCount);
         int digitToIncreaseIndex = GetDigitToIncreaseIndex(currentDigits, maxDigits);
         if (digitToIncreaseIndex > -1)
         {

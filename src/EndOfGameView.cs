@@ -211,7 +211,7 @@ public class EndOfGameView : ResizablePopupView
         // user ranks first.
         if (OrderedUsers[0].Key.IsLocal)
         {
-            if (CurrentMatch.Properties.GameMode == Utils.BaseMatchProperties.GameMode.vs_AI)
+            if (CurrentMatch.Properties.GameMode == Utils.MatchMode.gameModeVsAI)
             {
                 foreach (var user in CurrentMatch.Users)
                 {
@@ -473,9 +473,9 @@ public class EndOfGameView : ResizablePopupView
                     break;
                 case Utils.MatchSetupMode.setupClassic:
                     var onlineProperties = CurrentMatch.Properties as OnlineMatchProperties;
-                    // Relies on the speed enum being ordered, so every speed from
-                    // twentyFourHoursMove upward takes the slow-play text.
-                    if (onlineProperties != null && onlineProperties.Speed >= OnlineMatchProperties.GameSpeed.twentyFourHoursMove)
+                    // Relies on the speed enum being ordered, so every timed speed from
+                    // speedTimerFast upward takes the speed-play text.
+                    if (onlineProperties != null && onlineProperties.Speed >= Network.Speed.speedTimerFast)
                     {
                         causeString = _stringManager.Localize("EOG_CAUSE_REGULAR_SPDPLAY_STRID");
                         causeString = causeString.Replace("[PLAYER_NAME]", GetUsername(firstPlayer));

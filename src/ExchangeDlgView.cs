@@ -186,8 +186,8 @@ public class ExchangeDlgView : ResizablePopupView
     {
         Dictionary<char, int> tilesAndCounts = new Dictionary<char, int>();
         Engine.EngineAPI engineBridge = GlobalContext.Get().GetInstance<Engine.EngineAPI>();
-        // A blank entry is added to the distribution even when the game has no blank tiles.
-        engineBridge.ConstructTileDistribution(tilesAndCounts, fakeJokerIfJokerNotPresent: true);
+        // Counts the tiles not yet seen: played tiles and the local rack are taken off.
+        engineBridge.ConstructTileDistribution(tilesAndCounts, useTileTracking: true);
 
         int i = 0;
         foreach (KeyValuePair<char, int> tile in tilesAndCounts)

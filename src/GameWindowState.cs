@@ -2039,7 +2039,7 @@ public class GameWindowState : Singleton<GameWindowState>, ILoggable
                 
                 // The end screen may follow a forfeit but not a resign.
                 _canShowEOGScreen = isForfeit;
-                MatchSessionManager.Instance.SetLoadingOverlay(true, isForfeit ? LoadingOverlayCaptionType.abusingCaptionType : LoadingOverlayCaptionType.resigningCaptionType);
+                MatchSessionManager.Instance.SetLoadingOverlay(true, isForfeit ? LoadingOverlayCaptionType.forfeitingCaptionType : LoadingOverlayCaptionType.resigningCaptionType);
                 
                 EngineAPI.Instance.ValidateMove(MoveType.forfeit);
             }

@@ -1,6 +1,7 @@
 using System.Collections;
 using cyteria.bellevo.framework;
 using Game;
+using Engine;
 using Game.Extensions;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -204,7 +204,7 @@ public class HowToPlayEventHandler : BasePopupHandler
 
         // The welcome flag is set on every press, not only the first.
         SaveManager.Instance.SetBool(_fallEvent.EventName + "_Welcome", true, true);
-        _fallEvent.JoinEvent(openVillagePopup: false);
+        _fallEvent.JoinEvent(replay: false);
         HowToPlayView.OnCancel();
     }
 

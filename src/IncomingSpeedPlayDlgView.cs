@@ -70,7 +70,7 @@ public class IncomingSpeedPlayDlgView : PopupView
         matchSessionManager.AcceptMatch(_onlineMatch);
 
         // The overlay is shown before the resume, because the resume leads into the game scene.
-        matchSessionManager.SetLoadingOverlay(value:true,captionType: LoadingOverlayCaptionType.loadingCaptionType);
+        matchSessionManager.SetLoadingOverlay(enable:true,captionType: LoadingOverlayCaptionType.loadingCaptionType);
         matchSessionManager.ResumeMatch(_onlineMatch, MatchSessionManager.MatchResumingProps.matchResumingGoToGameScene);
     }
 

@@ -27,7 +27,7 @@ public class JokerDlgHandler : BasePopupHandler
         button.onClick.AddListener(() => DlgView.OnLetterPressed(letter));
 
         var tilePainter = go.GetComponent<TilePainter>();
-        tilePainter.TileLink = new Utils.UIUtils.DummyTile(letter);
+        tilePainter.TileLink = new Utils.UIUtils.DummyTile(letter, 0);
 
         go.SetActive(true);
 

@@ -127,7 +127,7 @@ public class OnlineTurnInfoView : BaseTurnInfoView
 			
 			rival_name = TruncateName(rival.OnlinePlayerName(OnlineMatchAttached));
 			picture_url = rival.PictureProfileURL;
-			auth = rival.IsFacebookUser ? Authenticator.FACEBOOK : rival.IsOriginUser ? Authenticator.ORIGIN : Authenticator.GUEST;			
+			auth = rival.IsFacebookUser ? Authenticator.FACEBOOK : rival.IsOriginUser ? Authenticator.ORIGIN : Authenticator.ANONYMOUS;			
 		}
 
 		LocalizableText rivalName = Handler.RivalName;

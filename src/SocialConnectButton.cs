@@ -172,7 +172,7 @@ public class SocialConnectButton : MonoBehaviour, ILoggable
     {
         if (NetworkClient.Instance.MayhemSocialClientManager.GetSocialClient(_currentAuth).IsLoggedIn)
         {                
-            NavigationManager.Instance.OnPlayerMatchWindow();
+            NavigationManager.Instance.OnPlayerMatchWindow(false);
         }
         else
         {

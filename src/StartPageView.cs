@@ -395,7 +395,7 @@ public class StartPageView : ModalView
         // For server-sourced matches the player must be logged in with the same authenticator that
         // owns the match, otherwise a not-logged-in error is posted instead.
         if (match.MayhemMatch != null 
-            && match.MayhemMatch.MatchData.MatchDataSrc == MatchDataSrc.MAYHEM
+            && match.MayhemMatch.MatchData.MatchDataSrc == MatchDataSource.FullUpdate
             && Singleton<NetworkClient>.Instance.MayhemSocialClientManager != null)
         {
             if (match.MayhemMatch.Client.Authenticator == Authenticator.FACEBOOK

@@ -134,7 +134,7 @@ public class UIAutomationBootstrapView : ModalView
 		var gameObj = new GameObject("UIAutoTester");
 		var autoTester = gameObj.AddComponent<UIAutoTester>();
 
-		UIAutomationMode mode = (events != null) ? UIAutomationMode.Execute : UIAutomationMode.Record;
+		UIAutomationMode mode = (events != null) ? UIAutomationMode.Execute : UIAutomationMode.Save;
 
 		var displayManager = cyteria.bellevo.framework.GlobalContext.Get().GetInstance<IDisplayManager>();
 		autoTester.Initialize(events, mode, displayManager.IsPortrait);

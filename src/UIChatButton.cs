@@ -42,7 +42,7 @@ public class UIChatButton : MonoBehaviour
         var match = MatchSessionManager.Instance.CurrentMatch as OnlineMatch;
         if (match != null)
         {
-            var state = match.ChatRoom.ChatMuted ? ChatButtonState.Muted : ChatButtonState.Enabled;
+            var state = match.ChatRoom.ChatMuted ? ChatButtonState.muted : ChatButtonState.enabled;
             // Being in chat selects the highlighted variant of the state.
             SetChatButtonState(state, _isInChat);
         }

@@ -258,14 +258,13 @@ namespace AI
     //---------------------------------------
     private void FindCrossCheck(int columnIdx, int rowIdx, ref char[] prefix, ref char[] suffix)
     {
-      // The empty square just above the vertical run holding this tile. A return value of (0,0)
+      // The empty square just above the vertical run holding this tile. A return value of (-1,-1)
       // means there is none.
       Point emptySquarePoint = FindEmptySquareForUpX(columnIdx, rowIdx);
       int emptySquareColIdx = emptySquarePoint.X;
       int emptySquareRowIdx = emptySquarePoint.Y;
 
-      // An invalid return point skips the computation; the default Point is at (0,0), which is a
-      // board position.
+      // An invalid return point skips the computation.
       if (ElementsUtils.IsBoardPositionValid(emptySquareColIdx, emptySquareRowIdx))
       {
         FindSuffix(emptySquareColIdx, emptySquareRowIdx, ref suffix);
@@ -332,7 +331,7 @@ namespace AI
     //---------------------------------------
     private Point FindEmptySquareForUpX(int columnIdx, int rowIdx)
     {
-      Point point = new Point();
+      Point point = new Point(-1, -1);
 
       // rowIdx > 0 keeps the step in line 313 from going below row 0.
       for (; ElementsUtils.IsBoardPositionValid(columnIdx, rowIdx - 1) && rowIdx > 0 && GetTile(new Point(columnIdx, rowIdx - 1)) != null; rowIdx--)
@@ -352,14 +351,14 @@ namespace AI
     //---------------------------------------
     private Point FindEmptySquareForDownX(int columnIdx, int rowIdx)
     {
-      Point point = new Point();
+      Point point = new Point(-1, -1);
 
       for (; ElementsUtils.IsBoardPositionValid(columnIdx, rowIdx + 1) && GetTile(new Point(columnIdx, rowIdx + 1)) != null; rowIdx++)
       {
         // Nothing to do - Move the cursor down
       }
 
-      // A run that ends on the last row has no empty square below it, so the default point is
+      // A run that ends on the last row has no empty square below it, so the invalid point is
       // returned.
       if (rowIdx < (int)BoardDefines.kBoardDimension - 1)
       {

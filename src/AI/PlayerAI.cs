@@ -284,9 +284,8 @@ namespace AI
         {
             get
             {
-                // Only the Running state counts; a thread that is sleeping, blocked or already
-                // finished reports false here.
-                return _thinkingThread != null && _thinkingThread.ThreadState == System.Threading.ThreadState.Running;
+                // A started search that has not finished counts, even while it waits on a lock.
+                return _thinkingThread != null && _thinkingThread.IsAlive;
             }
         }
 

@@ -1,5 +1,4 @@
 using cyteria.bellevo.framework;
-using Game.eventsignals;
 using UnityEngine;
 
 namespace Audio

@@ -298,8 +298,8 @@ namespace Dictionary
 			}
 			else
 			{
-				// The result points past the first edge's letter, at its node index, whereas
-				// GetLetterOfEdge reads the letter at the address it is given.
+				// Step over the child count: the result points at the first edge's letter, where
+				// GetLetterOfEdge reads it.
 				edgeAddr += 5; // letter
 			}		
 

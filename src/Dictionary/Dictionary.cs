@@ -17,7 +17,7 @@ namespace Dictionary
 		{
 			// Each range check relies on the order of the DictType enum values; anything outside
 			// the ranges falls back to English after logging.
-			if(dictType >= DictType.dictTypeFirst && dictType <= DictType.dictEnglishTwl)
+			if(dictType >= DictType.dictTypeFirst && dictType <= DictType.dictEnglishLast)
 			{
 				return LangID.ENG_US;
 			}

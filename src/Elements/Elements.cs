@@ -31,12 +31,11 @@ namespace Elements
         }
 
         /// <summary>
-        /// Only checks the upper bound of the 15x15 board; negative column or row values pass this
-        /// check.
+        /// True for a square of the 15x15 board.
         /// </summary>
         public static bool IsBoardPositionValid(int column, int row)
         {
-            return ((column < 15) && (row < 15));
+            return ((column >= 0) && (row >= 0) && (column < 15) && (row < 15));
         }
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace Game
             SpeedupSignal.RemoveListener(OnSpeedUp);
             ManualSpeedSignal.RemoveListener(OnManualSpeed);
 
-            _lifeCycle.AddListener(this);
+            _lifeCycle.RemoveListener(this);
             SaveManager.Instance.RemoveDelegate(this);
 
             TargetFPS = MAX_FPS;

@@ -24,5 +24,13 @@ namespace Game
 		public static readonly bool IsAmazon = false;
 
 		public static readonly bool IsLive = true;
+
+		/// <summary>
+		/// Debug switches that make the bag draws and the computer player's choices repeatable; off
+		/// in release builds.
+		/// </summary>
+		public static readonly bool AIRandomDisabled = false;
+
+		public static readonly bool NoValidWordRackEnabled = false;
 	}
 }

@@ -27,7 +27,13 @@ namespace Game
 		Italian = 3,
 		German = 4,
 		British = 5,
-		Brazil = 6
+		Brazil = 6,
+		/// <summary>
+		/// The flags of the English word lists: the US lists show the American flag and the
+		/// international (Collins) list the British one.
+		/// </summary>
+		English = American,
+		InternationalEnglish = British
 	}
 
 	/// <summary>

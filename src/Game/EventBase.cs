@@ -13,6 +13,14 @@ namespace Game
 {
     public abstract class EventBase : ILoggable, IGameDataListener
     {
+        /// <summary>
+        /// Tier numbers of a tiered event, as kept in TierLevel.
+        /// </summary>
+        public const int TIER_ONE = 1;
+        public const int TIER_TWO = 2;
+        public const int TIER_THREE = 3;
+        public const int TIER_FOUR = 4;
+
         protected ISpecialEventListener _specialEventListener;
         protected bool _eventsInitialized;
 
@@ -235,7 +243,7 @@ namespace Game
 
             jsonReader.Read(Events_Manager.SE_FIELD_TEXTS, ref _texts);
 
-            int count = jsonReader.BeginArray(Events_Manager.SE_FIELD_TASKS_MAX_VALUES);
+            int count = jsonReader.BeginArray(Events_Manager.SE_FIELD_TASKS_MAX_VALUES, null);
             if (count > 0)
             {
                 _tasksMaxValues = new int[count];

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using cyteria.bellevo.framework;
-using Game.Debug;
 using RemoteConstants;
 using System;
 using System.Linq;

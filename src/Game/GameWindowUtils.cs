@@ -3,8 +3,6 @@ namespace Game
     // ==========================Class Declaration===============================   
     using UnityEngine;
     using UnityEngine.UI;
-    using com.ea.service.scv.unity.view;
-    using cyteria.extensions;
     using cyteria.bellevo.framework;
        
     /// <summary>

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Drawing.RulerMarks;
 using DG.Tweening;
 using Engine;
 using cyteria.bellevo;
 using cyteria.bellevo.framework;
 using Elements;
-using InGameNotifications;
 using LitJson;
 using Network;
-using Popups;
-using Services;
 using Systems;
 using UnityEngine;
 using UnityEngine.UI;
@@ -393,7 +389,7 @@ namespace Game
 				JSONDataReader reader = new JSONDataReader(jsonStr);
 				if (reader.Open())
 				{
-					int count = reader.BeginArray("matches");
+					int count = reader.BeginArray("matches", null);
 					if (count > 0)
 					{
 						for (int i = 0; i < count; ++i)

@@ -8,7 +8,6 @@ using cyteria.bellevo.framework;
 using Elements;
 using Engine;
 using Network;
-using Assets.Scripts;
 
 namespace Game
 {

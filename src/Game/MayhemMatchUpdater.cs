@@ -3,11 +3,9 @@ using Engine;
 using Network;
 using System.Collections.Generic;
 using Elements;
-using Main;
 using Network;
 using System.Timers;
 using cyteria.bellevo.framework;
-using cyteria.essframework;
 using UnityEngine;
 using DG.Tweening;
 

@@ -1,10 +1,8 @@
 using System;
-using Network.HTTP;
 using cyteria.bellevo.framework;
 using UnityEngine;
 using Network;
 using strange.extensions.signal.impl;
-using Version = VersionManagement.Version;
 using Utils;
 
 namespace Game

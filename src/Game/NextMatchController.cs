@@ -3,22 +3,13 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Elements;
 using Engine;
-using Favorite;
-using Drawing.Flipper;
-using InGameNotifications;
 using Network;
-using Popups;
-using Services;
 using Systems;
-using UI.Game;
-using UI.Game.NewGameSearch;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
 using cyteria.bellevo;
 using cyteria.bellevo.framework;
-using ImageScaling = ScrabbleCommon.ImageScaling;
-using MessageBox = Popups.MessageBox;
 
 namespace Game
 {

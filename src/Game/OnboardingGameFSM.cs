@@ -4,12 +4,14 @@ using Elements;
 using Engine;
 using cyteria.bellevo.framework;
 using UnityEngine;
-using cyteria.Utils;
 using Utils;
 using UI;
 using Widgets;
 using UnityEngine.UI;
 using strange.extensions.signal.impl;
+using Tile = Widgets.Tile;
+using Rack = Widgets.Rack;
+using Board = Widgets.Board;
 
 namespace Game
 {
@@ -232,7 +234,7 @@ namespace Game
 			// each state decides whether that hides it or advances.
 			_dialog = TapToContinueDlgView.Create (() => {
 				_tapToContinue.Post ();
-			});
+			}, null, null);
 			_dialog.Hidden = true;
 
 			GameWindowView gameWindow = ViewManager.Instance.GetWindow("GameWindow") as GameWindowView;

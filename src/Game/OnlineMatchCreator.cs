@@ -8,7 +8,6 @@ using Engine;
 using Elements;
 using Utils;
 using System.Timers;
-using CommonUtils;
 using Dictionary;
 using cyteria.bellevo.framework;
 

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CommonUtils;
 using Engine;
 using Network;
 using Dictionary;
-using Bonuses;
 using cyteria.bellevo.framework;
-using Services;
+using Utils;
 
 namespace Game
 {

@@ -5,7 +5,6 @@ using Network;
 using Engine;
 using Utils;
 using Systems;
-using Internal;
 
 namespace Game
 {

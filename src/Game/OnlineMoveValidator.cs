@@ -4,7 +4,6 @@ using Elements;
 using cyteria.bellevo.framework;
 using Engine;
 using Network;
-using Strings;
 using UnityEngine;
 
 namespace Game{

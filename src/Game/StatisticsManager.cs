@@ -101,7 +101,6 @@ namespace Game
                 UpdateAverageWordScore(ref lastMove);
                 UpdateBestWord(ref lastMove);
                 UpdateBestTurn(ref lastMove);
-                UpdateGameScoreStats();
             }
         }
 

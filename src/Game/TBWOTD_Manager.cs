@@ -130,7 +130,7 @@ namespace Game
                 return;
             }
 
-            NetworkError transmissionError = bestWordGameData.GetError();
+            NetworkError transmissionError = NetworkUtils.GetError(bestWordGameData);
             if (transmissionError != NetworkError.errorNone)
             {
                 if (this.IsLogEnabled())

@@ -1,5 +1,4 @@
 using cyteria.bellevo.framework;
-using com.ea.service.scv.unity.view;
 using strange.extensions.signal.impl;
 using Network;
 
@@ -176,6 +175,7 @@ namespace Game
         
         //Local notifications , enable/disable new game button
         private Signal<bool> _newGameEnabled              = new Signal<bool>();
+        private Signal _safeAreaChanged                  = new Signal();
 #endregion
 
 #region PublicProperties
@@ -721,6 +721,17 @@ namespace Game
             get
             {
                 return _newGameEnabled;
+            }
+        }
+
+        /// <summary>
+        /// Sent when the screen's safe area may have changed, e.g. after a rotation.
+        /// </summary>
+        public Signal SafeAreaChanged
+        {
+            get
+            {
+                return _safeAreaChanged;
             }
         }
 #endregion

@@ -7,7 +7,7 @@ namespace Network {
 /// Builds the wall-post payloads shared from the game; each getter pairs a dialog name and
 /// description with the app's share link and image.
 /// </summary>
-public class FacebookWallPostHelper {
+public partial class FacebookWallPostHelper {
     private static string _selectedAdSlice = string.Empty; 
 
     public FacebookWallPostHelper() {

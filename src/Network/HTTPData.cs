@@ -1,8 +1,6 @@
 using System;
-using Communicator;
 using Elements;
 using LitJson;
-using Common;
 
 
 

@@ -50,13 +50,13 @@ namespace Network
 		
 		public static HTTPDescription CreatePostClearToken(string serverUrl, string userURI)
 		{
-			// Posts with an empty query map and a body holding only the clear flag.
+			// Posts with an empty query map and a JSON body holding only the clear flag.
 			string url = serverUrl + string.Format("{0}/token/clear", userURI);
 			
 			Dictionary<string, object> content = new Dictionary<string, object>();
 			content["clear"] = true;
 			
-			return new HTTPDescription(url, new Dictionary<string, string>(), content, HTTPMethod.METHOD_POST, false);
+			return new HTTPDescription(url, new Dictionary<string, string>(), content, HTTPMethod.METHOD_POST, true);
 		}
 		
 		public static HTTPDescription CreatePostUserlist(string serverUrl, List<string> mayhemUserIds)
@@ -399,6 +399,19 @@ namespace Network
 			}
 
 			url += chatroomId;
+
+			Dictionary<string, object>@params = new Dictionary<string, object>();
+			@params["mute"] = muteChat;
+
+			return new HTTPDescription(url, new Dictionary<string, string>(), @params, HTTPMethod.METHOD_POST, true);
+		}
+
+		/// <summary>
+		/// Sets whether the user's chat is muted in every match.
+		/// </summary>
+		public static HTTPDescription CreatePostUserChatMuteStatus(string serverUrl, string userId, bool muteChat)
+		{
+			string url = serverUrl + string.Format("/users/{0}/chat/mute", userId);
 
 			Dictionary<string, object>@params = new Dictionary<string, object>();
 			@params["mute"] = muteChat;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.Generic;
 using LitJson;
-using Common;
 
 namespace Network
 {

@@ -1,6 +1,5 @@
 using cyteria.bellevo.framework;
 using Game;
-using UIFramework;
 using Utils;
 using strange.extensions.command.impl;
 

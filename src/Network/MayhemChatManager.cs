@@ -1,8 +1,6 @@
 using System;
 using cyteria.bellevo.framework;
 using Game;
-using Misc;
-using Network.Http;
 
 namespace Network
 {

@@ -1,4 +1,3 @@
-using cyteria.network.mayhem;
 using cyteria.bellevo.framework;
 
 namespace Network {

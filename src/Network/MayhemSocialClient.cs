@@ -812,6 +812,16 @@ namespace Network
 			_mayhemClient.PostChatMuteStatus (listener, chatroomId, userId, muteChat);
 		}
 		
+		public void PostUserChatMuteStatus(IGameDataListener listener, bool muteChat)
+		{
+			_mayhemClient.PostUserChatMuteStatus (listener, muteChat);
+		}
+
+		/// <summary>
+		/// The user's chat mute flag as the server last answered it.
+		/// </summary>
+		public bool IsChatMuted { get; set; }
+		
 		public void GetTiles(IGameDataListener listener, string dict)
 		{
 			_mayhemClient.GetTiles (listener, GameName, dict);

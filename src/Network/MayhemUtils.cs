@@ -1,6 +1,5 @@
 namespace Network
 {
-	using Core;
 	using cyteria.bellevo.framework;
 	using Game;
 	using System;

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Synergy;
 using cyteria.bellevo.framework;
 using cyteria.bellevo;
 using Engine;
 using Game;
-using ValterenDevConfig;
 using strange.extensions.injector.api;
 using UnityEngine;
 

@@ -109,15 +109,15 @@ namespace Network
 			return Access.accessPublic;
 		}
 
-		public static string GetMatchFilterString(cyteria.bellevo.Utils.MatchFilter filter)
+		public static string GetMatchFilterString(Utils.MatchFilter filter)
 		{
 			switch (filter)
 			{
-			case cyteria.bellevo.Utils.MatchFilter.matchFilterRecent:
+			case Utils.MatchFilter.matchFilterRecent:
 				return "FILTER_RECENT";
-			case cyteria.bellevo.Utils.MatchFilter.matchFilterMyTurn:
+			case Utils.MatchFilter.matchFilterMyTurn:
 				return "FILTER_RECENT_USER_TURN";
-			case cyteria.bellevo.Utils.MatchFilter.matchFilterCompleted:
+			case Utils.MatchFilter.matchFilterCompleted:
 				return "FILTER_NONPLAYABLE";
 			default:
 				return string.Empty;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using cyteria.bellevo.framework;
-using FacebookPlugin.Bridge;
 using Game;
 using Game.Extensions;
 using UnityEngine;

@@ -8,7 +8,6 @@ using UnityEngine;
 using Xml.Extensions;
 using Utils;
 using LitJson;
-using StateMachine;
 using cyteria.bellevo.framework;
 using Game;
 

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using cyteria.Logging;
 using cyteria.bellevo.framework;
-using cyteria.bellevo.framework.Gui;
 
 namespace Systems
 {

@@ -31,7 +31,7 @@ namespace Systems
             IHTTPRequestListener _httpRequestListener;
             RequestType _requestType;
 
-            public DictsHTTPRequest(RequestType requestType, string url, IHTTPRequestListener httpRequestListener) : base(requestType, new HTTPDescription(url, HTTPMethod.METHOD_GET), httpRequestListener)
+            public DictsHTTPRequest(RequestType requestType, string url, IHTTPRequestListener httpRequestListener) : base(requestType, new HTTPDescription(url, HTTPMethod.METHOD_GET), httpRequestListener, null)
             {
                 _httpRequestListener = httpRequestListener;
                 _requestType = requestType;

@@ -260,9 +260,9 @@ public class GameSettings : Singleton<GameSettings>, IInitializable, ILoggable
 		else if (wordsListCode == "fwl")
 			wordsList = Dictionary.WordsListDict.wordsListFWL;
 		else if (wordsListCode == "iwl")
-			wordsList = Dictionary.WordsListDict.wordsListSWL;
-		else if (wordsListCode == "swl")
 			wordsList = Dictionary.WordsListDict.wordsListIWL;
+		else if (wordsListCode == "swl")
+			wordsList = Dictionary.WordsListDict.wordsListSWL;
 		else if (wordsListCode == "gwl")
 			wordsList = Dictionary.WordsListDict.wordsListGWL;
 		else if (wordsListCode == "pwl")
@@ -289,9 +289,9 @@ public class GameSettings : Singleton<GameSettings>, IInitializable, ILoggable
 		else if (wordsList == Dictionary.WordsListDict.wordsListFWL)
 			wordsListString = "fwl";
 		else if (wordsList == Dictionary.WordsListDict.wordsListSWL)
-			wordsListString = "iwl";
-		else if (wordsList == Dictionary.WordsListDict.wordsListIWL)
 			wordsListString = "swl";
+		else if (wordsList == Dictionary.WordsListDict.wordsListIWL)
+			wordsListString = "iwl";
 		else if (wordsList == Dictionary.WordsListDict.wordsListGWL)
 			wordsListString = "gwl";
 		else if (wordsList == Dictionary.WordsListDict.wordsListPWL)

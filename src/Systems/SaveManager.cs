@@ -498,7 +498,7 @@ namespace Systems
         currentGroup.AddItem("AverageWordPoints", SGType.sgInt, GetInt("AverageWordPoints", 0));
         currentGroup.AddItem("NumberOfWordsPlayed", SGType.sgInt, GetInt("NumberOfWordsPlayed", 0));
         currentGroup.AddItem("BestWordPoints", SGType.sgInt, GetInt("BestWordPoints", 0));
-        currentGroup.AddItem("BestWordString", SGType.sgInt, GetInt("BestWordString", 0));
+        currentGroup.AddItem("BestWordString", SGType.sgString, GetString("BestWordString", string.Empty));
         currentGroup.AddItem("AverageGamePoints", SGType.sgInt, GetInt("AverageGamePoints", 0));
         currentGroup.AddItem("BestGamePoints", SGType.sgInt, GetInt("BestGamePoints", 0));
         currentGroup.AddItem("BestTurnPoints", SGType.sgInt, GetInt("BestTurnPoints", 0));
@@ -651,7 +651,7 @@ namespace Systems
         SetInt("AverageWordPoints", Convert.ToInt32(rootGroup.GetValue("AverageWordPoints", 0)));
         SetInt("NumberOfWordsPlayed", Convert.ToInt32(rootGroup.GetValue("NumberOfWordsPlayed", 0)));
         SetInt("BestWordPoints", Convert.ToInt32(rootGroup.GetValue("BestWordPoints", 0)));
-        SetInt("BestWordString", Convert.ToInt32(rootGroup.GetValue("BestWordString", 0)));
+        SetString("BestWordString", rootGroup.GetValue("BestWordString", string.Empty) as string);
         SetInt("AverageGamePoints", Convert.ToInt32(rootGroup.GetValue("AverageGamePoints", 0)));
         SetInt("BestGamePoints", Convert.ToInt32(rootGroup.GetValue("BestGamePoints", 0)));
         SetInt("BestTurnPoints", Convert.ToInt32(rootGroup.GetValue("BestTurnPoints", 0)));

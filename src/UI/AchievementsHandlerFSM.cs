@@ -1,7 +1,7 @@
 using System;
 
 using cyteria.bellevo.framework;
-using cyteria.bellevo.framework.Transition;
+using static cyteria.bellevo.framework.Transition;
 using strange.extensions.signal.impl;
 
 using Game;

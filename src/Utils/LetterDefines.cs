@@ -238,9 +238,9 @@ namespace Utils
         private const int Z_LETTER_IDX = Z_LETTER - A_LETTER;
 
         /// <summary>
-        /// English tiles are scored from a fixed table and every other language from the French
-        /// table. Letters missing from the table, such as special letters or the blank, fall back
-        /// to the MetaLetter list.
+        /// English and French tiles are scored from a fixed table and every other language from its
+        /// MetaLetter list. Letters missing from the table, such as special letters or the blank,
+        /// fall back to the MetaLetter list too.
         /// </summary>
         public static int GetPointsFromLetter(this char letter, cyteria.bellevo.framework.LangID language)
         {
@@ -300,9 +300,8 @@ namespace Utils
             _frenchPoints['Y'] = 10;
             _frenchPoints['Z'] = 10;
 
-            // Any language other than English, Italian and German included, first takes values
-            // from the French table; letters found there never reach the per-language MetaLetter
-            // points.
+            // Only French takes values from the French table; the other languages score from
+            // their own MetaLetter points.
             if (language == cyteria.bellevo.framework.LangID.ENG_US)
             {
                 if (_englishPoints.ContainsKey(letter))
@@ -318,7 +317,7 @@ namespace Utils
             }
             else
             {
-                if (_frenchPoints.ContainsKey(letter))
+                if (language == cyteria.bellevo.framework.LangID.FRE_FR && _frenchPoints.ContainsKey(letter))
                 {
                     return _frenchPoints[letter];
                 }

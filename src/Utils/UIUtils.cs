@@ -1,6 +1,5 @@
 using Dictionary;
 using cyteria.bellevo.framework;
-using cyteria.bellevo.framework.ui;
 using Elements;
 using Game;
 using System;

@@ -532,7 +532,7 @@ namespace Widgets
     /// tile is built from the play data instead of the rack, and it is added in Auto mode as a
     /// non-interactable tile.
     /// </summary>
-    public Tile PlaceTemporaryTile(Elements.PlayData playData, LangID matchLanguage, TileState tileState)
+    public Tile PlaceTemporaryTile(Elements.PlayData playData, LangID matchLanguage, TileState tileState = TileState.OnBoardPastMove)
     {
       Tile tile = Tile.CreateTile();
       int tilePoints = playData.IsJoker
@@ -550,7 +550,7 @@ namespace Widgets
       return tile;
     }
 
-    public void ShowWordFromMove(Engine.Move move, bool show)
+    public void ShowWordFromMove(Engine.Move move, bool show = true)
     {
       if (move != null)
         for (int y = 0; y < IBoard.BOARD_ROW_COUNT; y++)
@@ -997,7 +997,7 @@ namespace Widgets
     /// When no moves have been played yet and the call is for resetting scores, this returns null,
     /// so the current player's badge is not kept as the last score.
     /// </summary>
-    public GameObject GetLastScoreObject(bool forResetScores)
+    public GameObject GetLastScoreObject(bool forResetScores = false)
     {
       Elements.ScrabbleWord word = null;
 

@@ -268,7 +268,7 @@ namespace Widgets
 			// The target cell is emptied before the base class places the tile there.
 			FreeTilePosition(gridPosition);
 			EngineSignals.Instance.TileMovedToRack.Post(tile);
-			if (type == TilePlacementType.Drag)
+			if (type == TilePlacementType.Manual)
 			{
 				Audio.AudioSignals.Instance.TileToRack.Send();
 			}
@@ -389,7 +389,7 @@ namespace Widgets
 		/// <param name="manual">if set to <c>true</c> [manual].</param>
 		private void AddTile(Tile tile, Point gridPosition, bool manual = false)
 		{
-			OnTileAdd(tile, CalculateSnapPosition(gridPosition, Vector2.zero), manual ? TilePlacementType.Drag : TilePlacementType.AutomaticAdd);
+			OnTileAdd(tile, CalculateSnapPosition(gridPosition, Vector2.zero), manual ? TilePlacementType.Manual : TilePlacementType.Auto);
 		}
 
 		/// <summary>

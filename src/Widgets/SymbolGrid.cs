@@ -441,7 +441,7 @@ namespace Widgets
             }
 
             bool changed = false;
-            Log.SetLogLevel(LogLevel.WARN);
+            Logging.SetLogLevel(LogLevel.WARN);
 
             // The hovered cell is recomputed from the pointer position on every event, before the
             // event-specific handling.

@@ -77,7 +77,7 @@ namespace Widgets
             return gridPosition;
         }
 
-        public Vector2 CalculateSnapPosition(Utils.Point gridPosition, Vector2 position)
+        public Vector2 CalculateSnapPosition(Utils.Point gridPosition, Vector2 position = default(Vector2))
         {
             Vector2 normPoint = Rect.PointToNormalized(((RectTransform)transform).rect, position);
             Utils.Point gridIndex = new Utils.Point();

@@ -13,7 +13,7 @@ namespace UnityEngine
         public UnityException(string message, Exception inner) : base(message, inner) { }
     }
 
-    public static partial class Debug
+    public partial class Debug
     {
         static readonly object s_lock = new object();
 

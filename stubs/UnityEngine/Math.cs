@@ -48,6 +48,7 @@ namespace UnityEngine
         }
 
         public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
+        public void Scale(Vector2 scale) { x *= scale.x; y *= scale.y; }
         public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
         public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)); }
@@ -421,6 +422,8 @@ namespace UnityEngine
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
+        public static float Max(params float[] values) { float m = values.Length > 0 ? values[0] : 0f; foreach (var v in values) if (v > m) m = v; return m; }
+        public static int Max(params int[] values) { int m = values.Length > 0 ? values[0] : 0; foreach (var v in values) if (v > m) m = v; return m; }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Log(float f, float p) { return (float)Math.Log(f, p); }
         public static float Log(float f) { return (float)Math.Log(f); }

@@ -1,1 +1,0 @@
-// Stand-in placeholder: replaced by the platform stand-ins.
