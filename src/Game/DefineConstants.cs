@@ -32,5 +32,27 @@ namespace Game
 		public static readonly bool AIRandomDisabled = false;
 
 		public static readonly bool NoValidWordRackEnabled = false;
+
+		/// <summary>
+		/// The major part of the build's version, 5.20.0.508.
+		/// </summary>
+		public const int APP_MAJOR_VERSION = 5;
+
+		/// <summary>
+		/// A move must score at least this much to count as a new best word.
+		/// </summary>
+		public const int BEST_WORD_SCORE_TRESHOLD = 40;
+
+		/// <summary>
+		/// How often the recent and completed match lists, and the my-turn list, are refreshed.
+		/// </summary>
+		public const int REFRESH_MATCH_LIST_TIME_MS = (int) Utils.DefaultMayhemClientDefine.refreshRecentMatchListTimeMs;
+
+		public const int REFRESH_MY_TURN_MATCH_LIST_TIME_MS = (int) Utils.DefaultMayhemClientDefine.refreshMyTurnMatchListTimeMs;
+
+		/// <summary>
+		/// The app link sent with a Facebook invitation.
+		/// </summary>
+		public const string GetFBMELink = "https://applink.example/invite";
 	}
 }

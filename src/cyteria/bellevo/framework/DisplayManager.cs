@@ -5,7 +5,7 @@ namespace cyteria.bellevo.framework
 {
     /// <summary>
     /// Measures the screen and tells the UI when its orientation changes: PrepareToOrientationChange
-    /// first, then OrientationChanged.
+    /// first, then OrientationChanged and SafeAreaChanged.
     /// </summary>
     public class DisplayManager : Singleton<DisplayManager>, IDisplayManager, IInitializable, ILoggable
     {
@@ -121,6 +121,7 @@ namespace cyteria.bellevo.framework
                 this.Log("Orientation changed, portrait: " + IsPortrait);
                 UISignals.Instance.PrepareToOrientationChange.Dispatch();
                 UISignals.Instance.OrientationChanged.Dispatch();
+                UISignals.Instance.SafeAreaChanged.Dispatch();
             }
         }
     }
