@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using cyteria.bellevo.framework;
 using Network;
 using Systems;
+using Game;
 
 
 public class AboutPopupHandler : BasePopupHandler 

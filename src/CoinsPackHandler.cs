@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Text;
 using cyteria.bellevo.framework;
-using cyteria.bellevo.framework.view;
 
 public class CoinsPackHandler : MonoBehaviour
 {
@@ -156,7 +155,7 @@ public class CoinsPackHandler : MonoBehaviour
 
         StringManager stringManager = StringManager.Instance;
 
-        if (!Network.NetworkState.IsConnectedToMayhem())
+        if (!Network.NetworkState.IsConnectedToNetwork())
         {
             PopupDlgView.Create(
                     stringManager.Localize("STOR_MENU_TITLE_STRID"),

@@ -185,6 +185,7 @@ public class LoadingView : WaiterView
 			Singleton<MTX.MTXManager>.Instance,
 			Singleton<AdManager>.Instance,
 			Singleton<RateAppManager>.Instance,
+			Singleton<LocalNotificationManager>.Instance,
 			Singleton<CustomizedInterstitialManager>.Instance,
 		};
 		EnvironmentConsistency.Check();

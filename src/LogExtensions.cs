@@ -11,6 +11,11 @@ public static class LogExtensions
         return Logging.Level != LogLevel.NONE;
     }
 
+    public static bool CanLogCategory(this ILoggable loggable, LoggingCategory category)
+    {
+        return Logging.IsCategoryEnabled(category);
+    }
+
     public static void Log(this ILoggable loggable, string message, LoggingCategory category = LoggingCategory.Obligatory, object context = null)
     {
         Write(loggable, LogLevel.DEBUG, message, category);

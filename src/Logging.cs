@@ -34,6 +34,11 @@ public static class Logging
             return false;
         }
 
+        return IsCategoryEnabled(category);
+    }
+
+    public static bool IsCategoryEnabled(LoggingCategory category)
+    {
         return category == LoggingCategory.Obligatory || (_loggingCategories & (int) category) != 0;
     }
 }

@@ -8,6 +8,7 @@ public enum LoggingCategory : int
     /// flags add up, e.g. Nimble | MTX is 5.
     /// </summary>
     Obligatory      = 0,
+    DEFAULT         = Obligatory,
     Nimble          = 1 << 0,
     Ads             = 1 << 1,
     MTX             = 1 << 2,

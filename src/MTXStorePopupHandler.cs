@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using cyteria.bellevo.framework;
-using cyteria.bellevo.framework.view;
-using cyteria.bellevo.framework.Preferences;
-using Game.Preferences;
 
 public class MTXStorePopupHandler : BasePopupHandler
 {

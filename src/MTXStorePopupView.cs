@@ -707,11 +707,11 @@ public class MTXStorePopupView : ResizablePopupView, IDisposable
                 {
                     PopupDlgView popupView = PopupDlgView.Create(strMng.Localize("STOR_PP_RECOVERED_TXNS_STRID"), strMng.Localize("STOR_PP_RECOVERED_TXNS_BODY_STRID"), strMng.Localize("STOR_PP_BTN_RECOVERED_TXNS_BODY_OK_STRID"), true);
                     // Recovery starts only after the player dismisses the dialog.
-                    // recoveredTransactions has already been disposed by then, so the coroutine
-                    // receives the disposed array.
+                    // recoveredTransactions is disposed by then, so the recovered list is fetched
+                    // again for the coroutine.
                     popupView.OnClose = () =>
                     {
-                        ViewHandler.StartCoroutine(Singleton<MTXManager>.Instance.RecoverTransaction(recoveredTransactions));
+                        ViewHandler.StartCoroutine(Singleton<MTXManager>.Instance.RecoverTransaction(NimbleBridge_MTX.GetComponent().GetRecoveredTransactions()));
                     };
                 }
             }

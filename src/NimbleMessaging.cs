@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Messaging;
 
 // C# interface for the Nexus Cpp interface for Messaging
 

@@ -1,5 +1,4 @@
 using cyteria.bellevo.framework;
-using Game.eventsignals;
 using GoogleMobileAds.Api;
 using Network;
 using RemoteConstants;

@@ -198,9 +198,9 @@ namespace Game
 		}
 		
 		/// <summary>
-		/// System.Timers raises Elapsed on a thread-pool thread, so this can run off Unity's main
-		/// thread. A null eventArgs marks the direct call from StartTimer, which stops OnUpdate
-		/// from restarting the timer again.
+		/// System.Timers raises Elapsed on a thread-pool thread, so a timer tick is only marked
+		/// here and handled by the next LC_OnUpdate on the main thread. A null eventArgs marks the
+		/// direct call from StartTimer, which stops OnUpdate from restarting the timer again.
 		/// </summary>
 		public void OnTimerElapsed(object obj, ElapsedEventArgs eventArgs)
 		{
@@ -209,6 +209,11 @@ namespace Game
 				throw new ObjectDisposedException(GetType().Name);
 			}
 			
+			if (eventArgs != null)
+			{
+				_timerElapsed = true;
+				return;
+			}
 			OnUpdate (eventArgs != null);
 		}
 
@@ -415,6 +420,11 @@ namespace Game
 		
 		public void LC_OnUpdate(float dt)
 		{
+			if (_timerElapsed)
+			{
+				_timerElapsed = false;
+				OnUpdate (true);
+			}
 		}
 		
 		public void LC_OnUpdateGUI()
@@ -441,5 +451,10 @@ namespace Game
 		private bool _onlinePremoveValidationStarted = false;
 
 		private bool _disposed = false;
+
+		/// <summary>
+		/// Set by a timer tick on a pool thread, cleared on the main thread.
+		/// </summary>
+		private volatile bool _timerElapsed = false;
 	}
 }

@@ -714,8 +714,8 @@ namespace Game
         }
         
         /// <summary>
-        /// Called on a timer thread, not the Unity main thread, so everything ResumeMatch touches
-        /// runs off the main thread.
+        /// Called on a timer thread, not the Unity main thread, so the retry itself is queued on
+        /// the signal dispatcher and runs on the main thread.
         /// </summary>
         public void OnTimerElapsed(object source, ElapsedEventArgs e)
         {
@@ -728,12 +728,16 @@ namespace Game
             // the subscription.
             _resumeMatch.RetryTimer.Elapsed -= new ElapsedEventHandler(OnTimerElapsed);
 			
+            strange.extensions.signal.impl.Signal retrySignal = new strange.extensions.signal.impl.Signal();
+            retrySignal.AddListener(() => {
             if (_resumeMatch.MatchToRetry != null)
             {
                 // ResumeMatch calls Cancel, which stops the timer before the next interval.
                 ResumeMatch(_resumeMatch.MatchToRetry);
                 _resumeMatch.MatchToRetry = null;
             }
+            });
+            retrySignal.Post();
         }
         
 		//! Cancel FSM actions. For now involves relatively less and less things.

@@ -898,12 +898,11 @@ namespace MTX
                     {
                         string pairHex = transByte.Substring(i, 2);
                         int hexVal = Convert.ToInt32(pairHex, 16);
-                        // Each decoded byte becomes a char in 0..255, and UTF-8 re-encoding below
-                        // turns every value of 128 or more into two bytes. For example, byte 0xC3
-                        // becomes the two bytes C3 83.
+                        // Each decoded byte becomes a char in 0..255; Latin-1 below turns each
+                        // char back into that one byte.
                         transactionData += ((char)hexVal);
                     }
-                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(transactionData);
+                    byte[] bytes = System.Text.Encoding.Latin1.GetBytes(transactionData);
 
                     string encoded = Convert.ToBase64String(bytes);
                     if (IsLogEnabled) Log("MTX. iOS receipt is from hex-format: " + encoded, LoggingCategory.MTX);
@@ -1000,7 +999,7 @@ namespace MTX
 
             string url = string.Format(ITEMS_CATALOG_URL_TEMPLATE, this._catalogVersion);
 
-            if (IsLogEnabled) Utils.LogExtensions.LogInfo(this, string.Format("catalogVersion={0} ({1})", _catalogVersion, url), LoggingCategory.MTX);
+            if (IsLogEnabled) LogExtensions.LogInfo(this, string.Format("catalogVersion={0} ({1})", _catalogVersion, url), LoggingCategory.MTX);
 
             this._requestingItems = true;
             this._client.GETRequest(this, url, RequestType.WEB_GENERIC);
@@ -1068,12 +1067,12 @@ namespace MTX
                     MayhemStoreUserInventoryData data = inventoryData.Data;
                     Dictionary<string, int> inventory = data.Inventories.SimpleInventory ?? new Dictionary<string, int>();
 
-                    Utils.LogExtensions.LogInfo(this, string.Format("MTX. MAYHEM_GET_ME_STORE_USER_INVENTORY. Loaded inventory from Nimble user={0} creationDate={1} cash={2} adExpiryDate={3} items={4}",
+                    LogExtensions.LogInfo(this, string.Format("MTX. MAYHEM_GET_ME_STORE_USER_INVENTORY. Loaded inventory from Nimble user={0} creationDate={1} cash={2} adExpiryDate={3} items={4}",
                         data.UserId, data.CreationDate, data.ScrabbleCash, data.Inventories.AdRemovalAwardExpiryDate, inventory.Count), LoggingCategory.DEFAULT);
 
                     foreach (string name in inventory.Keys)
                     {
-                        Utils.LogExtensions.LogInfo(this, string.Format("    -- name={0} count={1}", name, inventory[name]), LoggingCategory.DEFAULT);
+                        LogExtensions.LogInfo(this, string.Format("    -- name={0} count={1}", name, inventory[name]), LoggingCategory.DEFAULT);
                     }
                 }
 
@@ -1094,9 +1093,7 @@ namespace MTX
             {
                 HTTPMayhemReceiptVerificationData verificationData = gameData as HTTPMayhemReceiptVerificationData;
 
-                // This log reads Data[0], so it throws when the server returns an empty array and
-                // logging is enabled.
-                if (IsLogEnabled) Log(string.Format("MTX. OnRequestSucceed. MAYHEM_POST_ME_VERIFY_RECEIPT. items={0}, mErrorCode={1}, mCoinsBalance={2}, mErrorType={3}, mErrorField={4}",
+                if (IsLogEnabled && verificationData.Data.Length > 0) Log(string.Format("MTX. OnRequestSucceed. MAYHEM_POST_ME_VERIFY_RECEIPT. items={0}, mErrorCode={1}, mCoinsBalance={2}, mErrorType={3}, mErrorField={4}",
                     verificationData.Data.Length, verificationData.Data[0].ErrorCode, verificationData.Data[0].ScrabbleCash, verificationData.Data[0].ErrorType, verificationData.Data[0].ErrorField), LoggingCategory.MTX);
 
                 string productSKU = string.Empty;
@@ -1158,7 +1155,7 @@ namespace MTX
             }
             else
             {
-                Utils.LogExtensions.LogError(this, string.Format("MTX. Request had error response: {0}, {1}", requestType, gameData.ToString()), LoggingCategory.MTX);
+                LogExtensions.LogError(this, string.Format("MTX. Request had error response: {0}, {1}", requestType, gameData.ToString()), LoggingCategory.MTX);
                 this.CloseWaiter();
                 // Any request with an error response, including inventory and verify-receipt
                 // errors, falls through here and may trigger a catalog refetch.
@@ -1447,7 +1444,7 @@ namespace MTX
                         }
                         else
                         {
-                            Utils.LogExtensions.LogError(this, $"SKU not found or grantable: {tx.GetItemSku()}", LoggingCategory.DEFAULT);
+                            LogExtensions.LogError(this, $"SKU not found or grantable: {tx.GetItemSku()}", LoggingCategory.DEFAULT);
 
                             using (NimbleBridge_Error error = NimbleBridge_MTX.GetComponent().ItemGranted(tx.GetTransactionId(), NimbleBridge_MTXCatalogItem.Type.CONSUMABLE, this.MTX_ItemGrantedCallback))
                             {
@@ -1656,7 +1653,7 @@ namespace MTX
                         reader.Read("category", ref category);
                         itemSKU.Category = this.ParseProductCategory(category);
 
-                        if (IsLogEnabled) Utils.LogExtensions.LogInfo(this, string.Format("name={0}, itemId={1:D}, category={2}", itemSKU.NameOfItem, itemSKU.ItemId, category), LoggingCategory.MTX);
+                        if (IsLogEnabled) LogExtensions.LogInfo(this, string.Format("name={0}, itemId={1:D}, category={2}", itemSKU.NameOfItem, itemSKU.ItemId, category), LoggingCategory.MTX);
 
                         reader.Begin("price");
                         reader.Read("value", ref itemSKU.Cost);
@@ -1751,7 +1748,7 @@ namespace MTX
                                                     reader.Read(KEY_PRODUCT_ID, ref itemSKU.NimbleSKUM);
                                                     itemFound = true;
 
-                                                    if (IsLogEnabled) Utils.LogExtensions.LogInfo(this, "iOS. product.NimbleSKUM=" + itemSKU.NimbleSKUM, LoggingCategory.MTX);
+                                                    if (IsLogEnabled) LogExtensions.LogInfo(this, "iOS. product.NimbleSKUM=" + itemSKU.NimbleSKUM, LoggingCategory.MTX);
                                                 }
                                                 reader.End();
                                             }
@@ -1776,7 +1773,7 @@ namespace MTX
                                                     this.ModifyProductStructForBilling(itemSKU, null);
                                                     itemFound = true;
 
-                                                    if (IsLogEnabled) Utils.LogExtensions.LogInfo(this, "GooglePlay. product.NimbleSKUM=" + itemSKU.NimbleSKUM, LoggingCategory.MTX);
+                                                    if (IsLogEnabled) LogExtensions.LogInfo(this, "GooglePlay. product.NimbleSKUM=" + itemSKU.NimbleSKUM, LoggingCategory.MTX);
                                                 }
                                                 reader.End();
                                             }
@@ -1801,7 +1798,7 @@ namespace MTX
                                                     this.ModifyProductStructForBilling(itemSKU, KEY_PRODUCT_ID);
                                                     itemFound = true;
 
-                                                    if (IsLogEnabled) Utils.LogExtensions.LogInfo(this, "AMAZON. product.NimbleSKUM=" + itemSKU.NimbleSKUM, LoggingCategory.MTX);
+                                                    if (IsLogEnabled) LogExtensions.LogInfo(this, "AMAZON. product.NimbleSKUM=" + itemSKU.NimbleSKUM, LoggingCategory.MTX);
                                                 }
                                                 reader.End();
                                             }
@@ -1834,12 +1831,12 @@ namespace MTX
                                     if (itemSKU.Category == ProductCategory.TIMERMODE && itemSKU.Cost > 0)
                                     {
                                         this._speedPlayCost = itemSKU.Cost;
-                                        if (IsLogEnabled) Utils.LogExtensions.LogInfo(this, " Coins for TimerMode is " + this._speedPlayCost, LoggingCategory.DEFAULT);
+                                        if (IsLogEnabled) LogExtensions.LogInfo(this, " Coins for TimerMode is " + this._speedPlayCost, LoggingCategory.DEFAULT);
                                     }
 
                                     // In a logging build this also sets HasPriceFromNimble on each
                                     // product as a side effect.
-                                    if (IsLogEnabled) Utils.LogExtensions.LogInfo(this, " Price for " + itemSKU.NimbleSKUM + "(" + itemSKU.NameOfItem + ")+ is " + GetItemPriceStringFromNimbleSKUM(itemSKU), LoggingCategory.MTX);
+                                    if (IsLogEnabled) LogExtensions.LogInfo(this, " Price for " + itemSKU.NimbleSKUM + "(" + itemSKU.NameOfItem + ")+ is " + GetItemPriceStringFromNimbleSKUM(itemSKU), LoggingCategory.MTX);
                                 }
 
                                 reader.End();
@@ -1862,7 +1859,7 @@ namespace MTX
                 }
                 catch (System.Exception excp)
                 {
-                    if (IsLogEnabled) Utils.LogExtensions.LogError(this, "Something went wrong with parsing MTX Items: " + excp.Message, LoggingCategory.MTX);
+                    if (IsLogEnabled) LogExtensions.LogError(this, "Something went wrong with parsing MTX Items: " + excp.Message, LoggingCategory.MTX);
                 }
             }
 

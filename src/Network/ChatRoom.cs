@@ -157,7 +157,10 @@ namespace Network
                 {
                     //Load first time all
                     if(!string.IsNullOrEmpty(MayhemMatch.Properties.ChatRoomURI))
+                    {
                         MayhemMatch.Client.GetChatRoom(this, MayhemMatch.Properties.ChatRoomURI, string.Empty);
+                        this._requestInProgress = true;
+                    }
                     else
                         this.LogError("ChatRoomURI is empty!");
                 }
@@ -169,11 +172,10 @@ namespace Network
                         string url = "/chatrooms/" + OnlineMatch.MatchID + "/" + "chatentries";
                         string parameter = _chatIDs.Last().ToString();
                         MayhemMatch.Client.GetChatRoom(this, url, parameter);
+                        // Set only when a request went out; a get-chat-room callback clears it.
+                        this._requestInProgress = true;
                     }
                 }
-                // Set even when nothing was sent, which blocks further loads until a get-chat-room
-                // callback clears it.
-                this._requestInProgress = true;
             }
         }
 
@@ -181,6 +183,8 @@ namespace Network
         {
             if(this.MayhemMatch != null)
                 this.MayhemMatch.Client.CancelRequests(this);
+            // A cancelled request never calls back, so the room must not stay marked as loading.
+            this._requestInProgress = false;
         }
 
         public bool Enabled

@@ -151,7 +151,7 @@ namespace Network
 			_disposed = false;
             switch (_HTTPDescription.HTTPMethod)
             {
-                case HTTPMethod.GET:
+                case HTTPMethod.METHOD_GET:
                     _webRequest = new WWW(_HTTPDescription.Url, null, _HTTPDescription.Headers.Headers);
                     break;
                 default:
@@ -201,7 +201,7 @@ namespace Network
 						CoroutineCreator.Instance.StopCoroutine (this._executionCoroutine);
 					} catch (Exception e) {
 						if (this.IsLogEnabled ()) {
-							this.Log("NET_FALI_TIMEOUT. :" + e  , LoggingCategory.Default);
+							this.Log("NET_FALI_TIMEOUT. :" + e  , LoggingCategory.Obligatory);
 						}
 					}
 					this._executionCoroutine = null;
@@ -466,7 +466,7 @@ namespace Network
 				if (Completed) {
 					// Internal generic receiver to send errors to HUD
 
-					if (_transmissionCode == TransmissionErrorCode.CODE_SUCESS) {
+					if (_transmissionCode == TransmissionErrorCode.CODE_NO_ERROR) {
 						Singleton<Game.NetworkErrorsSignals>.Instance.NetworkLowLevelSuccess.Send (_requestType);
 						if (_httpRequestListener != null) {
 							_httpRequestListener.OnRequestSucceed (_requestType);

@@ -226,7 +226,7 @@ namespace Network
 		/// <summary>
 		/// Reader extension for child json element
 		/// </summary>
-		public static string GetChildElementValue(this Utils.JSONDataReader reader, string key, string def = null)
+		public static string GetChildElementValue(this Utils.JSONDataReader reader, string key = null, string def = null)
 		{
 			string val = def;
 			if(reader.Read(key, ref val))

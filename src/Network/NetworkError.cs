@@ -16,5 +16,6 @@ namespace Network
 		errorMayhemProtocolMismatch,
         errorMayhemNoSuchMatchID,
         errorMayhemMatchesAwaitingCountLimitExceeded,
+        errorMayhemApiUrlFormatInvalid,
     }
 }

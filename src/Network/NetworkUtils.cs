@@ -16,7 +16,7 @@ namespace Network
 			return (DateTime.UtcNow - epoch).Ticks / 10000;
 		}
 
-		public static NetworkError GetError(HTTPGameData gameData)
+		public static NetworkError GetError(this HTTPGameData gameData)
 		{
 			// The cast throws if ErrorData holds another type; a null ErrorData gives errorNone.
 			return GetError((HTTPMayhemErrorData)gameData.ErrorData);
@@ -97,7 +97,7 @@ namespace Network
 			}
 		}
 
-		public static HTTPMayhemErrorData GetMayhemError(HTTPGameData gameData)
+		public static HTTPMayhemErrorData GetMayhemError(this HTTPGameData gameData)
 		{
 			return (HTTPMayhemErrorData)gameData.ErrorData;
 		}

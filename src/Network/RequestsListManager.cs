@@ -250,7 +250,7 @@ namespace Network
                 }
                 catch (Exception exception)
                 {
-                    this.LogError(exception);
+                    this.LogError(exception.ToString());
                 }
             }
         }

@@ -360,7 +360,7 @@ namespace Network
                 info.FacebookID = json["id"];
                 info.OriginalFullName = json["name"];
                 if (updateDisplayNameName)
-                    info.DisplayName = info.Username = info.OriginalFullName.GenShortNameFromFull();
+                    info.DisplayName = info.Username = StringUtils.GenShortNameFromFull(info.OriginalFullName);
                 info.SetProfilePictureUrl(StringUtils.ParsePictureURLFromJsonAnswer(json));
                 // Anyone found this way is marked as having the app.
                 info.HasApp = true;

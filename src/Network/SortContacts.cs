@@ -38,8 +38,8 @@ namespace Network
 		}
 
 		/// <summary>
-		/// Users who signed up more than 14 days ago sort before users of 14 days or fewer; ties
-		/// fall back to alphabetical order.
+		/// Users who signed up 14 days ago or less sort before older users; ties fall back to
+		/// alphabetical order.
 		/// </summary>
 		public static int NewUsersFirstComparer(User a, User b)
 		{
@@ -48,12 +48,12 @@ namespace Network
 
 			if (!isUserA && isUserB)
 			{
-				return -1;
+				return 1;
 			}
 
 			if (!isUserB && isUserA)
 			{
-				return 1;
+				return -1;
 			}
 			return AlphabeticalComparer(a, b);
 		}

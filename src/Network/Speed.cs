@@ -11,6 +11,11 @@ namespace Network
 		speedTurbo,
 		speedTimerFast,
 		speedTimerFaster,
-		speedTimerFastest
+		speedTimerFastest,
+
+		/// <summary>
+		/// The first timed speed; every speed from here on is a timed one.
+		/// </summary>
+		speedBeginningOfTimeModes = speedTimerFast
 	};
 }

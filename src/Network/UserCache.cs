@@ -893,7 +893,7 @@ namespace Network
 					// The reader is positioned per array element. Every BeginArray with a positive
 					// count is paired with EndArray, and every element ends with
 					// GoToNextArrayElement. Skipping one would misread all the fields that follow.
-					int authCount = dataReader.BeginArray("Authenticator");
+					int authCount = dataReader.BeginArray("Authenticator", null);
 					if (authCount > 0)
 					{
                         for (int authIndex = 0; authIndex < authCount; ++authIndex)
@@ -901,7 +901,7 @@ namespace Network
 							string authentificatorID = dataReader.GetChildElementValue("ID");
 							AuthentificatorEntry entry = GetAuthentificatorEntry(authentificatorID);
 							
-							int userCount = dataReader.BeginArray("Users");
+							int userCount = dataReader.BeginArray("Users", null);
 							// EndArray is called only when the count is positive, so an empty
 							// array is presumably never entered.
 							if (userCount > 0)
@@ -978,7 +978,7 @@ namespace Network
 							}
 
 
-							int friendCount = dataReader.BeginArray("Friends");
+							int friendCount = dataReader.BeginArray("Friends", null);
                             if (friendCount > 0)
                             {
                                 List<string> friendIds = new List<string>();

@@ -10,7 +10,7 @@ using System.Linq;
 
 
 namespace Systems {
-	public class LocalNotificationManager : Singleton<LocalNotificationManager> {
+	public class LocalNotificationManager : Singleton<LocalNotificationManager>, IInitializable {
 		readonly INotificationService _notificationService = new AndroidNotificationService();
 
 		readonly string[] _oneDayKeys =			{ "LOCAL_PN_1DAY_1_STRID",
@@ -38,6 +38,13 @@ namespace Systems {
 
 		public override void Shutdown() {
 			Singleton<GameSignals>.Instance.TurnEndUnconditional.RemoveListener(GenerateNotifications);
+		}
+
+		// The constructor already listens for turn ends; the boot only has to create the manager.
+		public void Initialize(InstanceInitializedCallback initializedCallback = null) {
+			if (initializedCallback != null) {
+				initializedCallback(this);
+			}
 		}
 
 		private string GetRandomMessageByPeriodIndex(int index) {

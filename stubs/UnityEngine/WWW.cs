@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (host program): WWW and WWWForm over HttpClient (real HTTP; file:// and plain paths read from disk), completing in the background.
+// Stand-in for the Unity engine (host program): WWW and WWWForm over HttpClient (real HTTP; file:// and plain paths read from disk), completing in the background; request URLs may be redirected by the setting UNITY_URL_MAP.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,11 +55,30 @@ namespace UnityEngine
             old.Cancel();
         }
 
+        /// <summary>
+        /// The address a request goes to: setting UNITY_URL_MAP ("prefix=replacement;prefix2=replacement2")
+        /// replaces the first listed prefix the URL starts with. The WWW's url stays as given.
+        /// </summary>
+        public static string MapUrl(string u)
+        {
+            var map = Environment.GetEnvironmentVariable("UNITY_URL_MAP");
+            if (u == null || string.IsNullOrEmpty(map)) return u;
+            foreach (var entry in map.Split(';'))
+            {
+                int eq = entry.IndexOf('=');
+                if (eq <= 0) continue;
+                var prefix = entry.Substring(0, eq);
+                if (u.StartsWith(prefix, StringComparison.Ordinal)) return entry.Substring(eq + 1) + u.Substring(prefix.Length);
+            }
+            return u;
+        }
+
         async Task Fetch(string u, byte[] body, Dictionary<string, string> headers, CancellationToken ct)
         {
             try
             {
                 if (u == null) throw new ArgumentNullException("url");
+                u = MapUrl(u);
                 if (u.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || (!u.Contains("://") && File.Exists(u)))
                 {
                     var path = u.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? new Uri(u).LocalPath : u;

@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using Nimble.Util.Parameters;
 
 namespace Nimble.Aruba
 {
