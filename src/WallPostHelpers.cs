@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using cyteria.bellevo.framework;
+using Game;
 
 namespace Network
 {
@@ -8,6 +10,14 @@ namespace Network
 	/// </summary>
 	public partial class FacebookWallPostHelper
 	{
+		/// <summary>
+		/// End-of-match results carry no post info: an empty one is given.
+		/// </summary>
+		public static PublishingInfo GetEOGResultPostInfo(bool isCPUMode, KeyValuePair<ScrabbleUser, int> winner, KeyValuePair<ScrabbleUser, int> looser)
+		{
+			return default(PublishingInfo);
+		}
+
 		public static PublishingInfo GetBestWordPostInfo(string word, int score)
 		{
 			return ScorePost("FBPSTSPP_TXT_BESTWORD_TTL_STRID", "FBPSTSPP_TXT_BESTWORD_MSG_STRID", word, score);

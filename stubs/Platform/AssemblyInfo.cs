@@ -1,5 +1,5 @@
-// Stands in for nothing of its own: lets the game assembly build the bridge handles it wraps
-// native pointers in (their IntPtr constructors are internal, as in the SDK).
+// Part of the Nimble SDK bridge stand-ins: lets the game assembly build the bridge handles it wraps
+// native pointers in (their IntPtr constructors are internal, as the game's bridge files expect).
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Game")]
