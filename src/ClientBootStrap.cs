@@ -20,6 +20,7 @@ public class ClientBootStrap : IBootStrap
         injectionBinder.Bind<INimbleManager>().ToValue(Singleton<NimbleManager>.Instance);
         injectionBinder.Bind<NetworkClient>().ToValue(Singleton<NetworkClient>.Instance);
         injectionBinder.Bind<EngineAPI>().ToValue(Singleton<EngineAPI>.Instance);
+        injectionBinder.Bind<IAdvertismentManager>().ToValue(Singleton<Ads.AdManager>.Instance);
 
         // Both set their Instance when built, and the loading screen reads it before anything
         // asks the injector for them.

@@ -25,7 +25,7 @@ namespace Game.Tests
         /// </summary>
         public static GameObject Start(string persistentFolder = null, int frames = 3)
         {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistentFolder ?? NewPersistentFolder());
+            System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistentFolder ?? NewPersistentFolder());
             PlayerLoop.Reset();
             GameObject root = Program.CreateScene();
             Frames(frames);
