@@ -32,6 +32,28 @@ namespace Game.Tests
             return root;
         }
 
+        /// <summary>
+        /// The game-server stand-in on a free loopback port, with the game's server and catalog
+        /// settings pointed at it.
+        /// </summary>
+        public static MayhemServer.Server StartServer(string deviceId = null)
+        {
+            MayhemServer.Server server = new MayhemServer.Server();
+            string url = server.Start(0);
+            System.Environment.SetEnvironmentVariable("MAYHEM_SERVER_URL", url + "/");
+            System.Environment.SetEnvironmentVariable("UNITY_URL_MAP", "https://catalog.example/=" + url + "/");
+            System.Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", deviceId ?? Guid.NewGuid().ToString("N"));
+            return server;
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds, at most for the given seconds of real time.
+        /// </summary>
+        public static bool Until(Func<bool> condition, double seconds = 30)
+        {
+            return PlayerLoop.RunUntil(condition, seconds, true);
+        }
+
         public static void Frames(int count)
         {
             for (int i = 0; i < count; i++)
