@@ -9,7 +9,7 @@ namespace RemoteConstants
 	/// </summary>
 	public class ServerRemoteConstantsManager : Singleton<ServerRemoteConstantsManager>, IInitializable, ILoggable
 	{
-		private static readonly Signal _newServerConstants = new Signal();
+		private static Signal _newServerConstants = new Signal();
 
 		public static Signal NewServerConstants
 		{

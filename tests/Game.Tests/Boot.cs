@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
+using cyteria.bellevo.framework;
+using strange.extensions.signal.api;
 using UnityEngine;
 using Xunit;
 
@@ -27,9 +30,30 @@ namespace Game.Tests
         {
             System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistentFolder ?? NewPersistentFolder());
             PlayerLoop.Reset();
+            ResetStatics();
             GameObject root = Program.CreateScene();
             Frames(frames);
             return root;
+        }
+
+        /// <summary>
+        /// Starts the game and runs it to GameGS: on a first start the legal agreement is accepted
+        /// as the player would.
+        /// </summary>
+        public static void StartGame(string persistentFolder = null)
+        {
+            Start(persistentFolder);
+            GameStateManager states = (GameStateManager) GlobalContext.Get().GetInstance<IGameStateManager>();
+            Assert.True(Until(() => states.CurrentState is GameGS || ViewManager.Instance.GetWindow("LegalAgreement") != null));
+
+            LegalAgreementView legal = ViewManager.Instance.GetWindow("LegalAgreement") as LegalAgreementView;
+
+            if (legal != null)
+            {
+                legal.LegalAgreementPopupHandler.OnAcceptButtonPressed();
+            }
+
+            Assert.True(Until(() => states.CurrentState is GameGS));
         }
 
         /// <summary>
@@ -52,6 +76,39 @@ namespace Game.Tests
         public static bool Until(Func<bool> condition, double seconds = 30)
         {
             return PlayerLoop.RunUntil(condition, seconds, true);
+        }
+
+        /// <summary>
+        /// A new process would start with no singletons and fresh static signals; so does each
+        /// start here.
+        /// </summary>
+        private static void ResetStatics()
+        {
+            const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+            foreach (Type type in typeof(GameGS).Assembly.GetTypes())
+            {
+                if (type.IsGenericTypeDefinition)
+                {
+                    continue;
+                }
+
+                for (Type baseType = type.BaseType; baseType != null; baseType = baseType.BaseType)
+                {
+                    if (baseType.IsGenericType && baseType.GetGenericTypeDefinition() == typeof(Singleton<>) && baseType.GetGenericArguments()[0] == type)
+                    {
+                        baseType.GetField("_instance", statics).SetValue(null, null);
+                    }
+                }
+
+                foreach (FieldInfo field in type.GetFields(statics | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsInitOnly && !field.IsLiteral && typeof(ISignal).IsAssignableFrom(field.FieldType))
+                    {
+                        field.SetValue(null, Activator.CreateInstance(field.FieldType));
+                    }
+                }
+            }
         }
 
         public static void Frames(int count)
