@@ -14,9 +14,10 @@ public class ClientBootLauncher : IBootLauncher, ILoggable
 
     public void Launch()
     {
-        // Logging categories are set first so that everything logged during the rest of startup is
-        // filtered the same way.
+        // Logging, off while the context was built, comes back on here, with its categories set
+        // first so that everything logged during the rest of startup is filtered the same way.
         Logging.SetLoggingCategories((int) Game.LoggingDefines.GetLoggingCategories());
+        Logging.SetLogLevel(LogLevel.DEBUG);
         GlobalContext context = GlobalContext.Get();
         context.GetInstance<TouchEventsListener>().Init();
 
