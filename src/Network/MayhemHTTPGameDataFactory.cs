@@ -187,7 +187,7 @@ namespace Network
 				HTTPMayhemScrabbleMatchesData data = (HTTPMayhemScrabbleMatchesData)gameData;
 				foreach (JsonData match in Items(root, "Matches"))
 				{
-					data.Matches.List.Add(ReadMatch(match, MatchDataSource.PartlyUpdate));
+					data.Matches.List.Add(ReadMatch(match, MatchDataSource.FullUpdate));
 				}
 				if (root.IsObject && root.ContainsKey("existingMatches") && root["existingMatches"] != null && root["existingMatches"].IsArray)
 				{

@@ -111,6 +111,7 @@ namespace MayhemServer
 				body = reader.ReadToEnd();
 			}
 			int status = 200;
+			string errorType = null;
 			try
 			{
 				byte[] bytes;
@@ -144,6 +145,7 @@ namespace MayhemServer
 				}
 				catch (MayhemError error)
 				{
+					errorType = error.Type;
 					response.AddHeader("X-Mayhem-Answer", "json_error");
 					JsonObject fields = new JsonObject { ["Type"] = error.Type, ["Field"] = error.Field, ["Message"] = error.Message, ["Words"] = error.Words };
 					bytes = Encoding.UTF8.GetBytes(new JsonObject { ["Error"] = fields }.ToJsonString());
@@ -165,7 +167,8 @@ namespace MayhemServer
 			}
 			if (Log != null)
 			{
-				Log(request.HttpMethod + " " + request.Url.PathAndQuery + " -> " + status);
+				// The error type (when any) and the session key sent, so a reader can tell which user asked.
+				Log(request.HttpMethod + " " + request.Url.PathAndQuery + " -> " + status + (errorType != null ? " " + errorType : "") + " key=" + request.Headers["mh_session_key"]);
 			}
 		}
 

@@ -1,0 +1,257 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using cyteria.bellevo.framework;
+using Elements;
+using Engine;
+using Network;
+using Systems;
+using UnityEngine;
+using UnityEngine.UI;
+using Utils;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class GameFlowTests
+    {
+        private static EngineAPI Engine
+        {
+            get { return EngineAPI.Instance; }
+        }
+
+        private static GameWindowView GameWindow
+        {
+            get { return (GameWindowView) ViewManager.Instance.GetWindow("GameWindow"); }
+        }
+
+        /// <summary>
+        /// A fresh start with the game server up, run until the guest is signed in, as the free
+        /// build needs for local games.
+        /// </summary>
+        private static void StartSignedIn(string folder)
+        {
+            Boot.StartGame(folder);
+            Assert.True(Boot.Until(() => NetworkState.IsConnectedToMayhem(), 60));
+        }
+
+        private static bool AwaitingLocalInput(int moves)
+        {
+            return Engine.IsMatchLoaded && Engine.Moves.Count == moves && Engine.CurrentPlayerIndex == 0
+                && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput;
+        }
+
+        /// <summary>
+        /// The player's turn as the game window takes it: the best-word hint while hints are left,
+        /// then Play with the tiles it laid out; Pass when there is no hint or no word.
+        /// </summary>
+        private static void PlayLocalTurn()
+        {
+            int moves = Engine.Moves.Count;
+            Assert.True(Boot.Until(() => AwaitingLocalInput(moves) || Engine.HasGameEnded));
+
+            if (Engine.HasGameEnded)
+            {
+                return;
+            }
+
+            List<PlayData> bestWord = null;
+
+            if (MatchSessionManager.Instance.CurrentMatch.CurrentUser.BestWordLeft > 0)
+            {
+                AISignals.Instance.AIBestWordFound.AddListener(found => bestWord = found);
+                GameWindow.OnPlayBestWordPressed();
+                Assert.True(Boot.Until(() => bestWord != null && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput));
+            }
+
+            if (bestWord != null && bestWord.Count > 0)
+            {
+                GameWindow.OnPlayPressed();
+            }
+            else
+            {
+                GameWindow.OnPassPressed();
+            }
+
+            Assert.True(Boot.Until(() => Engine.Moves.Count > moves));
+        }
+
+        private static string BoardLetters()
+        {
+            StringBuilder letters = new StringBuilder();
+
+            for (int y = 0; y < 15; y++)
+            {
+                for (int x = 0; x < 15; x++)
+                {
+                    ITileProxy tile = Engine.Board.GetTileProxy(new Point(x, y));
+                    letters.Append(tile == null ? '.' : tile.Letter);
+                }
+            }
+
+            return letters.ToString();
+        }
+
+        private static string[] Racks()
+        {
+            return Enumerable.Range(0, Engine.PlayerCount).Select(i =>
+            {
+                IRackProxy rack = Engine.GetPlayerByIndex(i).RackAsProxy;
+                return new string(Enumerable.Range(0, rack.Size).Select(k => rack.GetTileProxyAtPosition(k).Letter).ToArray());
+            }).ToArray();
+        }
+
+        private static int[] Scores()
+        {
+            return Enumerable.Range(0, Engine.PlayerCount).Select(i => Engine.GetPlayerScoreByIndex(i).Points).ToArray();
+        }
+
+        [Fact]
+        public void AGameAgainstTheComputerIsResumedAfterARestartAndItsEndCountsInTheStatistics()
+        {
+            string folder = Boot.NewPersistentFolder();
+
+            using (Boot.StartServer())
+            {
+                StartSignedIn(folder);
+
+                MatchSessionManager.SinglePlayerSetupData setup = new MatchSessionManager.SinglePlayerSetupData();
+                setup.SetupMode = MatchSetupMode.setup8Round;
+                setup.IsBestWordEnabled = true;
+                setup.PlayerNames.Add("Me");
+                setup.PlayerNames.Add("Computer");
+                MatchSessionManager.Instance.CreateSinglePlayerMatch(setup, false);
+                Singleton<UISignals>.Instance.GameWindow.Post();
+
+                PlayLocalTurn();
+                Assert.True(Boot.Until(() => AwaitingLocalInput(2)));
+
+                string matchId = MatchSessionManager.Instance.CurrentMatch.MatchID;
+                string board = BoardLetters();
+                string[] racks = Racks();
+                int[] scores = Scores();
+
+                // The process ends here; the next start reads what the moves saved.
+                StartSignedIn(folder);
+
+                ScrabbleMatch saved = MatchSessionManager.Instance.VsCPUSession.RecentMatches.Single();
+                Assert.Equal(matchId, saved.MatchID);
+                LocalTurnInfoHandler listed = Object.FindObjectsOfType<LocalTurnInfoHandler>()
+                    .Single(entry => ((BaseTurnInfoView) entry.View).MatchAttached == saved);
+                listed.OnClick();
+
+                Assert.True(Boot.Until(() => AwaitingLocalInput(2) && MatchSessionManager.Instance.CurrentMatch == saved));
+                Assert.Equal(board, BoardLetters());
+                Assert.Equal(racks, Racks());
+                Assert.Equal(scores, Scores());
+                Assert.Equal(scores, saved.Users.Select(user => user.Points).ToArray());
+
+                // Eight rounds end the game.
+                for (int turn = 1; turn < 8; turn++)
+                {
+                    PlayLocalTurn();
+                }
+
+                StatisticsManager stats = StatisticsManager.Instance;
+                Assert.True(Boot.Until(() => stats.CompletedGamesCount == 1));
+
+                List<Move> localWords = Engine.Moves.Where(move => move.PlayerId == saved.LocalUser.PlayerId && move.Type == MoveType.play).ToList();
+                int localPoints = saved.LocalUser.Points;
+                int computerPoints = saved.Users.Single(user => user != saved.LocalUser).Points;
+                Assert.Equal(localPoints > computerPoints ? 1 : 0, stats.WinsCount);
+                Assert.Equal(localPoints < computerPoints ? 1 : 0, stats.LossesCount);
+                Assert.Equal(localPoints, stats.AverageGameScore);
+                Move best = localWords.OrderByDescending(move => move.GetMoveScore()).FirstOrDefault();
+                Assert.Equal(best == null ? 0 : best.GetMoveScore(), stats.BestWordScore);
+                Assert.Equal(best == null ? string.Empty : best.PlayedWord.ToString(), stats.BestWordString);
+
+                int wins = stats.WinsCount;
+                int losses = stats.LossesCount;
+                int bestScore = stats.BestWordScore;
+                string bestWord = stats.BestWordString;
+
+                StartSignedIn(folder);
+
+                stats = StatisticsManager.Instance;
+                Assert.Equal(wins, stats.WinsCount);
+                Assert.Equal(losses, stats.LossesCount);
+                Assert.Equal(localPoints, stats.AverageGameScore);
+                Assert.Equal(bestScore, stats.BestWordScore);
+                Assert.Equal(bestWord, stats.BestWordString);
+                // A finished game is no longer offered to resume.
+                Assert.Empty(MatchSessionManager.Instance.VsCPUSession.RecentMatches);
+            }
+        }
+
+        [Fact]
+        public void APassAndPlayGameStartsWithTheThreeNamesEntered()
+        {
+            using (Boot.StartServer())
+            {
+                StartSignedIn(null);
+
+                // The first start opens the new-game page.
+                Assert.True(Boot.Until(() => Object.FindObjectOfType<NewGamePageHandler>() != null));
+                Object.FindObjectOfType<NewGamePageHandler>().OnPassAndPlay();
+                Assert.True(Boot.Until(() => Object.FindObjectOfType<PassAndPlayPopupHandler>() != null));
+
+                PassAndPlayPopupHandler popup = Object.FindObjectOfType<PassAndPlayPopupHandler>();
+                popup.PlayerToggle[2].isOn = true;
+                popup.OnToggle3ValueChanged(true);
+                popup.PlayerNames[0].text = "Ann";
+                popup.PlayerNames[1].text = "Bob";
+                popup.PlayerNames[2].text = "Cid";
+                popup.OnPlayerNameChanged();
+                popup.OnPlayPressed();
+
+                Assert.True(Boot.Until(() => Engine.IsMatchLoaded && MatchSessionManager.Instance.CurrentMatch != null));
+                ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
+                Assert.Equal(MatchMode.gameModePassAndPlay, match.SessionType);
+                Assert.Equal(new[] { "Ann", "Bob", "Cid" }, match.Users.Select(user => user.Username).ToArray());
+                Assert.Equal(new[] { "Ann", "Bob", "Cid" }, match.Properties.PlayerNames.ToArray());
+                Assert.Equal(3, Engine.PlayerCount);
+                Assert.True(Boot.Until(() => Enumerable.Range(0, 3).All(i => Engine.GetPlayerByIndex(i).RackAsProxy.Size == 7)));
+            }
+        }
+
+        [Fact]
+        public void SettingsChosenInTheMenusAreReadBackAfterARestart()
+        {
+            string folder = Boot.NewPersistentFolder();
+            Boot.StartGame(folder);
+
+            // Menu language: options, then the language list.
+            Singleton<UISignals>.Instance.SettingsWindow.Post();
+            Assert.True(Boot.Until(() => Object.FindObjectOfType<OptionsPopupHandler>() != null));
+            Object.FindObjectOfType<OptionsPopupHandler>().OnMenuLanguagePressed();
+            Assert.True(Boot.Until(() => Object.FindObjectOfType<LanguageSelectPopupHandler>() != null));
+            Object.FindObjectOfType<LanguageSelectPopupHandler>().OnFrench();
+            Assert.Equal(LangID.FRE_FR, StringManager.Instance.CurrentLanguage);
+
+            // Word list: a tap on its entry in the new-game page's list, after the language, whose
+            // change resets the list to the language's own.
+            Assert.Equal(Dictionary.WordsListDict.wordsListFWL, GameSettings.Instance.WordsList);
+            LangSelectDlgHandler wordLists = Object.FindObjectOfType<LangSelectDlgHandler>();
+            wordLists.DictEntriesPlaceholder.Find("Dict" + (int) Dictionary.WordsListDict.wordsListCollins).GetComponent<Toggle>().isOn = true;
+
+            // Board theme: its Use button in the store's customize page.
+            Singleton<UISignals>.Instance.MTXStoreWindow.Post(true);
+            Assert.True(Boot.Until(() => Object.FindObjectOfType<MTXStorePopupHandler>() != null));
+            int luxury = ThemeManager.Instance.GetBoardThemes().FindIndex(theme => theme.ThemeId == StoreTheme.luxuryStoreTheme);
+            Object.FindObjectOfType<MTXStorePopupHandler>().BoardsSection.GetChild(luxury).GetComponent<BoardStyleHandler>().OnUseButton();
+
+            // A tile set this build does not offer, as an older save may hold.
+            GameSettings.Instance.StoreTileset = StoreTileSet.winterIceTileSet;
+            GameSettings.Instance.SaveSettings(true);
+
+            Boot.StartGame(folder);
+
+            GameSettings settings = GameSettings.Instance;
+            Assert.Equal("fr", settings.Language);
+            Assert.Equal(LangID.FRE_FR, StringManager.Instance.CurrentLanguage);
+            Assert.Equal(Dictionary.WordsListDict.wordsListCollins, settings.WordsList);
+            Assert.Equal(StoreTheme.luxuryStoreTheme, settings.StoreTheme);
+            Assert.Equal(StoreTileSet.modernStoreTileSet, settings.StoreTileset);
+        }
+    }
+}
