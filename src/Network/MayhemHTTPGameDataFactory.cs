@@ -487,6 +487,8 @@ namespace Network
 			data.UserId = Str(entry, "UserId");
 			data.Message = Str(entry, "Message");
 			data.Date = Long(entry, "Date");
+			// Filled in when the chat room shows the entry; empty until then, as the entry is copied with the match.
+			data.RealLocalDate = string.Empty;
 			return data;
 		}
 

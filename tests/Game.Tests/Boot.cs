@@ -99,6 +99,14 @@ namespace Game.Tests
                     {
                         baseType.GetField("_instance", statics).SetValue(null, null);
                     }
+
+                    // Scene singletons (e.g. the rich text's ResourceCache) remember the previous
+                    // engine's object, and that it was destroyed.
+                    if (baseType.IsGenericType && baseType.GetGenericTypeDefinition() == typeof(SingletonMonoBehaviour<>) && baseType.GetGenericArguments()[0] == type)
+                    {
+                        baseType.GetField("_instance", statics).SetValue(null, null);
+                        baseType.GetField("Destroyed", statics).SetValue(null, false);
+                    }
                 }
 
                 foreach (FieldInfo field in type.GetFields(statics | BindingFlags.DeclaredOnly))
@@ -109,6 +117,9 @@ namespace Game.Tests
                     }
                 }
             }
+
+            // The views' prefab pool is static too; it holds the previous engine's objects.
+            ViewManager.GameObjectsManager.Shutdown();
         }
 
         public static void Frames(int count)

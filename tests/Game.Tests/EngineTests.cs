@@ -15,7 +15,7 @@ namespace Game.Tests
     public class EngineTests
     {
         private readonly List<string> _heard = new List<string>();
-        private readonly HashSet<PopupDlgView> _closedPopups = new HashSet<PopupDlgView>();
+        private readonly HashSet<BaseView> _dismissed = new HashSet<BaseView>();
 
         private static EngineAPI Engine
         {
@@ -37,7 +37,7 @@ namespace Game.Tests
             // Columns 1-7: T on a double letter, S on the double-word centre, seven tiles +50.
             Assert.Equal(66, Engine.CalculatePoints(MoveType.play, Place("0", "RETAINS", 1, 7)));
 
-            Engine.ValidateMove(MoveType.play, Place("0", "RETAINS", 4, 7));
+            Play(Place("0", "RETAINS", 4, 7));
             Assert.True(Boot.Until(() => Engine.Moves.Count == 1));
 
             Move move = Engine.Moves[0];
@@ -48,7 +48,7 @@ namespace Game.Tests
             Assert.Equal('R', Engine.Match.MatchData.Board.GetTile(new Utils.Point(4, 7)).Letter);
             Assert.Equal('S', Engine.Match.MatchData.Board.GetTile(new Utils.Point(10, 7)).Letter);
             // The rack is refilled from the bag: 100 tiles - 7 - 7 - 7.
-            Assert.True(Boot.Until(() => RackOf("0").Length == 7));
+            Assert.True(Until(() => RackOf("0").Length == 7));
             Assert.Equal(79, Engine.TilesLeft);
         }
 
@@ -72,8 +72,8 @@ namespace Game.Tests
             // The refused attempts left the board and rack alone; the player still has the turn.
             Assert.Null(Engine.Match.MatchData.Board.GetTile(new Utils.Point(7, 7)));
             Assert.Equal("RETAINS", RackOf("0"));
-            Engine.ValidateMove(MoveType.play, Place("0", "RETAINS", 4, 7));
-            Assert.True(TurnOf("1"));
+            Play(Place("0", "RETAINS", 4, 7));
+            Assert.True(TurnOf("1", 1));
 
             Rack rack = Engine.Match.MatchData.GetPlayer("1").Rack;
             List<PlayData> apart = new List<PlayData>
@@ -98,7 +98,7 @@ namespace Game.Tests
             List<Tile> given = Enumerable.Range(0, 3).Select(rack.GetTileAtPosition).ToList();
             List<Tile> kept = Enumerable.Range(3, 4).Select(rack.GetTileAtPosition).ToList();
             Engine.ValidateMove(MoveType.exchange, given.Select(tile => new PlayData(0, 0, tile.Id, tile.Letter)).ToList());
-            Assert.True(TurnOf("1"));
+            Assert.True(TurnOf("1", 1));
 
             Assert.Equal(MoveType.exchange, Engine.Moves.Last().Type);
             Assert.Equal(bag, Engine.TilesLeft);
@@ -110,7 +110,7 @@ namespace Game.Tests
             for (int pass = 1; pass <= 5; pass++)
             {
                 GameView.OnPassPressed();
-                Assert.True(pass < 5 ? TurnOf(((pass + 1) % 2).ToString()) : Boot.Until(() => ended != null));
+                Assert.True(pass < 5 ? TurnOf(((pass + 1) % 2).ToString(), pass + 1) : Until(() => ended != null));
                 Assert.Equal(MoveType.pass, Engine.Moves.Last().Type);
             }
 
@@ -128,7 +128,11 @@ namespace Game.Tests
             Boot.StartGame();
             StartMatch(true, "", "RETAINS");
             GameView.OnPassPressed();
-            Assert.True(TurnOf("0"));
+            // The computer's tiles fly onto the board; headless, the flight ends as on screen.
+            Widgets.OpponentScoreAnimation flight = GameView.Handler.opponentAnimation;
+            Assert.True(Until(() => flight.IsAnimationGoing || Engine.Moves.Count == 2 && Engine.CurrentPlayerId == "0"));
+            flight.OnComplete.Invoke();
+            Assert.True(TurnOf("0", 2));
 
             Move move = Engine.Moves.Last();
             Assert.Equal(2, Engine.Moves.Count);
@@ -157,8 +161,8 @@ namespace Game.Tests
             Assert.False(Engine.Match.Rules.IsWordInDictionary("AÑX"));
 
             // A 1 + Ñ 8 + O 1 on the double-word centre.
-            Engine.ValidateMove(MoveType.play, Place("0", "AÑO", 6, 7));
-            Assert.True(TurnOf("1"));
+            Play(Place("0", "AÑO", 6, 7));
+            Assert.True(TurnOf("1", 1));
             Assert.Equal(20, Engine.Moves[0].GetMoveScore());
             Assert.Equal(20, Engine.GetPlayerScoreByIndex(0).Points);
         }
@@ -208,25 +212,36 @@ namespace Game.Tests
                 sessions.CreatePassAndPlayMatch(setup, false);
             }
 
-            Assert.True(TurnOf("0"));
+            Assert.True(TurnOf("0", 0));
         }
 
         /// <summary>
-        /// Runs the game until the given player may move; in pass-and-play the player taking the
-        /// device closes the pass-to-player popup.
+        /// Runs the game until the given player may make the next move.
         /// </summary>
-        private bool TurnOf(string playerId)
+        private bool TurnOf(string playerId, int moveCount)
+        {
+            return Until(() => Engine.IsMatchLoaded && Engine.Moves.Count == moveCount && Engine.CurrentPlayerId == playerId
+                && Engine.Match.MatchFSM.CurrentState != null && Engine.Match.MatchFSM.CurrentState.Name == "playingTurn");
+        }
+
+        /// <summary>
+        /// Runs the game until the condition holds, the player closing the popups a turn waits on:
+        /// the pass-to-player notice of pass-and-play, the bingo and the best-word congratulations.
+        /// </summary>
+        private bool Until(System.Func<bool> condition)
         {
             return Boot.Until(() =>
             {
-                PopupDlgView popup = ViewManager.Instance.GetWindow("PopupDialog") as PopupDlgView;
-                if (popup != null && _closedPopups.Add(popup))
+                foreach (string name in new[] { "PopupDialog", "BingoPopup", "BestWordPopup" })
                 {
-                    ((PopupDlgHandler) popup.ViewHandler).OnCenterButton();
+                    BaseView popup = ViewManager.Instance.GetWindow(name);
+                    if (popup != null && popup.ViewHandler.IsAppeared && _dismissed.Add(popup))
+                    {
+                        ((BasePopupHandler) popup.ViewHandler).OnCloseButton();
+                    }
                 }
 
-                return Engine.IsMatchLoaded && Engine.CurrentMove == null && Engine.CurrentPlayerId == playerId
-                    && Engine.Match.MatchFSM.CurrentState != null && Engine.Match.MatchFSM.CurrentState.Name == "playingTurn";
+                return condition();
             });
         }
 
@@ -238,6 +253,22 @@ namespace Game.Tests
             Assert.True(Boot.Until(() => _heard.Contains("ValidationEnded")));
             Assert.Contains("GeneralValidationError", _heard);
             return new List<string>(_heard);
+        }
+
+        /// <summary>
+        /// Sends the word to the engine as the Play button does. The game window then counts the
+        /// score up on the board's tiles; headless, that animation ends here as it would on screen.
+        /// </summary>
+        private static void Play(List<PlayData> tiles)
+        {
+            int moves = Engine.Moves.Count;
+            Engine.ValidateMove(MoveType.play, tiles);
+            Widgets.GameScoreAnimation countUp = GameView.Handler.scoreAnimation;
+            Assert.True(Boot.Until(() => Engine.Moves.Count > moves && (countUp.IsAnimationGoing || !Engine.Match.MatchFSM.CurrentState.Name.Equals("playingTurn"))));
+            if (countUp.IsAnimationGoing)
+            {
+                countUp.OnComplete.Invoke();
+            }
         }
 
         private void Hear(strange.extensions.signal.impl.Signal signal, string name)

@@ -33,38 +33,57 @@ namespace Game.Tests
         {
             Boot.StartGame(folder);
             Assert.True(Boot.Until(() => NetworkState.IsConnectedToMayhem(), 60));
+            _localTurnAt = -1;
+            EngineSignals.Instance.ChangeTurnAnimCompleted.AddListener(() =>
+            {
+                if (Engine.CurrentPlayerIndex == 0)
+                {
+                    _localTurnAt = Engine.Moves.Count;
+                }
+            });
         }
 
+        /// <summary>
+        /// The number of moves when the player's turn last began (the match heard the turn change).
+        /// </summary>
+        private static int _localTurnAt;
+
+        /// <summary>
+        /// True once it is the player's turn after the given number of moves; meanwhile the
+        /// opponent's move animation is skipped with the Skip button, as a player may.
+        /// </summary>
         private static bool AwaitingLocalInput(int moves)
         {
-            return Engine.IsMatchLoaded && Engine.Moves.Count == moves && Engine.CurrentPlayerIndex == 0
+            if (GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation)
+            {
+                ((GameWindowHandler) GameWindow.ViewHandler).OnSkipPressed();
+            }
+
+            return Engine.IsMatchLoaded && Engine.Moves.Count == moves && _localTurnAt == moves
                 && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput;
         }
 
         /// <summary>
-        /// The player's turn as the game window takes it: the best-word hint while hints are left,
-        /// then Play with the tiles it laid out; Pass when there is no hint or no word.
+        /// The player's turn as the game window takes it: once the computer has looked for the
+        /// best word, the hint while hints are left and Play with the tiles it laid out; Pass when
+        /// there is no hint or no word.
         /// </summary>
         private static void PlayLocalTurn()
         {
             int moves = Engine.Moves.Count;
-            Assert.True(Boot.Until(() => AwaitingLocalInput(moves) || Engine.HasGameEnded));
+            Assert.True(Boot.Until(() => AwaitingLocalInput(moves) && !MatchSessionManager.Instance.CurrentMatch.MatchAIController.PlayerAI.IsThinking));
+            ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
+            GameWindowHandler window = (GameWindowHandler) GameWindow.ViewHandler;
 
-            if (Engine.HasGameEnded)
+            if (match.CurrentUser.BestWordLeft > 0)
             {
-                return;
-            }
-
-            List<PlayData> bestWord = null;
-
-            if (MatchSessionManager.Instance.CurrentMatch.CurrentUser.BestWordLeft > 0)
-            {
-                AISignals.Instance.AIBestWordFound.AddListener(found => bestWord = found);
+                bool answered = false;
+                AISignals.Instance.AIBestWordFound.AddListener(found => answered = true);
                 GameWindow.OnPlayBestWordPressed();
-                Assert.True(Boot.Until(() => bestWord != null && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput));
+                Assert.True(Boot.Until(() => answered && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput));
             }
 
-            if (bestWord != null && bestWord.Count > 0)
+            if (window.Board.GetPlayData().Count > 0)
             {
                 GameWindow.OnPlayPressed();
             }
@@ -120,8 +139,8 @@ namespace Game.Tests
                 setup.IsBestWordEnabled = true;
                 setup.PlayerNames.Add("Me");
                 setup.PlayerNames.Add("Computer");
+                // The new-game page, open on a first start, takes the new match to the game window.
                 MatchSessionManager.Instance.CreateSinglePlayerMatch(setup, false);
-                Singleton<UISignals>.Instance.GameWindow.Post();
 
                 PlayLocalTurn();
                 Assert.True(Boot.Until(() => AwaitingLocalInput(2)));
@@ -219,6 +238,8 @@ namespace Game.Tests
         {
             string folder = Boot.NewPersistentFolder();
             Boot.StartGame(folder);
+            // The first start opens the new-game page, with its word-list choice.
+            Assert.True(Boot.Until(() => Object.FindObjectOfType<LangSelectDlgHandler>() != null));
 
             // Menu language: options, then the language list.
             Singleton<UISignals>.Instance.SettingsWindow.Post();
@@ -232,7 +253,7 @@ namespace Game.Tests
             // change resets the list to the language's own.
             Assert.Equal(Dictionary.WordsListDict.wordsListFWL, GameSettings.Instance.WordsList);
             LangSelectDlgHandler wordLists = Object.FindObjectOfType<LangSelectDlgHandler>();
-            wordLists.DictEntriesPlaceholder.Find("Dict" + (int) Dictionary.WordsListDict.wordsListCollins).GetComponent<Toggle>().isOn = true;
+            wordLists.DictEntriesPlaceholder.Find("Dict" + (int) Dictionary.WordsListDict.wordsListTWL).GetComponent<Toggle>().isOn = true;
 
             // Board theme: its Use button in the store's customize page.
             Singleton<UISignals>.Instance.MTXStoreWindow.Post(true);
@@ -249,7 +270,7 @@ namespace Game.Tests
             GameSettings settings = GameSettings.Instance;
             Assert.Equal("fr", settings.Language);
             Assert.Equal(LangID.FRE_FR, StringManager.Instance.CurrentLanguage);
-            Assert.Equal(Dictionary.WordsListDict.wordsListCollins, settings.WordsList);
+            Assert.Equal(Dictionary.WordsListDict.wordsListTWL, settings.WordsList);
             Assert.Equal(StoreTheme.luxuryStoreTheme, settings.StoreTheme);
             Assert.Equal(StoreTileSet.modernStoreTileSet, settings.StoreTileset);
         }

@@ -107,10 +107,20 @@ namespace Game.Tests
 
                 Store.RequestCoinsBalance();
 
-                Assert.True(Boot.Until(() => balances.Count > 0, 10));
+                // The server logs a request just after answering it.
+                Assert.True(Boot.Until(() => balances.Count > 0 && requests.Any(line => line.StartsWith("GET ") && line.Contains("/store/user/")), 10));
                 Assert.Equal(new[] { 0 }, balances);
                 Assert.Equal(0, Store.CoinsBalance);
-                Assert.Contains(requests, line => line.StartsWith("GET ") && line.Contains("/store/user/"));
+
+                // Without the server the balance stays as it was and the free build reports the
+                // service as unavailable.
+                server.Stop();
+                bool unavailable = false;
+                Singleton<NetworkErrorsStateSignals>.Instance.NetworkMayhemServiceUnavailable.AddListener(() => unavailable = true);
+                Store.RequestCoinsBalance();
+                Assert.True(Boot.Until(() => unavailable, 10));
+                Assert.Equal(0, Store.CoinsBalance);
+                Assert.Single(balances);
             }
         }
 
@@ -181,8 +191,44 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTurnEndAdCheckSkipsTheAdWhenNoneIsLoaded()
+        {
+            Boot.StartGame();
+            Singleton<GameSignals>.Instance.TransitToGameScene.AddListener(() =>
+            {
+                Singleton<UISignals>.Instance.GameWindow.PostOnce();
+                GetReadyView.Create();
+            });
+            MatchSessionManager.SinglePlayerSetupData setup = new MatchSessionManager.SinglePlayerSetupData();
+            setup.PlayerNames.AddRange(new[] { "You", "Computer" });
+            Singleton<MatchSessionManager>.Instance.CreateSinglePlayerMatch(setup, false);
+            Assert.True(Boot.Until(() => GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
+            ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
+            Engine.EngineAPI engine = Singleton<Engine.EngineAPI>.Instance;
+            Assert.True(Boot.Until(() => engine.IsMatchLoaded && engine.CurrentPlayerId == "0" && engine.CurrentMove == null
+                && engine.Match.MatchFSM.CurrentState != null && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"));
+
+            List<string> heard = new List<string>();
+            GameSignals signals = Singleton<GameSignals>.Instance;
+            signals.AdsShown.AddListener(() => heard.Add("AdsShown"));
+            signals.TurnEnd.AddListener(() => heard.Add("TurnEnd"));
+            signals.TurnEndUnconditional.AddListener(() => heard.Add("TurnEndUnconditional"));
+
+            // The player's own move ends the turn: ads are on in this build, but none is loaded.
+            ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).OnPassPressed();
+            Assert.True(Boot.Until(() => heard.Contains("TurnEndUnconditional")));
+
+            Assert.True(Singleton<RemoteConstants.RemoteConstantsManager>.Instance.AdsEnabled);
+            Assert.False(Singleton<AdManager>.Instance.IsLoaded);
+            Assert.Equal(new[] { "AdsShown", "TurnEndUnconditional" }, heard.Take(2));
+            Assert.DoesNotContain("TurnEnd", heard);
+        }
+
+        [Fact]
         public void AcceptingTheLegalAgreementSavesItSwitchesTrackingOnAndIsNotAskedAgain()
         {
+            // A fresh device: the platform's tracking is off.
+            NimbleBridge_Tracking.GetComponent().SetEnabled(false);
             string folder = Boot.NewPersistentFolder();
             Boot.Start(folder);
             GameStateManager states = (GameStateManager) GlobalContext.Get().GetInstance<IGameStateManager>();

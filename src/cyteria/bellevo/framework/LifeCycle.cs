@@ -89,6 +89,22 @@ namespace cyteria.bellevo.framework
         /// </summary>
         public void AddListener(ILifeCycleListener listener)
         {
+            lock(_lock)
+            {
+                // Removed earlier in this frame: its entry is enabled again and kept, else the
+                // removal at the end of the frame would drop the listener just added back.
+                if (_listenersMarkedForRemove.Remove(listener))
+                {
+                    InternalListener marked = FindListener(listener);
+
+                    if (marked != null)
+                    {
+                        marked.enabled = true;
+                        return;
+                    }
+                }
+            }
+
             _listeners.Add(new InternalListener(listener));
         }
 
