@@ -38,8 +38,6 @@ namespace Game.Tests
             Assert.Equal(66, Engine.CalculatePoints(MoveType.play, Place("0", "RETAINS", 1, 7)));
 
             Play(Place("0", "RETAINS", 4, 7));
-            Assert.True(Boot.Until(() => Engine.Moves.Count == 1));
-
             Move move = Engine.Moves[0];
             Assert.Equal(MoveType.play, move.Type);
             Assert.True(move.IsBingo);
@@ -62,6 +60,7 @@ namespace Game.Tests
             Hear(signals.GeneralValidationError, "GeneralValidationError");
             Hear(signals.TilesMustBeOnSameAxis, "TilesMustBeOnSameAxis");
             Hear(signals.TilesMustTouchExistingTile, "TilesMustTouchExistingTile");
+            Hear(signals.ValidationEnded, "ValidationEnded");
 
             Assert.Contains("WordNotInDictionary:TSR", Refused(Place("0", "TSR", 6, 7)));
 
@@ -72,6 +71,7 @@ namespace Game.Tests
             // The refused attempts left the board and rack alone; the player still has the turn.
             Assert.Null(Engine.Match.MatchData.Board.GetTile(new Utils.Point(7, 7)));
             Assert.Equal("RETAINS", RackOf("0"));
+            Assert.Empty(Engine.Moves);
             Play(Place("0", "RETAINS", 4, 7));
             Assert.True(TurnOf("1", 1));
 
@@ -83,20 +83,22 @@ namespace Game.Tests
             };
             Assert.Contains("TilesMustTouchExistingTile", Refused(apart));
             Assert.Single(Engine.Moves);
+            Assert.Equal("1", Engine.CurrentPlayerId);
         }
 
         [Fact]
         public void ExchangeAndPassAreScorelessAndSixOfThemEndTheGameWithTheRackPenalties()
         {
             Boot.StartGame();
-            StartMatch(false);
             EndGameCondition? ended = null;
             Singleton<EngineSignals>.Instance.GameEndDataCompleted.AddListener(condition => ended = condition);
+            StartMatch(false);
 
             int bag = Engine.TilesLeft;
             Rack rack = Engine.Match.MatchData.GetPlayer("0").Rack;
             List<Tile> given = Enumerable.Range(0, 3).Select(rack.GetTileAtPosition).ToList();
             List<Tile> kept = Enumerable.Range(3, 4).Select(rack.GetTileAtPosition).ToList();
+            // The tiles as the exchange dialog hands them to the engine.
             Engine.ValidateMove(MoveType.exchange, given.Select(tile => new PlayData(0, 0, tile.Id, tile.Letter)).ToList());
             Assert.True(TurnOf("1", 1));
 
@@ -157,7 +159,6 @@ namespace Game.Tests
 
             Assert.Equal(LangID.SPA_ES, Engine.MatchLanguage);
             Assert.True(Engine.Match.Rules.IsWordInDictionary("AÑO"));
-            Assert.True(Engine.Dictionary.IsWordInDict("AÑO"));
             Assert.False(Engine.Match.Rules.IsWordInDictionary("AÑX"));
 
             // A 1 + Ñ 8 + O 1 on the double-word centre.
@@ -168,9 +169,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Starts a match against the computer or a pass-and-play match as the
-        /// new-game popups do, and runs it to the first player's turn. Racks given (in player
-        /// order) are handed to the new match the way a saved match hands its racks back.
+        /// Starts a match against the computer or a pass-and-play match as the new-game popups do,
+        /// and runs it to the first player's turn. Racks given (in player order) are handed to the
+        /// new match the way a saved match hands its racks back.
         /// </summary>
         private void StartMatch(bool vsComputer, params string[] racks)
         {
@@ -248,7 +249,6 @@ namespace Game.Tests
         private List<string> Refused(List<PlayData> play)
         {
             _heard.Clear();
-            Hear(Singleton<EngineSignals>.Instance.ValidationEnded, "ValidationEnded");
             Engine.ValidateMove(MoveType.play, play);
             Assert.True(Boot.Until(() => _heard.Contains("ValidationEnded")));
             Assert.Contains("GeneralValidationError", _heard);

@@ -64,28 +64,29 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The player's turn as the game window takes it: once the computer has looked for the
-        /// best word, the hint while hints are left and Play with the tiles it laid out; Pass when
-        /// there is no hint or no word.
+        /// The player's turn: once the computer has looked for the best word, the hint while hints
+        /// are left, played as the engine found it (the hint's tiles laid out on the screen board
+        /// land on squares of a layout that has no size here); Pass when there is no word.
         /// </summary>
         private static void PlayLocalTurn()
         {
             int moves = Engine.Moves.Count;
             Assert.True(Boot.Until(() => AwaitingLocalInput(moves) && !MatchSessionManager.Instance.CurrentMatch.MatchAIController.PlayerAI.IsThinking));
             ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
-            GameWindowHandler window = (GameWindowHandler) GameWindow.ViewHandler;
+            List<PlayData> hint = null;
 
             if (match.CurrentUser.BestWordLeft > 0)
             {
-                bool answered = false;
-                AISignals.Instance.AIBestWordFound.AddListener(found => answered = true);
+                AISignals.Instance.AIBestWordFound.AddListener(found => hint = found);
                 GameWindow.OnPlayBestWordPressed();
-                Assert.True(Boot.Until(() => answered && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput));
+                Assert.True(Boot.Until(() => hint != null && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput));
             }
 
-            if (window.Board.GetPlayData().Count > 0)
+            if (hint != null && hint.Count > 0)
             {
-                GameWindow.OnPlayPressed();
+                GameWindow.OnRecallPressed();
+                Assert.True(GameWindowState.Instance.OnPlayTurn());
+                Engine.ValidateMove(MoveType.play, hint);
             }
             else
             {
