@@ -1,26 +1,40 @@
+using System.Collections.Concurrent;
 using System.Globalization;
+using System.IO;
+using System.Threading;
 using cyteria.bellevo.framework;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
 /// The start: builds the scene as the Unity player would load it (the UI root carrying the
-/// StartupContextView, and the _Systems object), then runs frames headless until the game quits
-/// or for the seconds given on the command line.
+/// StartupContextView, the event system and the _Systems object), then runs frames headless until
+/// the game quits or for the seconds given on the command line. The player's taps come from
+/// standard input, one a line: "<object path> <message>" sends the message a button would send to
+/// that object once it is on screen (e.g. "LegalAgreement OnAcceptButtonPressed").
 /// </summary>
 public static class Program
 {
+    /// <summary>
+    /// A player taps a button a moment after it shows, not in the frame it is made.
+    /// </summary>
+    private const float TAP_DELAY = 0.5f;
+
+    private static readonly ConcurrentQueue<string> _taps = new ConcurrentQueue<string>();
+
+    private static float _targetSeenAt = -1f;
+
     public static int Main(string[] args)
     {
         CreateScene();
+        ReadTaps(System.Console.In);
+        double seconds = args.Length > 0 ? double.Parse(args[0], CultureInfo.InvariantCulture) : double.PositiveInfinity;
+        double end = Time.realtimeSinceStartup + seconds;
 
-        if (args.Length > 0)
+        while (!PlayerLoop.QuitRequested && Time.realtimeSinceStartup < end)
         {
-            PlayerLoop.Run(double.Parse(args[0], CultureInfo.InvariantCulture));
-        }
-        else
-        {
-            PlayerLoop.RunUntilQuit();
+            PlayerLoop.Run(PlayerLoop.FrameTime);
+            DeliverTap();
         }
 
         PlayerLoop.SendApplicationQuit();
@@ -37,5 +51,57 @@ public static class Program
         GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
         canvas.AddComponent<StartupContextView>();
         return canvas;
+    }
+
+    private static void ReadTaps(TextReader input)
+    {
+        Thread reader = new Thread(() =>
+        {
+            string line;
+
+            while ((line = input.ReadLine()) != null)
+            {
+                if (line.Trim().Length > 0)
+                {
+                    _taps.Enqueue(line.Trim());
+                }
+            }
+        });
+        reader.IsBackground = true;
+        reader.Start();
+    }
+
+    /// <summary>
+    /// The first waiting tap is delivered once its object is on screen.
+    /// </summary>
+    private static void DeliverTap()
+    {
+        string tap;
+
+        if (!_taps.TryPeek(out tap))
+        {
+            return;
+        }
+
+        int split = tap.LastIndexOf(' ');
+        GameObject target = split > 0 ? GameObject.Find(tap.Substring(0, split)) : null;
+
+        if (target == null || !target.activeInHierarchy)
+        {
+            _targetSeenAt = -1f;
+            return;
+        }
+
+        if (_targetSeenAt < 0f)
+        {
+            _targetSeenAt = Time.realtimeSinceStartup;
+        }
+
+        if (Time.realtimeSinceStartup - _targetSeenAt >= TAP_DELAY && _taps.TryDequeue(out tap))
+        {
+            _targetSeenAt = -1f;
+            Debug.Log("Tap: " + tap);
+            target.SendMessage(tap.Substring(split + 1));
+        }
     }
 }

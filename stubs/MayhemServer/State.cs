@@ -170,6 +170,22 @@ namespace MayhemServer
 			}
 		}
 
+		/// <summary>
+		/// A user who signed up with an earlier run of this stand-in (it keeps no state across runs)
+		/// is taken back under the id and device the client still holds.
+		/// </summary>
+		public void RestoreUser(string userId, string deviceId)
+		{
+			lock (Sync)
+			{
+				int id;
+				if (GetUser(userId) != null || string.IsNullOrEmpty(deviceId) || !int.TryParse(userId, out id)) { return; }
+				long now = NowMs;
+				_users[userId] = new UserRecord { Id = userId, Application = "synergy", SocialId = deviceId, SignupMs = now, LastActivityMs = now };
+				_nextUserId = Math.Max(_nextUserId, id + 1);
+			}
+		}
+
 		/// <summary>A new session key for the user, valid <see cref="TokenLifetimeMs"/>; sent back as header mh_session_key.</summary>
 		public string IssueSession(string userId)
 		{

@@ -50,6 +50,8 @@ namespace Game.Tests
 
             if (legal != null)
             {
+                // Pressed once it has appeared, as a player would.
+                Frames(2);
                 legal.LegalAgreementPopupHandler.OnAcceptButtonPressed();
             }
 
