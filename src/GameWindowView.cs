@@ -243,6 +243,8 @@ public class GameWindowView : ModalView, ILoggable
     private void OnNewGamePresentationComplete()
     {
         _getReadyWasPlayed = true;
+        // The screen waited in a skippable state for the intro; now the turn's state is shown.
+        UpdateGameWindowState(false);
     }
 
     private void OnResetGrayGameScene()
