@@ -38,8 +38,8 @@ public class ContactUsPopupHandler : BasePopupHandler
 
 	public override void Close()
 	{
-		base.Close ();
 		ContactUsView.OnClose ();
+		base.Close ();
     }
 
     public override void OnMisclick()

@@ -37,8 +37,8 @@ public class DoYouLoveAppPopupHandler : BasePopupHandler
 
 	public override void Close()
 	{
-		base.Close ();
 		DoYouLoveAppView.OnClose ();
+		base.Close ();
 	}
 
     public override void OnMisclick()

@@ -53,7 +53,9 @@ public class FriendsListHandler : BaseViewHandler
 
 	protected void Update()
 	{
-		FriendsView.Update();
+		// A closed view is destroyed only at the end of the frame; until then it has no view.
+		if (FriendsView != null)
+			FriendsView.Update();
 	}
 
 	public void OnStartTextEdit()

@@ -34,8 +34,8 @@ public class RateMePopupHandler : BasePopupHandler
 
 	public override void Close()
 	{
-		base.Close ();
 		RateMeView.OnClose ();
+		base.Close ();
 	}
 
     public override void OnMisclick()

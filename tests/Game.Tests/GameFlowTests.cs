@@ -65,8 +65,8 @@ namespace Game.Tests
 
         /// <summary>
         /// The player's turn: once the computer has looked for the best word, the hint while hints
-        /// are left, played as the engine found it (the hint's tiles laid out on the screen board
-        /// land on squares of a layout that has no size here); Pass when there is no word.
+        /// are left, laid out on the board and played with the Play button; Pass when there is no
+        /// word.
         /// </summary>
         private static void PlayLocalTurn()
         {
@@ -84,9 +84,7 @@ namespace Game.Tests
 
             if (hint != null && hint.Count > 0)
             {
-                GameWindow.OnRecallPressed();
-                Assert.True(GameWindowState.Instance.OnPlayTurn());
-                Engine.ValidateMove(MoveType.play, hint);
+                ((GameWindowHandler) GameWindow.ViewHandler).OnPlayPressed();
             }
             else
             {
@@ -141,6 +139,7 @@ namespace Game.Tests
                 setup.PlayerNames.Add("Me");
                 setup.PlayerNames.Add("Computer");
                 // The new-game page, open on a first start, takes the new match to the game window.
+                Assert.True(Boot.Until(() => Object.FindObjectOfType<NewGamePageHandler>() != null));
                 MatchSessionManager.Instance.CreateSinglePlayerMatch(setup, false);
 
                 PlayLocalTurn();
