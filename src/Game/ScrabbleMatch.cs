@@ -168,6 +168,7 @@ namespace Game
 			eventNotifier.GameEndDataCompleted.AddListener(GameEndDataCompleted);
 			eventNotifier.ChangeTurnAnimCompleted.AddListener(ChangeTurnAnimCompleted);
 			eventNotifier.RefreshTilesOrder.AddListener(RefreshTilesOrder);
+			eventNotifier.FillRackCompleted.AddListener(RackFilled);
 		}
 
 		private void MoveStored()
@@ -175,6 +176,13 @@ namespace Game
 			// Scores are pulled from the engine before saving, so the saved state includes this
 			// move's points.
 			UpdateUsers();
+			SaveMatch();
+		}
+
+		private void RackFilled(int tilesDrawn)
+		{
+			// The move was saved before the rack was refilled from the bag; saving again keeps
+			// the tiles drawn, so a resumed match does not draw them anew.
 			SaveMatch();
 		}
 
@@ -287,6 +295,7 @@ namespace Game
 			eventNotifier.GameEndDataCompleted.RemoveListener(GameEndDataCompleted);
 			eventNotifier.ChangeTurnAnimCompleted.RemoveListener(ChangeTurnAnimCompleted);
 			eventNotifier.RefreshTilesOrder.RemoveListener(RefreshTilesOrder);
+			eventNotifier.FillRackCompleted.RemoveListener(RackFilled);
 		}
 
 		public abstract void SaveMatch();

@@ -150,7 +150,9 @@ namespace Game.Tests
                 string[] racks = Racks();
                 int[] scores = Scores();
 
-                // The process ends here; the next start reads what the moves saved.
+                // The process ends here, sent to the background first; the next start reads what was saved.
+                UnityEngine.PlayerLoop.SendApplicationPause(true);
+                UnityEngine.PlayerLoop.SendApplicationQuit();
                 StartSignedIn(folder);
 
                 ScrabbleMatch saved = MatchSessionManager.Instance.VsCPUSession.RecentMatches.Single();
@@ -165,9 +167,14 @@ namespace Game.Tests
                 Assert.Equal(scores, Scores());
                 Assert.Equal(scores, saved.Users.Select(user => user.Points).ToArray());
 
-                // Eight rounds end the game.
+                // Eight rounds end the game, or fewer when scoreless turns end it first.
                 for (int turn = 1; turn < 8; turn++)
                 {
+                    Assert.True(Boot.Until(() => AwaitingLocalInput(2 * turn) || Engine.HasGameEnded));
+                    if (Engine.HasGameEnded)
+                    {
+                        break;
+                    }
                     PlayLocalTurn();
                 }
 
