@@ -54,7 +54,7 @@ namespace Game.Tests
         /// </summary>
         private static bool AwaitingLocalInput(int moves)
         {
-            if (GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation)
+            if (GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation && Engine.CurrentPlayerIndex != 0)
             {
                 ((GameWindowHandler) GameWindow.ViewHandler).OnSkipPressed();
             }
@@ -175,7 +175,11 @@ namespace Game.Tests
                     {
                         break;
                     }
-                    PlayLocalTurn();
+                    // The rest of the game is passed, so the best word stays the one played before the
+                    // restart.
+                    int moves = Engine.Moves.Count;
+                    GameWindow.OnPassPressed();
+                    Assert.True(Boot.Until(() => Engine.Moves.Count > moves));
                 }
 
                 StatisticsManager stats = StatisticsManager.Instance;
