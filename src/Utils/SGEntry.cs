@@ -202,36 +202,7 @@ namespace Utils
 
 		private static void WriteString(StringBuilder sb, string text)
 		{
-			sb.Append('"');
-
-			if (text != null)
-			{
-				foreach (char c in text)
-				{
-					switch (c)
-					{
-						case '"': sb.Append("\\\""); break;
-						case '\\': sb.Append("\\\\"); break;
-						case '\n': sb.Append("\\n"); break;
-						case '\r': sb.Append("\\r"); break;
-						case '\t': sb.Append("\\t"); break;
-						case '\b': sb.Append("\\b"); break;
-						case '\f': sb.Append("\\f"); break;
-						default:
-							if (c < ' ')
-							{
-								sb.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
-							}
-							else
-							{
-								sb.Append(c);
-							}
-							break;
-					}
-				}
-			}
-
-			sb.Append('"');
+			sb.Append('"').Append(text == null ? string.Empty : SimpleJSON.JSONNode.Escape(text)).Append('"');
 		}
 	}
 }

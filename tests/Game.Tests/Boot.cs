@@ -97,16 +97,22 @@ namespace Game.Tests
 
                 for (Type baseType = type.BaseType; baseType != null; baseType = baseType.BaseType)
                 {
-                    if (baseType.IsGenericType && baseType.GetGenericTypeDefinition() == typeof(Singleton<>) && baseType.GetGenericArguments()[0] == type)
+                    if (!baseType.IsGenericType || baseType.GetGenericArguments()[0] != type)
+                    {
+                        continue;
+                    }
+
+                    Type generic = baseType.GetGenericTypeDefinition();
+
+                    // Scene singletons (e.g. the rich text's ResourceCache) also remember that the
+                    // previous engine's object was destroyed.
+                    if (generic == typeof(Singleton<>) || generic == typeof(SingletonMonoBehaviour<>))
                     {
                         baseType.GetField("_instance", statics).SetValue(null, null);
                     }
 
-                    // Scene singletons (e.g. the rich text's ResourceCache) remember the previous
-                    // engine's object, and that it was destroyed.
-                    if (baseType.IsGenericType && baseType.GetGenericTypeDefinition() == typeof(SingletonMonoBehaviour<>) && baseType.GetGenericArguments()[0] == type)
+                    if (generic == typeof(SingletonMonoBehaviour<>))
                     {
-                        baseType.GetField("_instance", statics).SetValue(null, null);
                         baseType.GetField("Destroyed", statics).SetValue(null, false);
                     }
                 }
