@@ -59,6 +59,37 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A start with the game server up, run to the main menu with the guest signed in. A
+        /// returning player played the tutorial on an earlier run over the same folder.
+        /// </summary>
+        public static MainMenuHandler StartAtMainMenu(string persistentFolder = null, bool returning = true)
+        {
+            persistentFolder = persistentFolder ?? NewPersistentFolder();
+            StartGame(persistentFolder);
+            Assert.True(Until(() => Network.NetworkState.IsConnectedToMayhem(), 60));
+
+            if (returning && !Game.OnboardingManager.Instance.IsOnboardingDone)
+            {
+                typeof(Game.OnboardingManager).GetField("_isOnboardingDone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Game.OnboardingManager.Instance, true);
+                Game.OnboardingManager.Instance.Save();
+                StartGame(persistentFolder);
+                Assert.True(Until(() => Network.NetworkState.IsConnectedToMayhem(), 60));
+            }
+
+            Assert.True(Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
+            return ((MainMenuView) ViewManager.Instance.GetWindow("MainMenu")).Handler;
+        }
+
+        /// <summary>
+        /// The open view's handler of the given type once it has appeared, or null.
+        /// </summary>
+        public static T Popup<T>() where T : BaseViewHandler
+        {
+            T handler = UnityEngine.Object.FindObjectOfType<T>();
+            return handler != null && handler.IsAppeared ? handler : null;
+        }
+
+        /// <summary>
         /// The game-server stand-in on a free loopback port, with the game's server and catalog
         /// settings pointed at it.
         /// </summary>

@@ -39,15 +39,15 @@ namespace Game.Tests
                 StartSignedIn(null);
                 // The in-game screens read the match: a pass-and-play game is under way.
                 UISignals.Instance.PassAndPlayWindow.Post();
-                Assert.True(Boot.Until(() => Popup<PassAndPlayPopupHandler>() != null));
-                PassAndPlayPopupHandler setup = Popup<PassAndPlayPopupHandler>();
+                Assert.True(Boot.Until(() => Boot.Popup<PassAndPlayPopupHandler>() != null));
+                PassAndPlayPopupHandler setup = Boot.Popup<PassAndPlayPopupHandler>();
                 setup.PlayerNames[0].text = "Ann";
                 setup.PlayerNames[1].text = "Bob";
                 setup.OnPlayerNameChanged();
                 setup.OnPlayPressed();
                 // The device is passed to the first player, who closes the notice.
-                Assert.True(Boot.Until(() => Popup<PopupDlgHandler>() != null));
-                Popup<PopupDlgHandler>().OnCloseButton();
+                Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() != null));
+                Boot.Popup<PopupDlgHandler>().OnCloseButton();
                 Assert.True(Boot.Until(() => Engine.IsMatchLoaded && Engine.Match.MatchFSM.CurrentState != null && Engine.Match.MatchFSM.CurrentState.Name == "playingTurn"));
 
                 Application.logMessageReceived += Heard;
@@ -82,11 +82,7 @@ namespace Game.Tests
             {
                 // A returning player: the tutorial was played on an earlier run, so the
                 // single-player popup's Play starts an ordinary game.
-                string folder = Boot.NewPersistentFolder();
-                StartSignedIn(folder);
-                typeof(OnboardingManager).GetField("_isOnboardingDone", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(OnboardingManager.Instance, true);
-                OnboardingManager.Instance.Save();
-                StartSignedIn(folder);
+                Boot.StartAtMainMenu();
 
                 // The new match gets a known rack, as a saved match hands its racks back.
                 GameSignals.Instance.SessionMatchCreated.AddListener(match =>
@@ -97,8 +93,8 @@ namespace Game.Tests
                 });
 
                 UISignals.Instance.SinglePlayerWindow.Post();
-                Assert.True(Boot.Until(() => Popup<SinglePlayerPopupHandler>() != null));
-                Popup<SinglePlayerPopupHandler>().OnPlayPressed();
+                Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
+                Boot.Popup<SinglePlayerPopupHandler>().OnPlayPressed();
 
                 // The get-ready intro ends on an animator event while the window waits for it.
                 Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("GetReady") != null && GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
@@ -246,12 +242,6 @@ namespace Game.Tests
             {
                 return e.ToString();
             }
-        }
-
-        private static T Popup<T>() where T : BaseViewHandler
-        {
-            T handler = UnityEngine.Object.FindObjectOfType<T>();
-            return handler != null && handler.IsAppeared ? handler : null;
         }
 
         private static List<Widgets.Tile> RackTiles(GameWindowHandler handler)
