@@ -7,7 +7,6 @@ using Engine;
 using Network;
 using Systems;
 using UnityEngine;
-using UnityEngine.UI;
 using Utils;
 using Xunit;
 
@@ -242,48 +241,6 @@ namespace Game.Tests
                 Assert.Equal(3, Engine.PlayerCount);
                 Assert.True(Boot.Until(() => Enumerable.Range(0, 3).All(i => Engine.GetPlayerByIndex(i).RackAsProxy.Size == 7)));
             }
-        }
-
-        [Fact]
-        public void SettingsChosenInTheMenusAreReadBackAfterARestart()
-        {
-            string folder = Boot.NewPersistentFolder();
-            Boot.StartGame(folder);
-            // The first start opens the new-game page, with its word-list choice.
-            Assert.True(Boot.Until(() => Object.FindObjectOfType<LangSelectDlgHandler>() != null));
-
-            // Menu language: options, then the language list.
-            Singleton<UISignals>.Instance.SettingsWindow.Post();
-            Assert.True(Boot.Until(() => Object.FindObjectOfType<OptionsPopupHandler>() != null));
-            Object.FindObjectOfType<OptionsPopupHandler>().OnMenuLanguagePressed();
-            Assert.True(Boot.Until(() => Object.FindObjectOfType<LanguageSelectPopupHandler>() != null));
-            Object.FindObjectOfType<LanguageSelectPopupHandler>().OnFrench();
-            Assert.Equal(LangID.FRE_FR, StringManager.Instance.CurrentLanguage);
-
-            // Word list: a tap on its entry in the new-game page's list, after the language, whose
-            // change resets the list to the language's own.
-            Assert.Equal(Dictionary.WordsListDict.wordsListFWL, GameSettings.Instance.WordsList);
-            LangSelectDlgHandler wordLists = Object.FindObjectOfType<LangSelectDlgHandler>();
-            wordLists.DictEntriesPlaceholder.Find("Dict" + (int) Dictionary.WordsListDict.wordsListTWL).GetComponent<Toggle>().isOn = true;
-
-            // Board theme: its Use button in the store's customize page.
-            Singleton<UISignals>.Instance.MTXStoreWindow.Post(true);
-            Assert.True(Boot.Until(() => Object.FindObjectOfType<MTXStorePopupHandler>() != null));
-            int luxury = ThemeManager.Instance.GetBoardThemes().FindIndex(theme => theme.ThemeId == StoreTheme.luxuryStoreTheme);
-            Object.FindObjectOfType<MTXStorePopupHandler>().BoardsSection.GetChild(luxury).GetComponent<BoardStyleHandler>().OnUseButton();
-
-            // A tile set this build does not offer, as an older save may hold.
-            GameSettings.Instance.StoreTileset = StoreTileSet.winterIceTileSet;
-            GameSettings.Instance.SaveSettings(true);
-
-            Boot.StartGame(folder);
-
-            GameSettings settings = GameSettings.Instance;
-            Assert.Equal("fr", settings.Language);
-            Assert.Equal(LangID.FRE_FR, StringManager.Instance.CurrentLanguage);
-            Assert.Equal(Dictionary.WordsListDict.wordsListTWL, settings.WordsList);
-            Assert.Equal(StoreTheme.luxuryStoreTheme, settings.StoreTheme);
-            Assert.Equal(StoreTileSet.modernStoreTileSet, settings.StoreTileset);
         }
     }
 }

@@ -1,0 +1,191 @@
+using System.Linq;
+using cyteria.bellevo.framework;
+using Game;
+using MTX;
+using Systems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The screens the main menu opens (options, store, profile, help, about) and the notices
+    /// around them, each driven from the main menu through the handlers its buttons call.
+    /// </summary>
+    public class MenuScreensTests
+    {
+        private static MTXManager Store
+        {
+            get { return Singleton<MTXManager>.Instance; }
+        }
+
+        private static string Localize(string id)
+        {
+            return StringManager.Instance.Localize(id);
+        }
+
+        /// <summary>The handler of the view of that type once it has appeared.</summary>
+        private static T Await<T>() where T : BaseViewHandler
+        {
+            Assert.True(Boot.Until(() => Boot.Popup<T>() != null, 10), typeof(T).Name + " did not appear");
+            return Boot.Popup<T>();
+        }
+
+        /// <summary>The texts the open message popup shows (caption, message, buttons), or none.</summary>
+        private static string[] PopupTexts()
+        {
+            BaseView popup = ViewManager.Instance.GetWindow("PopupDialog");
+            return popup == null ? new string[0]
+                : popup.PrefabObject.GetComponentsInChildren<Text>(true).Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
+        }
+
+        /// <summary>The store from the main menu's Store tab, on the given page.</summary>
+        private static MTXStorePopupHandler OpenStore(MainMenuHandler menu, MTXStorePopupView.Page page)
+        {
+            menu.OpenTab((int) MainMenuView.Tab.Store);
+            MTXStorePopupHandler store = Await<MTXStorePopupHandler>();
+            // The free build opens on the Coins page once the catalog and the balance are in.
+            Assert.True(Boot.Until(() => store.PageCoins.gameObject.activeSelf && CoinPacks(store).Length > 0, 10));
+
+            if (page == MTXStorePopupView.Page.Customize)
+            {
+                store.CustomizeToggle.isOn = true;
+                store.ActivatePage((int) MTXStorePopupView.Page.Customize);
+                Assert.True(store.PageCustomize.gameObject.activeSelf);
+            }
+
+            return store;
+        }
+
+        private static CoinsPackHandler[] CoinPacks(MTXStorePopupHandler store)
+        {
+            return store.PageCoins.GetComponentsInChildren<CoinsPackHandler>();
+        }
+
+        /// <summary>The board and tile themes the customize page lists, the ones in use marked "*".</summary>
+        private static string[] ThemeRows(MTXStorePopupHandler store)
+        {
+            return ThemeManager.Instance.GetBoardThemes().Select((theme, i) => theme.ThemeId + (store.BoardsSection.GetChild(i).GetComponent<BoardStyleHandler>().Active.gameObject.activeSelf ? "*" : ""))
+                .Concat(ThemeManager.Instance.GetTilesThemes().Select((theme, i) => theme.ThemeId + (store.TilesSection.GetChild(i).GetComponent<TilesStyleHandler>().Active.gameObject.activeSelf ? "*" : "")))
+                .ToArray();
+        }
+
+        [Fact]
+        public void SettingsChosenFromTheMainMenuAreAppliedAndStillSetAfterARestart()
+        {
+            string folder = Boot.NewPersistentFolder();
+
+            using (Boot.StartServer())
+            {
+                MainMenuHandler menu = Boot.StartAtMainMenu(folder);
+                IAudioPlayer audio = GlobalContext.Get().GetInstance<IAudioPlayer>();
+
+                // Settings tab: the effects and music sliders, notifications off, then French.
+                menu.OpenTab((int) MainMenuView.Tab.Settings);
+                OptionsPopupHandler options = Await<OptionsPopupHandler>();
+                options.OnEffectsChanged(0.25f);
+                options.OnMusicChanged(0.5f);
+                options.OnNotificationSwitchChanged(0f);
+                options.OnMenuLanguagePressed();
+                Await<LanguageSelectPopupHandler>().OnFrench();
+                Assert.Equal(LangID.FRE_FR, StringManager.Instance.CurrentLanguage);
+                Assert.Equal(0.25f, audio.GetSFXVolume());
+                Assert.Equal(0.5f, audio.GetMusicVolume());
+                Assert.False(GameSettings.Instance.EnableNotifications);
+                options.OnCloseButton();
+
+                // New game tab: the French list is preselected; the player picks TWL instead.
+                menu.OpenTab((int) MainMenuView.Tab.NewGame);
+                LangSelectDlgHandler wordLists = Await<LangSelectDlgHandler>();
+                Assert.True(WordListToggle(wordLists, Dictionary.WordsListDict.wordsListFWL).isOn);
+                WordListToggle(wordLists, Dictionary.WordsListDict.wordsListTWL).isOn = true;
+                Assert.Equal(Dictionary.WordsListDict.wordsListTWL, GameSettings.Instance.WordsList);
+                Await<NewGamePageHandler>().OnCloseButton();
+
+                // Store tab, customize page: the luxury board and the luxury tiles.
+                MTXStorePopupHandler store = OpenStore(menu, MTXStorePopupView.Page.Customize);
+                int board = ThemeManager.Instance.GetBoardThemes().FindIndex(theme => theme.ThemeId == StoreTheme.luxuryStoreTheme);
+                int tiles = ThemeManager.Instance.GetTilesThemes().FindIndex(theme => theme.ThemeId == StoreTileSet.luxuryStoreTileSet);
+                store.BoardsSection.GetChild(board).GetComponent<BoardStyleHandler>().OnUseButton();
+                store.TilesSection.GetChild(tiles).GetComponent<TilesStyleHandler>().OnUseButton();
+                Assert.True(Boot.Until(() => ThemeRows(store).Where(row => row.EndsWith("*")).SequenceEqual(new[] { "luxuryStoreTheme*", "luxuryStoreTileSet*" }), 5));
+                string[] rows = ThemeRows(store);
+                Assert.Equal(StoreTheme.luxuryStoreTheme, GameSettings.Instance.StoreTheme);
+                Assert.Equal(StoreTileSet.luxuryStoreTileSet, GameSettings.Instance.StoreTileset);
+
+                // The next start reads them all back.
+                menu = Boot.StartAtMainMenu(folder);
+                audio = GlobalContext.Get().GetInstance<IAudioPlayer>();
+                Assert.Equal(LangID.FRE_FR, StringManager.Instance.CurrentLanguage);
+                menu.OpenTab((int) MainMenuView.Tab.Settings);
+                options = Await<OptionsPopupHandler>();
+                Assert.Equal(0.25f, options.EffectsSlider.value);
+                Assert.Equal(0.5f, options.MusicSlider.value);
+                Assert.Equal(0f, options.NotificationSwitch.value);
+                Assert.Equal(0.25f, audio.GetSFXVolume());
+                options.OnCloseButton();
+
+                menu.OpenTab((int) MainMenuView.Tab.NewGame);
+                Assert.True(WordListToggle(Await<LangSelectDlgHandler>(), Dictionary.WordsListDict.wordsListTWL).isOn);
+                Await<NewGamePageHandler>().OnCloseButton();
+
+                Assert.Equal(rows, ThemeRows(OpenStore(menu, MTXStorePopupView.Page.Customize)));
+            }
+        }
+
+        private static Toggle WordListToggle(LangSelectDlgHandler wordLists, Dictionary.WordsListDict list)
+        {
+            return wordLists.DictEntriesPlaceholder.Find("Dict" + (int) list).GetComponent<Toggle>();
+        }
+
+        [Fact]
+        public void TheStoreSellsTheCatalogsCoinPacksForTheServersBalanceAndCustomizesThemes()
+        {
+            using (MayhemServer.Server server = Boot.StartServer())
+            {
+                MainMenuHandler menu = Boot.StartAtMainMenu();
+
+                // The Coins page: the catalog's one coin pack at its cost, the balance the server gave.
+                MTXStorePopupHandler store = OpenStore(menu, MTXStorePopupView.Page.Coins);
+                Assert.Equal(new[] { "100 Coins", "Speed Play game" }, Store.ListOfProducts.Select(p => p.NameOfItem));
+                Assert.Equal(new[] { 99, 10 }, Store.ListOfProducts.Select(p => p.Cost));
+                CoinsPackHandler pack = Assert.Single(CoinPacks(store));
+                Assert.Equal("100 Coins", pack.Name.text);
+                Assert.Equal("Get 100 coins", pack.Count.text);
+                Assert.Equal(0, Store.CoinsBalance);
+                Assert.Equal("0", store.CoinsBalance.text);
+
+                // Buying the pack at the platform store's price ends in billing not available.
+                NimbleBridge_MTX.SetAvailableCatalogItems(new System.Collections.Generic.Dictionary<string, string> { { "", "USD0.99" } });
+                try
+                {
+                    store.CoinsToggle.isOn = true;
+                    store.ActivatePage((int) MTXStorePopupView.Page.Coins);
+                    pack = CoinPacks(store)[0];
+                    Assert.Equal("USD 0.99", pack.PriceText.text);
+                    pack.BuyCoins();
+                    Boot.Frames(3);
+                }
+                finally
+                {
+                    NimbleBridge_MTX.SetAvailableCatalogItems(null);
+                }
+
+                Assert.Equal(new[] { Localize("STOR_PP_PURCHASE_ERROR_STRID"), Localize("MTX_BILLING_IS_NOT_AVAILABLE_STRID") }, PopupTexts().Take(2));
+                Assert.False(Store.IsInPurchaseProcess);
+                Assert.Equal(0, Store.CoinsBalance);
+                Await<PopupDlgHandler>().OnCloseButton();
+
+                // Restore purchases: nothing to restore.
+                store.OnClickRestorePurchases();
+                Assert.True(Boot.Until(() => store.RestorePurchasesInfoText.gameObject.activeSelf, 5));
+                Assert.Equal(Localize("STOR_PP_PURCHASE_RESTORE_EMPTY_STRID"), store.RestorePurchasesInfoText.text);
+
+                // The customize page lists this build's board and tile themes, the defaults in use.
+                store.CustomizeToggle.isOn = true;
+                store.ActivatePage((int) MTXStorePopupView.Page.Customize);
+                Assert.Equal(new[] { "classicStoreTheme", "luxuryStoreTheme", "modernStoreTheme*", "classicStoreTileSet", "luxuryStoreTileSet", "modernStoreTileSet*" }, ThemeRows(store));
+            }
+        }
+    }
+}
