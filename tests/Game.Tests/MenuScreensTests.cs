@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using Ads;
 using cyteria.bellevo.framework;
 using Game;
 using MTX;
@@ -141,7 +143,7 @@ namespace Game.Tests
         [Fact]
         public void TheStoreSellsTheCatalogsCoinPacksForTheServersBalanceAndCustomizesThemes()
         {
-            using (MayhemServer.Server server = Boot.StartServer())
+            using (Boot.StartServer())
             {
                 MainMenuHandler menu = Boot.StartAtMainMenu();
 
@@ -149,14 +151,18 @@ namespace Game.Tests
                 MTXStorePopupHandler store = OpenStore(menu, MTXStorePopupView.Page.Coins);
                 Assert.Equal(new[] { "100 Coins", "Speed Play game" }, Store.ListOfProducts.Select(p => p.NameOfItem));
                 Assert.Equal(new[] { 99, 10 }, Store.ListOfProducts.Select(p => p.Cost));
+                Assert.Equal(10, Store.SpeedPlayCost);
                 CoinsPackHandler pack = Assert.Single(CoinPacks(store));
                 Assert.Equal("100 Coins", pack.Name.text);
                 Assert.Equal("Get 100 coins", pack.Count.text);
                 Assert.Equal(0, Store.CoinsBalance);
                 Assert.Equal("0", store.CoinsBalance.text);
 
-                // Buying the pack at the platform store's price ends in billing not available.
-                NimbleBridge_MTX.SetAvailableCatalogItems(new System.Collections.Generic.Dictionary<string, string> { { "", "USD0.99" } });
+                // Buying the pack at the platform store's price ends in billing not available; ads
+                // are held off for the purchase and allowed again when it fails.
+                List<bool> adsDisabled = new List<bool>();
+                Singleton<AdSignals>.Instance.TemporaryDisableAds.AddListener(adsDisabled.Add);
+                NimbleBridge_MTX.SetAvailableCatalogItems(new Dictionary<string, string> { { "", "USD0.99" } });
                 try
                 {
                     store.CoinsToggle.isOn = true;
@@ -174,6 +180,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { Localize("STOR_PP_PURCHASE_ERROR_STRID"), Localize("MTX_BILLING_IS_NOT_AVAILABLE_STRID") }, PopupTexts().Take(2));
                 Assert.False(Store.IsInPurchaseProcess);
                 Assert.Equal(0, Store.CoinsBalance);
+                Assert.Equal(new[] { true, false }, adsDisabled);
                 Await<PopupDlgHandler>().OnCloseButton();
 
                 // Restore purchases: nothing to restore.

@@ -13,7 +13,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The store (catalog, coin balance, buying, restoring), the turn-end ad check and the legal
+    /// The store (coin balance, a pack without a price), the turn-end ad check and the legal
     /// agreement, driven through the boot, the views' handlers and the signals.
     /// </summary>
     public class PlatformTests
@@ -60,39 +60,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OpeningTheStoreLoadsTheCatalogIntoTheProductsWithTheirCosts()
-        {
-            using (Boot.StartServer())
-            {
-                StartSignedIn();
-                Assert.False(Store.MTX_ItemsReceived);
-                int loaded = 0;
-                Singleton<GameSignals>.Instance.LoadProductsToSell.AddListener(() => loaded++);
-
-                MTXStorePopupHandler store = OpenStore();
-
-                Assert.Equal(1, loaded);
-                List<ProductToSell> products = Store.ListOfProducts;
-                Assert.Equal(new[] { "100 Coins", "Speed Play game" }, products.Select(p => p.NameOfItem));
-                Assert.Equal(new[] { ProductCategory.MONEYPACK, ProductCategory.TIMERMODE }, products.Select(p => p.Category));
-                Assert.Equal(new[] { 99, 10 }, products.Select(p => p.Cost));
-                Assert.Equal("USD", products[0].CurrencyType);
-                Assert.Equal(0.99, products[0].LocalCost);
-                Assert.Equal(ItemCode.TIMERMODE_GAME, products[1].ItemCode);
-                Assert.Equal(1, Store.MoneyPacksCount);
-                Assert.Equal(10, Store.SpeedPlayCost);
-
-                // The Coins page shows the one coin pack; the summary's placeholder is filled and,
-                // with no price from the platform store, the price is the default one.
-                CoinsPackHandler pack = Assert.Single(CoinPacks(store));
-                Assert.Equal("100 Coins", pack.Name.text);
-                Assert.Equal("Get 100 coins", pack.Count.text);
-                Assert.Equal(MTXManager.DEFAULT_PRICE_STRING, pack.PriceText.text);
-                Assert.Equal("0", store.CoinsBalance.text);
-            }
-        }
-
-        [Fact]
         public void TheCoinBalanceComesFromTheServer()
         {
             using (MayhemServer.Server server = Boot.StartServer())
@@ -125,68 +92,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingACoinPackEndsInBillingNotAvailableAndNoCoins()
-        {
-            using (MayhemServer.Server server = Boot.StartServer())
-            {
-                StartSignedIn();
-                MTXStorePopupHandler store = OpenStore();
-                ConcurrentQueue<string> requests = new ConcurrentQueue<string>();
-                server.Log = line => requests.Enqueue(line);
-                List<bool> adsDisabled = new List<bool>();
-                Singleton<AdSignals>.Instance.TemporaryDisableAds.AddListener(adsDisabled.Add);
-
-                // As shipped the platform store has no price for the pack: the purchase does not
-                // start and the player is told to sign in to the store.
-                CoinPacks(store)[0].BuyCoins();
-                Boot.Frames(3);
-                Assert.Equal(new[] { Localize("STOR_MENU_TITLE_STRID"), Localize("MTX_YOU_MUST_BE_SIGNED_GOOGLE_PLAY_STRID") }, PopupTexts().Take(2));
-                Assert.Empty(adsDisabled);
-                ((PopupDlgView) ViewManager.Instance.GetWindow("PopupDialog")).Close();
-                Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("PopupDialog") == null, 5));
-
-                NimbleBridge_MTX.SetAvailableCatalogItems(new Dictionary<string, string> { { "", "USD0.99" } });
-                try
-                {
-                    // Switching to the Coins page again fills the pack with the store's price.
-                    store.ActivatePage((int) MTXStorePopupView.Page.Coins);
-                    CoinsPackHandler pack = CoinPacks(store)[0];
-                    Assert.Equal("USD 0.99", pack.PriceText.text);
-
-                    pack.BuyCoins();
-                    Boot.Frames(3);
-                }
-                finally
-                {
-                    NimbleBridge_MTX.SetAvailableCatalogItems(null);
-                }
-
-                Assert.Equal(new[] { Localize("STOR_PP_PURCHASE_ERROR_STRID"), Localize("MTX_BILLING_IS_NOT_AVAILABLE_STRID") }, PopupTexts().Take(2));
-                Assert.False(Store.IsInPurchaseProcess);
-                Assert.Null(Store.CurrentReceiptVerification);
-                Assert.Equal(0, Store.CoinsBalance);
-                // Ads are held off for the purchase and allowed again when it fails.
-                Assert.Equal(new[] { true, false }, adsDisabled);
-                Boot.Frames(10);
-                Assert.DoesNotContain(requests, line => line.Contains("payment"));
-            }
-        }
-
-        [Fact]
-        public void RestoringPurchasesFinishesWithNothingRestored()
+        public void ACoinPackWithoutAPlatformPriceAsksToSignInToTheStore()
         {
             using (Boot.StartServer())
             {
                 StartSignedIn();
                 MTXStorePopupHandler store = OpenStore();
+                List<bool> adsDisabled = new List<bool>();
+                Singleton<AdSignals>.Instance.TemporaryDisableAds.AddListener(adsDisabled.Add);
 
-                store.OnClickRestorePurchases();
-
-                Assert.False(Store.IsInRestoreTransactionProcess);
-                Assert.True(Boot.Until(() => store.RestorePurchasesInfoText.gameObject.activeSelf, 5));
-                Assert.Equal(Localize("STOR_PP_PURCHASE_RESTORE_EMPTY_STRID"), store.RestorePurchasesInfoText.text);
-                Assert.False(store.RestorePurchasesProgress.activeSelf);
-                Assert.False(store.RestorePurchasesButton.interactable);
+                // As shipped the platform store has no price for the pack: the default price is
+                // shown, the purchase does not start and the player is told to sign in to the store.
+                CoinsPackHandler pack = CoinPacks(store)[0];
+                Assert.Equal(MTXManager.DEFAULT_PRICE_STRING, pack.PriceText.text);
+                pack.BuyCoins();
+                Boot.Frames(3);
+                Assert.Equal(new[] { Localize("STOR_MENU_TITLE_STRID"), Localize("MTX_YOU_MUST_BE_SIGNED_GOOGLE_PLAY_STRID") }, PopupTexts().Take(2));
+                Assert.False(Store.IsInPurchaseProcess);
+                Assert.Empty(adsDisabled);
             }
         }
 
