@@ -4,6 +4,7 @@ using Ads;
 using cyteria.bellevo.framework;
 using Game;
 using MTX;
+using Network;
 using Systems;
 using UnityEngine.UI;
 using Xunit;
@@ -133,6 +134,56 @@ namespace Game.Tests
 
                 Assert.Equal(rows, ThemeRows(OpenStore(menu, MTXStorePopupView.Page.Customize)));
             }
+        }
+
+        [Fact]
+        public void TheProfileShowsThePlayersStatisticsAndHelpAndAboutOpenFromTheOptions()
+        {
+            using (MayhemServer.Server server = Boot.StartServer())
+            {
+                MainMenuHandler menu = Boot.StartAtMainMenu();
+
+                // On the server the player has won a game against an opponent who resigned after
+                // the player's first word.
+                string me = Singleton<NetworkClient>.Instance.MainLoggedInClient.LoggedUserMayhemId;
+                MayhemServer.UserRecord opponent = server.State.CreateUser("synergy", "opponent-device");
+                MayhemServer.MatchRecord match = server.State.CreateMatch(me, new List<string> { opponent.Id }, "ENGLISH_COLLINS", "FAST", true, 2);
+                List<int> word = match.Seat(me).Rack.Where(tile => match.Tiles.Points[tile] > 0).Take(2).ToList();
+                server.State.Play(match.Id, me, "PLAY_WORD", word.Select((tile, i) => new MayhemServer.PlacedTile { Row = 7, Col = 7 + i, TileId = tile }).ToList());
+                server.State.Play(match.Id, opponent.Id, "RESIGN", null);
+                MayhemServer.PlayRecord best = match.Plays[0];
+
+                // Profile tab: the statistics the server keeps for the player.
+                menu.OpenTab((int) MainMenuView.Tab.Profile);
+                ProfilePopupHandler profile = Await<ProfilePopupHandler>();
+                Assert.True(Boot.Until(() => profile.OnlineStats.gameObject.activeSelf && profile.OnlineStats.WinsValue.text == "1", 10));
+                Assert.Equal(Localize("EOG_LBL_PNAME_YOU_STRID"), profile.Caption.text);
+                Assert.Equal(new[] { "1", "0", "0", "100%" }, new[] { profile.OnlineStats.WinsValue.text, profile.OnlineStats.LossesValue.text, profile.OnlineStats.DrawsValue.text, profile.OnlineStats.LegendValue.text });
+                Assert.Equal(best.BestWord, ShownWord(profile.OnlineBestWord));
+                Assert.Equal(best.BestWordScore.ToString(), profile.Score.text);
+                Assert.Equal("1200", profile.ELOValue.text);
+                profile.OnCloseButton();
+
+                // Settings tab: Help, one of its topics, then About with its legal text.
+                menu.OpenTab((int) MainMenuView.Tab.Settings);
+                OptionsPopupHandler options = Await<OptionsPopupHandler>();
+                options.OnHelpPressed();
+                Await<HelpPopupHandler>().OnDictionaryButtonPressed();
+                Assert.True(Boot.Until(() => PopupTexts().Length > 0, 5));
+                Assert.Equal(new[] { Localize("HLP_TXT_GMPLY_WRDLST_TTL_STRID"), Localize("HLP_TXT_GMPLY_WRDLST_MSG_STRID") }, PopupTexts().Take(2));
+                Await<PopupDlgHandler>().OnCloseButton();
+                Boot.Popup<HelpPopupHandler>().OnCloseButton();
+
+                options.OnAboutPressed();
+                AboutPopupHandler about = Await<AboutPopupHandler>();
+                Assert.StartsWith(Localize("CALVIREL_ABT_LEGAL_FREE_STRID"), about.AboutText.text);
+            }
+        }
+
+        /// <summary>The letters the best-word row's tiles show.</summary>
+        private static string ShownWord(BestWordInProfile row)
+        {
+            return new string(row.FixedTiles.GetComponentsInChildren<Widgets.TilePainter>().Select(tile => tile.TileLink.Letter).ToArray());
         }
 
         private static Toggle WordListToggle(LangSelectDlgHandler wordLists, Dictionary.WordsListDict list)
