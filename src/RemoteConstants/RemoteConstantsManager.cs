@@ -1,8 +1,11 @@
 using System.Collections.Generic;
 using Ads;
 using cyteria.bellevo.framework;
+using Game;
 using Network;
+using SimpleJSON;
 using Systems;
+using UnityEngine;
 using Utils;
 
 namespace RemoteConstants
@@ -11,10 +14,21 @@ namespace RemoteConstants
 	/// Settings the remote configuration can change (keys in Fields). Until remote values arrive
 	/// RemoteConstantsReceived stays false and every value is its default: no forced update, no
 	/// remote-driven feature (events, best word, local notes, dictionary updates, no-ads for coins,
-	/// sunset), ads on as in the free build, and the three timer modes offered.
+	/// sunset), ads on as in the free build, and the three timer modes offered. The values are
+	/// read once at start from the JSON file the game's asset CDN publishes; then
+	/// GameSignals.NewRemoteConstants tells the listeners.
 	/// </summary>
-	public class RemoteConstantsManager : Singleton<RemoteConstantsManager>, IInitializable, IAdConstants, ILoggable
+	public class RemoteConstantsManager : Singleton<RemoteConstantsManager>, IInitializable, IAdConstants, ILoggable, IGameDataListener, ILifeCycleListener
 	{
+		private const string REMOTE_CONSTANTS_URL = "https://catalog.example/cdn-scrabble-assets/constants/remote_constants.json";
+
+		private readonly WebClient _client = new WebClient(false);
+
+		private string[] _scrabbleEvents = new string[0];
+
+		[Inject]
+		public ILifeCycle LifeCycle { get; set; }
+
 		/// <summary>
 		/// Timer modes in the order they are offered.
 		/// </summary>
@@ -65,6 +79,9 @@ namespace RemoteConstants
 
 		public void Initialize(InstanceInitializedCallback initializedCallback = null)
 		{
+			LifeCycle.AddListener(this);
+			_client.GETRequest(this, REMOTE_CONSTANTS_URL, RequestType.GET_REMOTE_CONSTANTS);
+
 			if (initializedCallback != null)
 			{
 				initializedCallback(this);
@@ -130,7 +147,7 @@ namespace RemoteConstants
 		/// </summary>
 		public string[] GetScrabbleEvents()
 		{
-			return new string[0];
+			return _scrabbleEvents;
 		}
 
 		public static IEnumerable<Speed> TimerModeSpeeds
@@ -167,6 +184,137 @@ namespace RemoteConstants
 			Speed mode = string.IsNullOrEmpty(speed) ? Speed.speedFast : NetworkDefines.GetSpeedFromString(speed);
 			return _timerModeHALStrings.TryGetValue(mode, out halString) ? halString : _timerModeHALStrings[Speed.speedTimerFast];
 		}
+
+		public void OnRequestSucceed(RequestType requestType, HTTPGameData gameData)
+		{
+			HTTPWebRequestData webData = gameData as HTTPWebRequestData;
+			JSONNode json = webData != null && gameData.ErrorData == null ? JSON.Parse(webData.rawData) : null;
+			if (json == null || !json.IsObject)
+			{
+				OnRequestFailed(requestType, TransmissionErrorCode.CODE_ERROR_GENERIC);
+				return;
+			}
+
+			ForcedUpdateVersion = Read(json, Fields.RC_FIELD_FORCED_UPDATE_VERSION, ForcedUpdateVersion);
+			CatalogVersion = Read(json, Fields.RC_FIELD_CATALOG_VERSION, CatalogVersion);
+			AdsEnabled = Read(json, Fields.RC_FIELD_ADS_ENABLED, AdsEnabled);
+			BestWord_Enabled = Read(json, Fields.RC_FIELD_BESTWORD_ENABLED, BestWord_Enabled);
+			BestWord_RefreshTimeout = Read(json, Fields.RC_FIELD_BESTWORD_REFRESHTIMEOUT, BestWord_RefreshTimeout);
+			RateAppFeatureOn = Read(json, Fields.RC_FIELD_RATE_APP_FEATURE_ON, RateAppFeatureOn);
+			RateAppCooldownMinutes = Read(json, Fields.RC_FIELD_RATE_APP_FEATURE_COOLDOWN_TIME_MINUTES, RateAppCooldownMinutes);
+			IsLocalNotesFeatureOn = Read(json, Fields.RC_FIELD_LOCAL_NOTES_ON, IsLocalNotesFeatureOn);
+			DictionariesUpdatingFeatureEnabled = Read(json, Fields.RC_FIELD_DICTIONARIES_UPDATED_FEATURE_ENABLED, DictionariesUpdatingFeatureEnabled);
+			NoAdsNewGameCreate = Read(json, Fields.RC_FIELD_NO_ADS_FOR_COINS, NoAdsNewGameCreate);
+			NoAdsNewGamePrice = Read(json, Fields.RC_FIELD_NO_ADS_FOR_COINS_PRICE, NoAdsNewGamePrice);
+			SunsetJsonName = Read(json, Fields.RC_FIELD_SUNSET_JSON_NAME, SunsetJsonName);
+			_timerModeTimes[Speed.speedTimerFast] = Read(json, Fields.RC_FIELD_TIMER_MODE_FAST_TIME, _timerModeTimes[Speed.speedTimerFast]);
+			_timerModeTimes[Speed.speedTimerFaster] = Read(json, Fields.RC_FIELD_TIMER_MODE_FASTER_TIME, _timerModeTimes[Speed.speedTimerFaster]);
+			_timerModeTimes[Speed.speedTimerFastest] = Read(json, Fields.RC_FIELD_TIMER_MODE_FASTEST_TIME, _timerModeTimes[Speed.speedTimerFastest]);
+			_timerModeEnabled[Speed.speedTimerFast] = Read(json, Fields.RC_FIELD_TIMER_MODE_FAST_ENABLED, _timerModeEnabled[Speed.speedTimerFast]);
+			_timerModeEnabled[Speed.speedTimerFaster] = Read(json, Fields.RC_FIELD_TIMER_MODE_FASTER_ENABLED, _timerModeEnabled[Speed.speedTimerFaster]);
+			_timerModeEnabled[Speed.speedTimerFastest] = Read(json, Fields.RC_FIELD_TIMER_MODE_FASTEST_ENABLED, _timerModeEnabled[Speed.speedTimerFastest]);
+
+			JSONNode periods = Find(json, Fields.RC_FIELD_LOCAL_NOTES_PERIODS);
+			if (periods != null && periods.IsArray)
+			{
+				LocalNotesPeriods = new List<int>();
+				foreach (JSONNode period in periods.Children)
+				{
+					LocalNotesPeriods.Add(period.AsInt);
+				}
+			}
+
+			JSONNode events = Find(json, Fields.RC_FIELD_SCRABBLE_EVENTS_ARRAY);
+			if (events != null && events.IsArray)
+			{
+				List<string> names = new List<string>();
+				foreach (JSONNode name in events.Children)
+				{
+					names.Add(name.Value);
+				}
+				_scrabbleEvents = names.ToArray();
+			}
+
+			RemoteConstantsReceived = true;
+			Singleton<GameSignals>.Instance.NewRemoteConstants.Post();
+		}
+
+		/// <summary>
+		/// Without the file the defaults stay, and RemoteConstantsReceived stays false.
+		/// </summary>
+		public void OnRequestFailed(RequestType requestType, TransmissionErrorCode code)
+		{
+			if (this.IsLogEnabled())
+			{
+				this.LogWarning("RemoteConstantsManager: no remote values (" + code + "), the defaults stay");
+			}
+		}
+
+		public void OnRequestCancelled(RequestType requestType)
+		{
+			OnRequestFailed(requestType, TransmissionErrorCode.CODE_ERROR_GENERIC);
+		}
+
+		/// <summary>
+		/// The value under the key, or null. The file is one flat object with the keys of Fields as
+		/// names: "events" (the list) and "events.rollingDuration" could not both be nested.
+		/// </summary>
+		private static JSONNode Find(JSONNode json, string key)
+		{
+			JSONNode node = json[key];
+			return node == null ? null : node;
+		}
+
+		private static string Read(JSONNode json, string key, string value)
+		{
+			JSONNode node = Find(json, key);
+			return node == null ? value : node.Value;
+		}
+
+		private static int Read(JSONNode json, string key, int value)
+		{
+			JSONNode node = Find(json, key);
+			return node == null ? value : node.AsInt;
+		}
+
+		private static bool Read(JSONNode json, string key, bool value)
+		{
+			JSONNode node = Find(json, key);
+			return node == null ? value : node.AsBool;
+		}
+
+		#region ILifeCycleListener
+
+		public void LC_OnUpdate(float dt)
+		{
+			_client.OnUpdate();
+		}
+
+		public void LC_OnUpdateGUI()
+		{
+		}
+
+		public void LC_OnApplicationQuit()
+		{
+		}
+
+		public void LC_OnPause(bool pause)
+		{
+		}
+
+		public void LC_OnFocusChanged(bool focus)
+		{
+		}
+
+		public void LC_OnScreenSizeChanged(int screenWidth, int screenHeight)
+		{
+		}
+
+		public void LC_OnTouch(TouchPhase touchPhase, Vector2 position, int touchID)
+		{
+		}
+
+		#endregion
 
 		#region IAdConstants
 
