@@ -209,6 +209,10 @@ namespace MayhemServer
 				string key = State.IssueSession(s[1]);
 				return Reply(new JsonObject { ["Token"] = new JsonObject { ["SessionKey"] = key, ["ExpirationDate"] = State.TokenLifetimeMs, ["IsLogglyEnabled"] = false, ["Uid"] = s[1] } });
 			}
+			if (root == "constants" && n == 1 && get)
+			{
+				return Reply(new JsonObject { ["MaintenanceMode"] = State.MaintenanceMode });
+			}
 			if (root == "scrabbleday" && n == 2 && get)
 			{
 				if (s[1] == "time")

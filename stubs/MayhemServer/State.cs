@@ -123,6 +123,9 @@ namespace MayhemServer
 		private int _nextMatchId = 1;
 		private long _lastStamp;
 
+		/// <summary>The server's own constants: true while the server is down for maintenance.</summary>
+		public bool MaintenanceMode { get; set; }
+
 		/// <summary>A seed makes the bag shuffles repeatable.</summary>
 		public State(int? seed = null)
 		{
