@@ -1,10 +1,12 @@
 using cyteria.bellevo.framework;
+using Game;
 
 namespace Network
 {
 	/// <summary>
-	/// Shows the network error widget while the device has no network and removes it once the
-	/// network is back.
+	/// Shows the network error widget while the device has no network, or when something that
+	/// needs the game server is asked for while the server can't be reached (NoNetworkUI); removes
+	/// it once the network is back or the game server has signed the player in.
 	/// </summary>
 	public class NetworkErrorHandler : Singleton<NetworkErrorHandler>, IInitializable, ILoggable
 	{
@@ -12,10 +14,20 @@ namespace Network
 
 		public void Initialize(InstanceInitializedCallback initializedCallback = null)
 		{
+			Singleton<NetworkErrorsSignals>.Instance.NoNetworkUI.AddListener(ShowErrorWidget);
+			Singleton<GameSignals>.Instance.MayhemLoginCompleted.AddListener(OnMayhemLoginCompleted);
+
 			if (initializedCallback != null)
 			{
 				initializedCallback(this);
 			}
+		}
+
+		public override void Shutdown()
+		{
+			Singleton<NetworkErrorsSignals>.Instance.NoNetworkUI.RemoveListener(ShowErrorWidget);
+			Singleton<GameSignals>.Instance.MayhemLoginCompleted.RemoveListener(OnMayhemLoginCompleted);
+			base.Shutdown();
 		}
 
 		/// <summary>
@@ -27,11 +39,24 @@ namespace Network
 			{
 				DeleteErrorWidget();
 			}
-			else if (showWidget && _errorWidget == null)
+			else if (showWidget)
+			{
+				ShowErrorWidget();
+			}
+		}
+
+		private void ShowErrorWidget()
+		{
+			if (_errorWidget == null)
 			{
 				_errorWidget = NetworkErrorWidgetView.Create();
 				_errorWidget.OnClose = () => { _errorWidget = null; };
 			}
+		}
+
+		private void OnMayhemLoginCompleted(Authenticator authenticator, MayhemLoginErrorCode errorCode)
+		{
+			DeleteErrorWidget();
 		}
 
 		public void DeleteErrorWidget()
