@@ -1,5 +1,6 @@
 // Stand-in for the game server ("Mayhem"), written from the client's calls: HTTP on loopback and the routes the client uses.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
@@ -36,6 +37,12 @@ namespace MayhemServer
 
 		/// <summary>Folder of files served for GET paths no route handles.</summary>
 		public string StaticRoot { get; set; }
+
+		/// <summary>
+		/// Files published by the caller (e.g. a test): path as in the static folder -> text; a GET for
+		/// one is answered before the static folder.
+		/// </summary>
+		public ConcurrentDictionary<string, string> Files { get; } = new ConcurrentDictionary<string, string>();
 
 		/// <summary>Base URL without trailing slash, e.g. http://127.0.0.1:18080; null while stopped.</summary>
 		public string BaseUrl { get; private set; }
@@ -118,10 +125,10 @@ namespace MayhemServer
 				string contentType = "application/json; charset=utf-8";
 				try
 				{
-					// A file in the static folder answers a GET first (e.g. the store catalog).
-					string file = StaticFile(request.HttpMethod, request.Url.AbsolutePath);
-					string reply = null;
-					if (file == null)
+					// A published or static file answers a GET first (e.g. the store catalog).
+					string reply = Published(request.HttpMethod, request.Url.AbsolutePath);
+					string file = reply == null ? StaticFile(request.HttpMethod, request.Url.AbsolutePath) : null;
+					if (reply == null && file == null)
 					{
 						lock (State.Sync)
 						{
@@ -520,6 +527,18 @@ namespace MayhemServer
 		}
 
 		/// <summary>The static file for a GET path (tried as given, then without a base-path segment), or null.</summary>
+		private string Published(string method, string path)
+		{
+			string relative = Uri.UnescapeDataString(path).TrimStart('/');
+			int slash = relative.IndexOf('/');
+			string text = null;
+			if (method == "GET" && !Files.TryGetValue(relative, out text) && slash >= 0)
+			{
+				Files.TryGetValue(relative.Substring(slash + 1), out text);
+			}
+			return text;
+		}
+
 		private string StaticFile(string method, string path)
 		{
 			if (method != "GET" || string.IsNullOrEmpty(StaticRoot)) { return null; }

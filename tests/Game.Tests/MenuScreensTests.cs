@@ -6,6 +6,7 @@ using Game;
 using MTX;
 using Network;
 using Systems;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
@@ -177,6 +178,99 @@ namespace Game.Tests
                 options.OnAboutPressed();
                 AboutPopupHandler about = Await<AboutPopupHandler>();
                 Assert.StartsWith(Localize("CALVIREL_ABT_LEGAL_FREE_STRID"), about.AboutText.text);
+            }
+        }
+
+        [Fact]
+        public void TheMenuAsksBeforeQuittingAndTellsOfMaintenanceAndOfAnUnreachableServer()
+        {
+            string folder = Boot.NewPersistentFolder();
+
+            using (MayhemServer.Server server = Boot.StartServer())
+            {
+                // The first start on this folder asked for the legal agreement, accepted in the boot.
+                Boot.StartAtMainMenu(folder);
+                Assert.True(Singleton<LegalAgreementManager>.Instance.HasAcceptedTerms());
+
+                // The back key asks before quitting: No goes on, Yes quits.
+                Input.QueueKeyPress(KeyCode.Escape);
+                Assert.True(Boot.Until(() => PopupTexts().Length > 0, 5));
+                Assert.Equal(new[] { Localize("ANDRD_TXT_BCKBTNCLS_TTL_STRID"), Localize("ANDRD_TXT_BCKBTNCLS_MSG_STRID") }, PopupTexts().Take(2));
+                Await<PopupDlgHandler>().OnLeftButton();
+                Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() == null, 5));
+                Assert.False(PlayerLoop.QuitRequested);
+                Input.QueueKeyPress(KeyCode.Escape);
+                PopupDlgHandler quit = Await<PopupDlgHandler>();
+                // Tapped within a frame, as a touch is: the quit comes at the frame's end.
+                CoroutineCreator.Instance.DelayActionOneFrame(quit.OnRightButton);
+                Assert.True(Boot.Until(() => PlayerLoop.QuitRequested, 5));
+
+                // The next start finds the server in maintenance: the notice stays until the
+                // server's constants say it is over.
+                server.State.MaintenanceMode = true;
+                Boot.StartGame(folder);
+                ServerMaintenanceDlgHandler notice = Await<ServerMaintenanceDlgHandler>();
+                notice.OnCenterButton();
+                Boot.Frames(30);
+                Assert.NotNull(Boot.Popup<ServerMaintenanceDlgHandler>());
+                server.State.MaintenanceMode = false;
+                notice.OnCenterButton();
+                Assert.True(Boot.Until(() => Boot.Popup<ServerMaintenanceDlgHandler>() == null, 5));
+            }
+
+            // Without the server, the New game tab shows the network error widget: games are not
+            // available.
+            Boot.StartGame(folder);
+            Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
+            MainMenuHandler menu = ((MainMenuView) ViewManager.Instance.GetWindow("MainMenu")).Handler;
+            Assert.Null(UnityEngine.Object.FindObjectOfType<NetworkErrorWidgetHandler>());
+            menu.OpenTab((int) MainMenuView.Tab.NewGame);
+            Assert.True(Boot.Until(() => UnityEngine.Object.FindObjectOfType<NetworkErrorWidgetHandler>() != null
+                && UnityEngine.Object.FindObjectOfType<NetworkErrorWidgetHandler>().WarningText.text == Localize("NET_ERROR_GAMES_NA_STRID"), 10));
+            Assert.Null(Boot.Popup<NewGamePageHandler>());
+        }
+
+        [Fact]
+        public void TheRemoteSettingsReachTheirListenersAndTurnOnTheEventAndTheBestWordOfTheDay()
+        {
+            using (MayhemServer.Server server = Boot.StartServer())
+            {
+                // The remote settings turn on the best word of the day and a winter event running
+                // since yesterday; the event's own settings come from the event host.
+                server.Files["constants/remote_constants.json"] = "{ \"CatalogVersion\": 0, \"ads.AdsEnabled\": false, \"nsd2016.bestword.on\": true, "
+                    + "\"timermodes.fastest.enabled\": false, \"events\": [\"winterEvent2016\"] }";
+                System.DateTime now = System.DateTime.UtcNow;
+                server.Files["events/prod/winterEvent2016"] = "{ \"on\": true, \"starttime\": \"" + now.AddDays(-1).ToString("MM.dd.yyyy HH:mm") + "\", \"endtime\": \""
+                    + now.AddDays(10).ToString("MM.dd.yyyy HH:mm") + "\", \"IsTieredEvent\": false, \"tasksMaxValues\": [1,1,1,1,1,1,1,1,1,1,1,1] }";
+                System.Environment.SetEnvironmentVariable("UNITY_URL_MAP", System.Environment.GetEnvironmentVariable("UNITY_URL_MAP") + ";https://cdn.events-assets.example/=" + server.BaseUrl + "/");
+                // The game server under its own path, as the game takes its clock from that server's
+                // answers; the event starts and ends by that clock.
+                System.Environment.SetEnvironmentVariable("MAYHEM_SERVER_URL", server.BaseUrl + "/kwyjibo/");
+
+                // Today's best word on the server, played by two other players.
+                MayhemServer.UserRecord ann = server.State.CreateUser("synergy", "ann-device");
+                MayhemServer.UserRecord bob = server.State.CreateUser("synergy", "bob-device");
+                MayhemServer.MatchRecord match = server.State.CreateMatch(ann.Id, new List<string> { bob.Id }, "ENGLISH_COLLINS", "FAST", true, 2);
+                List<int> word = match.Seat(ann.Id).Rack.Where(tile => match.Tiles.Points[tile] > 0).Take(3).ToList();
+                server.State.Play(match.Id, ann.Id, "PLAY_WORD", word.Select((tile, i) => new MayhemServer.PlacedTile { Row = 7, Col = 7 + i, TileId = tile }).ToList());
+
+                MainMenuHandler menu = Boot.StartAtMainMenu();
+
+                // The values reach the managers listening for them.
+                RemoteConstants.RemoteConstantsManager constants = Singleton<RemoteConstants.RemoteConstantsManager>.Instance;
+                Assert.True(constants.RemoteConstantsReceived);
+                Assert.False(constants.AdsEnabled);
+                Assert.False(constants.GetTimerModeEnabled(Network.Speed.speedTimerFastest));
+                Assert.True(Boot.Until(() => Store.MTX_ItemsReceived, 10));
+
+                // The best word of the day is fetched, and the event's widget on the start page
+                // offers to join the running event.
+                Assert.True(Boot.Until(() => TBWOTD_Manager.Instance.BestWordScore > 0, 10));
+                Assert.Equal(match.Plays[0].BestWord, TBWOTD_Manager.Instance.BestWord);
+                Assert.Equal(ann.Id, TBWOTD_Manager.Instance.MayhemID);
+                FallEventHandler widget = UnityEngine.Object.FindObjectOfType<FallEventHandler>();
+                Assert.True(Boot.Until(() => widget.CountDownPlaceHolder.activeSelf, 10));
+                Assert.True(Events_Manager.Instance.FallEvent.IsEventRunning);
             }
         }
 
