@@ -182,6 +182,119 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterThePlayersTurnTheRateAppPromptAsksUntilThePlayerRatesTheApp()
+        {
+            List<string> opened = new List<string>();
+            Application.LogCallback heard = (message, trace, type) =>
+            {
+                if (message.StartsWith("Application.OpenURL: "))
+                {
+                    opened.Add(message.Substring("Application.OpenURL: ".Length));
+                }
+            };
+
+            using (MayhemServer.Server server = Boot.StartServer())
+            {
+                // The remote settings turn the prompt on, with no wait between two prompts.
+                server.Files["constants/remote_constants.json"] = "{ \"CatalogVersion\": 0, \"ads.AdsEnabled\": false, \"rateus.5.1.on\": true, \"rateus.onceperminutes\": 0 }";
+                MainMenuHandler menu = Boot.StartAtMainMenu();
+                AwaitSignInOver();
+                Application.logMessageReceived += heard;
+
+                try
+                {
+                    // A game against the computer from the New game tab.
+                    menu.OpenTab((int) MainMenuView.Tab.NewGame);
+                    Await<NewGamePageHandler>().OnSinglePlayer();
+                    Await<SinglePlayerPopupHandler>().OnPlayPressed();
+                    Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("GetReady") != null && GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
+                    ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
+
+                    // The player passes; before the computer's turn the prompt asks whether the
+                    // player loves the game: yes, then remind me later.
+                    PassAtTheTurn(0);
+                    AwaitPrompt().OnButtonPressed(3);
+                    Await<RateMePopupHandler>().OnButtonPressed(2);
+                    Assert.False(SaveManager.Instance.GetBool(SaveItemName.RATE_THIS_APP_RATED, false));
+
+                    // The computer's move asks nothing; the player's next pass asks again: yes,
+                    // rate, which opens the store page.
+                    PassAtTheTurn(2);
+                    AwaitPrompt().OnButtonPressed(3);
+                    Await<RateMePopupHandler>().OnButtonPressed(1);
+                    Assert.True(SaveManager.Instance.GetBool(SaveItemName.RATE_THIS_APP_RATED, false));
+                    Assert.Equal(2, SaveManager.Instance.GetInt(SaveItemName.RATE_THIS_APP_COUNT, 0));
+                    Assert.StartsWith("https://play.google.com/store/apps/details?id=", Assert.Single(opened));
+
+                    // Once rated, the player is not asked again: the turn comes back to the player.
+                    PassAtTheTurn(4);
+                    Assert.True(Boot.Until(() => IsPlayersTurn(6)));
+                    Assert.Null(UnityEngine.Object.FindObjectOfType<DoYouLoveAppPopupHandler>());
+                    Assert.Equal(2, SaveManager.Instance.GetInt(SaveItemName.RATE_THIS_APP_COUNT, 0));
+                }
+                finally
+                {
+                    Application.logMessageReceived -= heard;
+                }
+            }
+        }
+
+        /// <summary>
+        /// True once the player's turn has begun after the given number of moves; meanwhile the
+        /// computer's move animation and the teacher are skipped with the Skip button, as a player
+        /// may.
+        /// </summary>
+        private static bool IsPlayersTurn(int moves)
+        {
+            Engine.EngineAPI engine = Engine.EngineAPI.Instance;
+            SkipAnimation();
+            return engine.Moves.Count == moves && engine.CurrentPlayerIndex == 0 && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"
+                && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput;
+        }
+
+        /// <summary>
+        /// Waits, as a player looks at the menu before tapping, until the guest's sign-in is over and
+        /// the match lists it reloads have come back: a local game started in the frame such a reload
+        /// fails for a signed-out account is dropped.
+        /// </summary>
+        private static void AwaitSignInOver()
+        {
+            MayhemSocialClient guest = Singleton<NetworkClient>.Instance.MayhemSocialClientManager.GuestClient;
+            Assert.True(Boot.Until(() => !guest.IsLoggingIn, 10));
+            Boot.Frames(3);
+            Assert.True(Boot.Until(() => !MatchSessionManager.Instance.IsLoadingOnlineMatches, 10));
+        }
+
+        /// <summary>
+        /// The rate-app prompt once it has appeared; the teacher's look at the player's move is
+        /// skipped with the Skip button, as a player may.
+        /// </summary>
+        private static DoYouLoveAppPopupHandler AwaitPrompt()
+        {
+            Assert.True(Boot.Until(() => SkipAnimation() && Boot.Popup<DoYouLoveAppPopupHandler>() != null, 10), "the prompt did not appear");
+            return Boot.Popup<DoYouLoveAppPopupHandler>();
+        }
+
+        /// <summary>Presses Skip while the game window shows a skippable animation; always true.</summary>
+        private static bool SkipAnimation()
+        {
+            if (GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation)
+            {
+                ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).Handler.OnSkipPressed();
+            }
+
+            return true;
+        }
+
+        /// <summary>The player's Pass once the player's turn has begun after the given number of moves.</summary>
+        private static void PassAtTheTurn(int moves)
+        {
+            Assert.True(Boot.Until(() => IsPlayersTurn(moves)));
+            ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).Handler.OnPassPressed();
+            Assert.True(Boot.Until(() => Engine.EngineAPI.Instance.Moves.Count > moves));
+        }
+
+        [Fact]
         public void TheMenuAsksBeforeQuittingAndTellsOfMaintenanceAndOfAnUnreachableServer()
         {
             string folder = Boot.NewPersistentFolder();
