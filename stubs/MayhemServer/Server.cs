@@ -526,7 +526,7 @@ namespace MayhemServer
 				: array.EnumerateArray().Select(e => e.ValueKind == JsonValueKind.String ? e.GetString() : e.GetRawText()).ToList();
 		}
 
-		/// <summary>The static file for a GET path (tried as given, then without a base-path segment), or null.</summary>
+		/// <summary>The text a caller published for a GET path (tried as given, then without a base-path segment), or null.</summary>
 		private string Published(string method, string path)
 		{
 			string relative = Uri.UnescapeDataString(path).TrimStart('/');
@@ -539,6 +539,7 @@ namespace MayhemServer
 			return text;
 		}
 
+		/// <summary>The static file for a GET path (tried as given, then without a base-path segment), or null.</summary>
 		private string StaticFile(string method, string path)
 		{
 			if (method != "GET" || string.IsNullOrEmpty(StaticRoot)) { return null; }
