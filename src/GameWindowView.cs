@@ -24,6 +24,7 @@ public class GameWindowView : ModalView, ILoggable
     private TurnChangeHandlerFSM _turnChangeHandlerFSM;
     private AchievementsHandlerFSM _achievementsHandlerFSM;
     private TeacherAnimationController _teacherAnimationController;
+    private TileValidatingErrorHandling _tileValidatingErrorHandling;
 
     /// <summary>
     /// The engine match the window state is attached to; a different one means a new match.
@@ -116,6 +117,8 @@ public class GameWindowView : ModalView, ILoggable
         _teacherAnimationController.OnShowTeacherWord = OnShowTeacherWord;
         _teacherAnimationController.OnShowScoreDifferential = OnShowScoreDifferential;
         _teacherAnimationController.OnAnimationEnded = OnTeacherAnimationEnded;
+        _tileValidatingErrorHandling = GlobalContext.Get().NewInstance<TileValidatingErrorHandling>();
+        _tileValidatingErrorHandling.Init();
 
         var uiSignals = Singleton<UISignals>.Instance;
         uiSignals.GameWindow.AddListener(OnGameWindow);
@@ -166,6 +169,7 @@ public class GameWindowView : ModalView, ILoggable
         _turnChangeHandlerFSM.Shutdown();
         _achievementsHandlerFSM.Shutdown();
         _teacherAnimationController.Shutdown();
+        _tileValidatingErrorHandling.Shutdown();
 
         if (_attachedMatch != null)
         {
