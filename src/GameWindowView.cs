@@ -538,6 +538,8 @@ public class GameWindowView : ModalView, ILoggable
         endOfGame.OnRematchPressed = () =>
         {
             endOfGame.ForceClose();
+            // The new match enters the game window once it is created, as from the setup popups.
+            Singleton<GameSignals>.Instance.TransitToGameScene.AddListener(OnRematchCreated);
             Singleton<MatchSessionManager>.Instance.Rematch();
         };
         endOfGame.OnClosePressed = () =>
@@ -545,6 +547,12 @@ public class GameWindowView : ModalView, ILoggable
             endOfGame.ForceClose();
             GameWindowState.Instance.NextCommand(false);
         };
+    }
+
+    private void OnRematchCreated()
+    {
+        Singleton<GameSignals>.Instance.TransitToGameScene.RemoveListener(OnRematchCreated);
+        Singleton<UISignals>.Instance.GameWindow.PostOnce();
     }
 
     /// <summary>
