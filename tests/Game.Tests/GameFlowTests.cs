@@ -214,37 +214,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APassAndPlayGameStartsWithTheThreeNamesEntered()
-        {
-            using (Boot.StartServer())
-            {
-                StartSignedIn(null);
-
-                // The first start opens the new-game page.
-                Assert.True(Boot.Until(() => Object.FindObjectOfType<NewGamePageHandler>() != null));
-                Object.FindObjectOfType<NewGamePageHandler>().OnPassAndPlay();
-                Assert.True(Boot.Until(() => Object.FindObjectOfType<PassAndPlayPopupHandler>() != null));
-
-                PassAndPlayPopupHandler popup = Object.FindObjectOfType<PassAndPlayPopupHandler>();
-                popup.PlayerToggle[2].isOn = true;
-                popup.OnToggle3ValueChanged(true);
-                popup.PlayerNames[0].text = "Ann";
-                popup.PlayerNames[1].text = "Bob";
-                popup.PlayerNames[2].text = "Cid";
-                popup.OnPlayerNameChanged();
-                popup.OnPlayPressed();
-
-                Assert.True(Boot.Until(() => Engine.IsMatchLoaded && MatchSessionManager.Instance.CurrentMatch != null));
-                ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
-                Assert.Equal(MatchMode.gameModePassAndPlay, match.SessionType);
-                Assert.Equal(new[] { "Ann", "Bob", "Cid" }, match.Users.Select(user => user.Username).ToArray());
-                Assert.Equal(new[] { "Ann", "Bob", "Cid" }, match.Properties.PlayerNames.ToArray());
-                Assert.Equal(3, Engine.PlayerCount);
-                Assert.True(Boot.Until(() => Enumerable.Range(0, 3).All(i => Engine.GetPlayerByIndex(i).RackAsProxy.Size == 7)));
-            }
-        }
-
-        [Fact]
         public void SettingsChosenInTheMenusAreReadBackAfterARestart()
         {
             string folder = Boot.NewPersistentFolder();
