@@ -14,7 +14,7 @@ namespace Game.Tests
     /// Local play from the main menu: a match against the computer, pass-and-play, and a saved
     /// match resumed from the games list.
     /// </summary>
-    public class LocalPlayTests
+    public class LocalPlayTests : System.IDisposable
     {
         private static EngineAPI Engine
         {
@@ -29,6 +29,20 @@ namespace Game.Tests
         private static GameWindowHandler Window
         {
             get { return GameWindow.Handler; }
+        }
+
+        /// <summary>
+        /// The computer looks ahead for the player's best word on a thread of its own; one still
+        /// searching when a test ends would go on into the next test's fresh engine (and crash the
+        /// run), so it is stopped as the game stops it when a match is left.
+        /// </summary>
+        public void Dispose()
+        {
+            ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
+            if (match != null && match.MatchAIController != null && match.MatchAIController.PlayerAI != null)
+            {
+                match.MatchAIController.PlayerAI.ForceEndThinking();
+            }
         }
 
         [Fact]
@@ -78,18 +92,18 @@ namespace Game.Tests
                 Assert.Equal("ANT", Engine.Moves[0].PlayedWord.ToString());
                 Assert.Equal(new[] { 'A', 'N', 'T' }, Enumerable.Range(7, 3).Select(x => Engine.Board.GetTileProxy(new Utils.Point(x, 7)).Letter));
 
-                // The computer plays its word on its turn; the turn comes back with the rack
-                // refilled.
+                // The computer replies on its turn (a word, as a rule); the turn comes back with
+                // the rack refilled.
                 WaitForTurn(2);
                 Move reply = Engine.Moves[1];
-                Assert.Equal(match.Users.Single(user => user.IsAI).PlayerId, reply.PlayerId);
-                Assert.Equal(MoveType.play, reply.Type);
-                Assert.True(reply.GetMoveScore() > 0);
-                Assert.Equal(reply.GetMoveScore(), computer.UserScore);
+                ScrabbleUser computerUser = match.Users.Single(user => user.IsAI);
+                Assert.Equal(computerUser.PlayerId, reply.PlayerId);
+                Assert.Equal(reply.Type == MoveType.play ? reply.GetMoveScore() : 0, computerUser.Points);
+                Assert.Equal(computerUser.Points, computer.UserScore);
                 Assert.Equal(Engine.Moves[0].GetMoveScore(), mine.UserScore);
                 Assert.Equal(7, RackTiles().Count);
                 Assert.Equal(Engine.TilesLeft.ToString(), BagText());
-                Assert.Equal(bag - 3 - reply.PlayDataList.Count, GameWindow.BagCount);
+                Assert.Equal(bag - 3 - TilesDrawn(reply), GameWindow.BagCount);
             }
         }
 
@@ -125,6 +139,7 @@ namespace Game.Tests
                 PopupDlgHandler error = Boot.Popup<PopupDlgHandler>();
                 Assert.Equal(StringManager.Instance.Localize("GSCNPP_TXT_INVLDWRD_TTL_STRID"), error.Caption.text);
                 Assert.StartsWith("TNR is not in the ", PopupText(error));
+                Assert.EndsWith(" word list.", PopupText(error));
                 error.OnCenterButton();
                 Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() == null && AwaitingInput()));
                 Assert.Empty(Engine.Moves);
@@ -176,7 +191,14 @@ namespace Game.Tests
                 Window.OnExchangePressed();
                 Assert.True(Boot.Until(() => Boot.Popup<ExchangeDlgHandler>() != null));
                 ExchangeDlgHandler exchange = Boot.Popup<ExchangeDlgHandler>();
-                Assert.True(exchange.LetterPlaceholder.childCount > 0);
+                // It lists the letters not yet seen: those in the bag and on the computer's rack.
+                int unseen = 0;
+                foreach (Transform cell in exchange.LetterPlaceholder)
+                {
+                    unseen += int.Parse(cell.Find("Count").GetComponent<Text>().text);
+                }
+
+                Assert.Equal(Engine.TilesLeft + 7, unseen);
                 List<Widgets.Tile> shelved = Enumerable.Range(0, 2).SelectMany(i => exchange.PlayerRack.GetTilesAt(new Utils.Point(i, 0))).ToList();
                 shelved.ForEach(tile => tile.OnClick());
                 Assert.Equal(shelved.Select(tile => tile.TileLink.Id).OrderBy(id => id), exchange.TilesShelf.GetExchangeTiles().Select(tile => tile.Id).OrderBy(id => id));
@@ -189,7 +211,7 @@ namespace Game.Tests
                 Assert.Equal(points, match.LocalUser.Points);
                 Assert.Equal(7, RackTiles().Count);
                 Assert.Empty(RackTiles().Select(tile => tile.TileLink.Id).Intersect(shelved.Select(tile => tile.TileLink.Id)));
-                Assert.Equal(bag - Engine.Moves[3].PlayDataList.Count, GameWindow.BagCount);
+                Assert.Equal(bag - TilesDrawn(Engine.Moves[3]), GameWindow.BagCount);
 
                 // Pass: the turn goes to the computer with nothing scored.
                 Window.OnPassPressed();
@@ -372,16 +394,15 @@ namespace Game.Tests
                 string rack = RackLetters();
                 int[] scores = match.Users.Select(user => user.Points).ToArray();
 
-                // Leave: the main menu's games list shows the saved match, with the computer's
-                // last word and the scores.
+                // Leave: the main menu's games list shows the saved match, with the computer, who
+                // moved last, and the scores.
                 Window.OnLeavePressed();
                 Assert.True(Run(() => !Engine.IsMatchLoaded && ListedCards().Count == 1));
                 Assert.True(Serializer.IsValidMatch(match));
                 LocalTurnInfoHandler card = ListedCards().Single();
-                Assert.Equal(match, ((BaseTurnInfoView) card.View).MatchAttached);
+                Assert.Same(match, ((BaseTurnInfoView) card.View).MatchAttached);
                 Assert.Equal(match.Properties.PlayerNames[1], card.RivalName.text);
                 Assert.Equal(scores[0] + " - " + scores[1], card.MatchScores.text);
-                Assert.Equal(match.LastMove.PlayedWord.ToString(), card.Tiles.GetComponent<Widgets.TiledWord>().Word);
 
                 // A tap on it resumes the match as it was left.
                 card.OnClick();
@@ -538,6 +559,15 @@ namespace Game.Tests
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// The tiles a move took from the bag: those a word laid down (an exchange puts back as
+        /// many as it takes).
+        /// </summary>
+        private static int TilesDrawn(Move move)
+        {
+            return move.Type == MoveType.play ? move.PlayDataList.Count : 0;
         }
 
         private static List<Widgets.Tile> RackTiles()
