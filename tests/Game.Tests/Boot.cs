@@ -29,6 +29,7 @@ namespace Game.Tests
         public static GameObject Start(string persistentFolder = null, int frames = 3)
         {
             System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistentFolder ?? NewPersistentFolder());
+            StopComputer();
             PlayerLoop.Reset();
             ResetStatics();
             GameObject root = Program.CreateScene();
@@ -109,6 +110,21 @@ namespace Game.Tests
         public static bool Until(Func<bool> condition, double seconds = 30)
         {
             return PlayerLoop.RunUntil(condition, seconds, true);
+        }
+
+        /// <summary>
+        /// The computer looks ahead for the player's best word on a thread of its own; one still
+        /// searching from the previous start would go on into the fresh engine (and crash the run),
+        /// so it is stopped as the game stops it when a match is left.
+        /// </summary>
+        private static void StopComputer()
+        {
+            Game.MatchSessionManager sessions = (Game.MatchSessionManager) typeof(Singleton<Game.MatchSessionManager>).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Game.ScrabbleMatch match = sessions == null ? null : sessions.CurrentMatch;
+            if (match != null && match.MatchAIController != null && match.MatchAIController.PlayerAI != null)
+            {
+                match.MatchAIController.PlayerAI.ForceEndThinking();
+            }
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Game.Tests
     /// Local play from the main menu: a match against the computer, pass-and-play, and a saved
     /// match resumed from the games list.
     /// </summary>
-    public class LocalPlayTests : System.IDisposable
+    public class LocalPlayTests
     {
         private static EngineAPI Engine
         {
@@ -29,20 +29,6 @@ namespace Game.Tests
         private static GameWindowHandler Window
         {
             get { return GameWindow.Handler; }
-        }
-
-        /// <summary>
-        /// The computer looks ahead for the player's best word on a thread of its own; one still
-        /// searching when a test ends would go on into the next test's fresh engine (and crash the
-        /// run), so it is stopped as the game stops it when a match is left.
-        /// </summary>
-        public void Dispose()
-        {
-            ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
-            if (match != null && match.MatchAIController != null && match.MatchAIController.PlayerAI != null)
-            {
-                match.MatchAIController.PlayerAI.ForceEndThinking();
-            }
         }
 
         [Fact]
