@@ -219,7 +219,7 @@ namespace Game
 
         /// <summary>
         /// Rebuilds the players from the match's users, one per seat; an empty seat gets its
-        /// index as player id.
+        /// index as player id. The seated opponents' ids are what a rematch invites.
         /// </summary>
         public void UpdateUsers(MayhemScrabbleMatchData matchData)
         {
@@ -229,6 +229,7 @@ namespace Game
             }
 
             ClearUsers();
+            OnlineProperties.OpponentMayhemUserIds.Clear();
             for (int i = 0; i < _mayhemMatch.UserCount; i++)
             {
                 User user = _mayhemMatch.GetUser(i);
@@ -241,6 +242,10 @@ namespace Game
                 if (matchData != null && i < matchData.Users.Count)
                 {
                     onlineUser.RefundGiven = matchData.Users[i].IsRefundGiven;
+                    if (!_mayhemMatch.IsLoggedUser(playerId))
+                    {
+                        OnlineProperties.OpponentMayhemUserIds.Add(playerId);
+                    }
                 }
                 AddUser(onlineUser);
             }
