@@ -534,6 +534,7 @@ public class GameWindowView : ModalView, ILoggable
         endOfGame.OnRematchPressed = () =>
         {
             endOfGame.ForceClose();
+            Singleton<GameSignals>.Instance.TransitToGameScene.AddListener(OnRematchCreated);
             Singleton<MatchSessionManager>.Instance.Rematch();
         };
         endOfGame.OnClosePressed = () =>
@@ -541,6 +542,16 @@ public class GameWindowView : ModalView, ILoggable
             endOfGame.ForceClose();
             GameWindowState.Instance.NextCommand(false);
         };
+    }
+
+    /// <summary>
+    /// The rematch is queued as the next match; entering the game scene launches it, as the
+    /// new-game screens do.
+    /// </summary>
+    private void OnRematchCreated()
+    {
+        Singleton<GameSignals>.Instance.TransitToGameScene.RemoveListener(OnRematchCreated);
+        Singleton<UISignals>.Instance.GameWindow.PostOnce();
     }
 
     /// <summary>
