@@ -137,7 +137,7 @@ namespace Game
 					if(Singleton<RealTime_Manager>.Instance.TimeSyncronized)
 						diff = userData.NextNudgeDate - Singleton<RealTime_Manager>.Instance.MillisecondsSinceEpoch;
 					else
-						diff = (userData.NextNudgeDate - DateTime.UtcNow.Ticks/TimeSpan.TicksPerMillisecond);
+						diff = (userData.NextNudgeDate - NetworkUtils.GetUnixEpochTime());
 					
 					if(diff < 0)
 						diff = 0;
@@ -319,13 +319,12 @@ namespace Game
 				if(currentTurnUser != null)
 				{
 					long remainingMs;
-					// The server-synced clock is preferred. The fallback converts UtcNow ticks to
-					// epoch milliseconds, because DateTime ticks count from year 1 rather than
-					// 1970.
+					// The server-synced clock is preferred; the fallback is the local clock in epoch
+					// milliseconds, as the server's dates are.
 					if(Singleton<RealTime_Manager>.Instance.TimeSyncronized)
 						remainingMs = currentTurnUser.NextNudgeDate - Singleton<RealTime_Manager>.Instance.MillisecondsSinceEpoch;
 					else
-						remainingMs = currentTurnUser.NextNudgeDate - DateTime.UtcNow.Ticks/TimeSpan.TicksPerMillisecond;
+						remainingMs = currentTurnUser.NextNudgeDate - NetworkUtils.GetUnixEpochTime();
 					
 					// The value is clamped to 0..int.MaxValue so the cast below cannot wrap.
 					// Example: a nudge date 3,000,000,000 ms ahead becomes 2,147,483,647, and one

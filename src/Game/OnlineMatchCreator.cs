@@ -836,15 +836,15 @@ namespace Game
                     onlineMatch.MayhemMatch.MatchData.Users[iUserIndex].NextNudgeDate = mayhemScrabbleMatchData.Users[iUserIndex].NextNudgeDate;
 
                     long iTimeLeftMs;
-					// Server-synced time is used when available; otherwise local UTC in
-					// milliseconds since 0001-01-01 from DateTime ticks.
+					// Server-synced time is used when available; otherwise the local clock in
+					// epoch milliseconds, as the server's dates are.
 					if (Singleton<RealTime_Manager>.Instance.TimeSyncronized)
 					{
 						iTimeLeftMs = mayhemScrabbleMatchData.Users[iUserIndex].NextNudgeDate - Singleton<RealTime_Manager>.Instance.MillisecondsSinceEpoch;
 					}
 					else
 					{
-						iTimeLeftMs = mayhemScrabbleMatchData.Users[iUserIndex].NextNudgeDate - System.DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
+						iTimeLeftMs = mayhemScrabbleMatchData.Users[iUserIndex].NextNudgeDate - NetworkUtils.GetUnixEpochTime();
 					}
 
                     // An overdue deadline gives 0, and a value above int.MaxValue is capped, so
