@@ -222,6 +222,7 @@ namespace Game.Tests
                 Assert.True(Boot.Until(() => ListOf(matchId) == "CompletedGameList", 15));
                 Row(matchId).OnClick();
                 Assert.True(Boot.Until(() => UnityEngine.Object.FindObjectOfType<EndOfGameHandler>() != null, 15));
+                // The screen's animation starts the count with this event.
                 UnityEngine.Object.FindObjectOfType<EndOfGameHandler>().StartScoreCounterAnim();
                 Assert.True(Boot.Until(() => FinalScore(1) == myScore.ToString() && FinalScore(2) == theirScore.ToString()));
                 Assert.Equal(myScore + " - " + theirScore, Row(matchId).MatchScores.text);
