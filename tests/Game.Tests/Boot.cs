@@ -98,7 +98,8 @@ namespace Game.Tests
         {
             MayhemServer.Server server = new MayhemServer.Server();
             string url = server.Start(0);
-            System.Environment.SetEnvironmentVariable("MAYHEM_SERVER_URL", url + "/");
+            // The game server's API path, where the game takes its clock from.
+            System.Environment.SetEnvironmentVariable("MAYHEM_SERVER_URL", url + "/kwyjibo/");
             System.Environment.SetEnvironmentVariable("UNITY_URL_MAP", "https://catalog.example/=" + url + "/");
             System.Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", deviceId ?? Guid.NewGuid().ToString("N"));
             return server;

@@ -356,9 +356,6 @@ namespace Game.Tests
                 server.Files["events/prod/winterEvent2016"] = "{ \"on\": true, \"starttime\": \"" + now.AddDays(-1).ToString("MM.dd.yyyy HH:mm") + "\", \"endtime\": \""
                     + now.AddDays(10).ToString("MM.dd.yyyy HH:mm") + "\", \"IsTieredEvent\": false, \"tasksMaxValues\": [1,1,1,1,1,1,1,1,1,1,1,1] }";
                 System.Environment.SetEnvironmentVariable("UNITY_URL_MAP", System.Environment.GetEnvironmentVariable("UNITY_URL_MAP") + ";https://cdn.events-assets.example/=" + server.BaseUrl + "/");
-                // The game server under its own path, as the game takes its clock from that server's
-                // answers; the event starts and ends by that clock.
-                System.Environment.SetEnvironmentVariable("MAYHEM_SERVER_URL", server.BaseUrl + "/kwyjibo/");
 
                 // Today's best word on the server, played by two other players.
                 MayhemServer.UserRecord ann = server.State.CreateUser("synergy", "ann-device");
