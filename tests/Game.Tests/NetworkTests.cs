@@ -55,9 +55,9 @@ namespace Game.Tests
                 // Unknown device: the user is looked up, created, then given a session key; only
                 // requests after that carry it.
                 List<string> log = _serverLog.ToList();
-                Assert.Contains("GET /users/social/" + deviceId + "?app=synergy -> 200 NO_SUCH_RESOURCE key=", log);
-                Assert.Contains("POST /users -> 200 key=", log);
-                string list = log.First(l => l.StartsWith("POST /users/" + me + "/matches -> 200 key="));
+                Assert.Contains("GET /kwyjibo/users/social/" + deviceId + "?app=synergy -> 200 NO_SUCH_RESOURCE key=", log);
+                Assert.Contains("POST /kwyjibo/users -> 200 key=", log);
+                string list = log.First(l => l.StartsWith("POST /kwyjibo/users/" + me + "/matches -> 200 key="));
                 Assert.Equal(me, server.State.SessionUser(list.Substring(list.IndexOf("key=") + 4)));
                 Assert.DoesNotContain(log, l => l.Contains("AUTHENTICATION_ERROR"));
             }
@@ -86,7 +86,7 @@ namespace Game.Tests
 
                 Assert.True(Boot.Until(() => networkError, 15));
                 Assert.Equal(MoveType.pass, aborted.Single().Type);
-                Assert.Contains(_serverLog, l => l.StartsWith("POST /matches/" + matchId + "/users/" + me + "/plays -> 200 NOT_USERS_TURN"));
+                Assert.Contains(_serverLog, l => l.StartsWith("POST /kwyjibo/matches/" + matchId + "/users/" + me + "/plays -> 200 NOT_USERS_TURN"));
                 Assert.Equal(2, server.State.GetMatch(matchId).Plays.Count);
                 Assert.Single(EngineApi.Moves);
             }
