@@ -619,6 +619,7 @@ public class GameWindowView : ModalView, ILoggable
 
     public void OnPlayPressed()
     {
+        Singleton<UISignals>.Instance.PlayPressed.Post();
         GameWindowState.Instance.OnPlayPressed();
     }
 
