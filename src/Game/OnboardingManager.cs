@@ -7,7 +7,8 @@ namespace Game
 {
 	/// <summary>
 	/// Runs the first-launch tutorial: the player picks a game from the new-game page, the
-	/// tutorial game is played with OnboardingGameFSM, and once it completes onboarding is done.
+	/// tutorial game is played with OnboardingGameFSM, and once it completes onboarding is done
+	/// and the closing dialog (FinishTutorialDlgView) is shown.
 	/// The state is kept in prefs under "Onboarding" as the JSON of its save group.
 	/// </summary>
 	public class OnboardingManager : Singleton<OnboardingManager>, ILoggable
@@ -212,6 +213,10 @@ namespace Game
 				finishedFSM.Stop();
 				finishedFSM.Shutdown();
 			});
+
+			// The closing dialog: play on, or open the help.
+			FinishTutorialDlgView finishDialog = null;
+			finishDialog = FinishTutorialDlgView.Create(() => finishDialog.Close());
 		}
 
 		public override void Shutdown()
