@@ -189,6 +189,8 @@ namespace Game
 		private void GameEndUpdateCompleted()
 		{
 			UpdateUsers();
+			// The move that ended the game has no turn change after it, so it is counted here.
+			UpdateMoveStats();
 			UpdateGameStats();
 
 			// Post the signals after the stats are updated.
