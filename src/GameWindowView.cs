@@ -631,6 +631,7 @@ public class GameWindowView : ModalView, ILoggable
 
     public void OnPlayPressed()
     {
+        Singleton<UISignals>.Instance.PlayPressed.Post();
         GameWindowState.Instance.OnPlayPressed();
     }
 

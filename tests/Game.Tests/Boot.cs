@@ -78,6 +78,14 @@ namespace Game.Tests
             }
 
             Assert.True(Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
+
+            // As a player looks at the menu before tapping, the guest's sign-in and the match lists
+            // it reloads are over: a game started in the frame such a reload fails for the
+            // signed-out accounts would be dropped.
+            Network.MayhemSocialClient guest = Singleton<Network.NetworkClient>.Instance.MayhemSocialClientManager.GuestClient;
+            Assert.True(Until(() => !guest.IsLoggingIn, 10));
+            Frames(3);
+            Assert.True(Until(() => !Game.MatchSessionManager.Instance.IsLoadingOnlineMatches, 10));
             return ((MainMenuView) ViewManager.Instance.GetWindow("MainMenu")).Handler;
         }
 

@@ -198,7 +198,6 @@ namespace Game.Tests
                 // The remote settings turn the prompt on, with no wait between two prompts.
                 server.Files["constants/remote_constants.json"] = "{ \"CatalogVersion\": 0, \"ads.AdsEnabled\": false, \"rateus.5.1.on\": true, \"rateus.onceperminutes\": 0 }";
                 MainMenuHandler menu = Boot.StartAtMainMenu();
-                AwaitSignInOver();
                 Application.logMessageReceived += heard;
 
                 try
@@ -250,19 +249,6 @@ namespace Game.Tests
             SkipAnimation();
             return engine.Moves.Count == moves && engine.CurrentPlayerIndex == 0 && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"
                 && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput;
-        }
-
-        /// <summary>
-        /// Waits, as a player looks at the menu before tapping, until the guest's sign-in is over and
-        /// the match lists it reloads have come back: a local game started in the frame such a reload
-        /// fails for a signed-out account is dropped.
-        /// </summary>
-        private static void AwaitSignInOver()
-        {
-            MayhemSocialClient guest = Singleton<NetworkClient>.Instance.MayhemSocialClientManager.GuestClient;
-            Assert.True(Boot.Until(() => !guest.IsLoggingIn, 10));
-            Boot.Frames(3);
-            Assert.True(Boot.Until(() => !MatchSessionManager.Instance.IsLoadingOnlineMatches, 10));
         }
 
         /// <summary>

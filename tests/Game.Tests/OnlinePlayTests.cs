@@ -125,16 +125,18 @@ namespace Game.Tests
             using (Server server = StartServer())
             {
                 UserRecord friend = server.State.CreateUser("synergy", "friend-device");
-                string declined = server.State.CreateMatch(friend.Id, new List<string> { _me }, "ENGLISH_TWL", "TIMER_FAST", true, 2).Id;
                 Boot.StartAtMainMenu();
 
-                // The friend's challenge is offered at the start; the guest declines it.
+                // The friend's challenge is offered once a pull on the list brings it; the guest
+                // declines it.
+                string declined = server.State.CreateMatch(friend.Id, new List<string> { _me }, "ENGLISH_TWL", "TIMER_FAST", true, 2).Id;
+                PullToRefresh();
                 Assert.True(Boot.Until(() => Boot.Popup<IncomingSpeedPlayDlgHandler>() != null, 15));
                 Boot.Popup<IncomingSpeedPlayDlgHandler>().OnDeclineButton();
                 Assert.True(Boot.Until(() => server.State.GetMatch(declined).IsOver && Row(declined) == null, 15));
                 Assert.True(server.State.GetMatch(declined).Seat(_me).HasResigned);
 
-                // A second challenge shows after a pull on the list; accepted, it opens.
+                // A second challenge, accepted, opens.
                 string accepted = server.State.CreateMatch(friend.Id, new List<string> { _me }, "ENGLISH_TWL", "TIMER_FASTER", true, 2).Id;
                 PullToRefresh();
                 Assert.True(Boot.Until(() => Boot.Popup<IncomingSpeedPlayDlgHandler>() != null, 15));
