@@ -182,8 +182,11 @@ namespace Game.Tests
                 }
             }
 
-            // The views' prefab pool is static too; it holds the previous engine's objects.
+            // The views' prefab pool is static too; it holds the previous engine's objects, as the
+            // counts of open waiter and popup views count them.
             ViewManager.GameObjectsManager.Shutdown();
+            typeof(WaiterView).GetField("_numberOfWaiterViews", statics).SetValue(null, 0);
+            typeof(PopupView).GetField("_numberOfPopupDlgs", statics).SetValue(null, 0);
         }
 
         public static void Frames(int count)

@@ -459,8 +459,10 @@ namespace Game.Tests
                 List<int> ids = new List<int>();
                 for (int i = 0; i < letters.Length; i++)
                 {
-                    int tile = match.Bag.First(t => match.Tiles.Letters[t] == letters[i]);
-                    match.Bag[match.Bag.IndexOf(tile)] = seat.Rack[i];
+                    // From the bag, or from further along the rack when the bag has none left.
+                    List<int> from = match.Bag.Any(t => match.Tiles.Letters[t] == letters[i]) ? match.Bag : seat.Rack;
+                    int tile = from.Skip(from == seat.Rack ? i : 0).First(t => match.Tiles.Letters[t] == letters[i]);
+                    from[from.IndexOf(tile)] = seat.Rack[i];
                     seat.Rack[i] = tile;
                     ids.Add(tile);
                 }
