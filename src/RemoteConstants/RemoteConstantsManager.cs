@@ -214,7 +214,7 @@ namespace RemoteConstants
 			_timerModeEnabled[Speed.speedTimerFaster] = Read(json, Fields.RC_FIELD_TIMER_MODE_FASTER_ENABLED, _timerModeEnabled[Speed.speedTimerFaster]);
 			_timerModeEnabled[Speed.speedTimerFastest] = Read(json, Fields.RC_FIELD_TIMER_MODE_FASTEST_ENABLED, _timerModeEnabled[Speed.speedTimerFastest]);
 
-			JSONNode periods = Find(json, Fields.RC_FIELD_LOCAL_NOTES_PERIODS);
+			JSONNode periods = json[Fields.RC_FIELD_LOCAL_NOTES_PERIODS];
 			if (periods != null && periods.IsArray)
 			{
 				LocalNotesPeriods = new List<int>();
@@ -224,7 +224,7 @@ namespace RemoteConstants
 				}
 			}
 
-			JSONNode events = Find(json, Fields.RC_FIELD_SCRABBLE_EVENTS_ARRAY);
+			JSONNode events = json[Fields.RC_FIELD_SCRABBLE_EVENTS_ARRAY];
 			if (events != null && events.IsArray)
 			{
 				List<string> names = new List<string>();
@@ -256,30 +256,25 @@ namespace RemoteConstants
 		}
 
 		/// <summary>
-		/// The value under the key, or null. The file is one flat object with the keys of Fields as
-		/// names: "events" (the list) and "events.rollingDuration" could not both be nested.
+		/// The value under the key, or the given one when the file has none (a missing key reads
+		/// as null). The file is one flat object with the keys of Fields as names: "events" (the
+		/// list) and "events.rollingDuration" could not both be nested.
 		/// </summary>
-		private static JSONNode Find(JSONNode json, string key)
-		{
-			JSONNode node = json[key];
-			return node == null ? null : node;
-		}
-
 		private static string Read(JSONNode json, string key, string value)
 		{
-			JSONNode node = Find(json, key);
+			JSONNode node = json[key];
 			return node == null ? value : node.Value;
 		}
 
 		private static int Read(JSONNode json, string key, int value)
 		{
-			JSONNode node = Find(json, key);
+			JSONNode node = json[key];
 			return node == null ? value : node.AsInt;
 		}
 
 		private static bool Read(JSONNode json, string key, bool value)
 		{
-			JSONNode node = Find(json, key);
+			JSONNode node = json[key];
 			return node == null ? value : node.AsBool;
 		}
 
