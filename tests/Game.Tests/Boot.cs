@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using cyteria.bellevo.framework;
 using strange.extensions.signal.api;
@@ -119,6 +121,53 @@ namespace Game.Tests
         public static bool Until(Func<bool> condition, double seconds = 30)
         {
             return PlayerLoop.RunUntil(condition, seconds, true);
+        }
+
+        /// <summary>
+        /// The racks (in player order) of the next match created, as a saved match hands its racks
+        /// back.
+        /// </summary>
+        public static void GiveRacks(params string[] racks)
+        {
+            Game.GameSignals.Instance.SessionMatchCreated.AddListener(match =>
+            {
+                Elements.TilePool pool = new Elements.TilePool(match.Properties.Language);
+                HashSet<int> used = new HashSet<int>();
+                foreach (string rack in racks)
+                {
+                    match.AddRackTiles(rack.Select(letter => pool.First(tile => tile.Letter == letter && used.Add(tile.Id)).Id).ToList());
+                }
+            });
+        }
+
+        /// <summary>
+        /// The pointer events a finger dragging the tile onto the board square sends.
+        /// </summary>
+        public static void Drag(Widgets.Tile tile, Widgets.Board board, Utils.Point square)
+        {
+            UnityEngine.EventSystems.PointerEventData finger = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            finger.position = tile.transform.position;
+            finger.pressPosition = finger.position;
+            tile.OnPointerDown(finger);
+            tile.OnBeginDrag(finger);
+            // The canvas maps world positions to screen pixels.
+            finger.position = board.transform.TransformPoint(board.CalculateSnapPosition(square));
+            tile.OnDrag(finger);
+            tile.OnPointerUp(finger);
+            tile.OnEndDrag(finger);
+        }
+
+        /// <summary>The texts the open message popup shows (caption, message, buttons), or none.</summary>
+        public static string[] PopupTexts()
+        {
+            BaseView popup = ViewManager.Instance.GetWindow("PopupDialog");
+            return popup == null ? new string[0]
+                : popup.PrefabObject.GetComponentsInChildren<UnityEngine.UI.Text>(true).Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
+        }
+
+        public static string Localize(string id)
+        {
+            return StringManager.Instance.Localize(id);
         }
 
         /// <summary>

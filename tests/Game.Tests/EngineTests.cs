@@ -176,15 +176,7 @@ namespace Game.Tests
         private void StartMatch(bool vsComputer, params string[] racks)
         {
             GameSignals gameSignals = Singleton<GameSignals>.Instance;
-            gameSignals.SessionMatchCreated.AddListener(match =>
-            {
-                TilePool pool = new TilePool(match.Properties.Language);
-                HashSet<int> used = new HashSet<int>();
-                foreach (string rack in racks)
-                {
-                    match.AddRackTiles(rack.Select(letter => pool.First(tile => tile.Letter == letter && used.Add(tile.Id)).Id).ToList());
-                }
-            });
+            Boot.GiveRacks(racks);
             gameSignals.TransitToGameScene.AddListener(() =>
             {
                 Singleton<UISignals>.Instance.GameWindow.PostOnce();

@@ -4,7 +4,6 @@ using cyteria.bellevo.framework;
 using Engine;
 using Game;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -38,7 +37,7 @@ namespace Game.Tests
             {
                 MainMenuHandler menu = Boot.StartAtMainMenu();
                 TrackTurns();
-                GiveRack("RETAINS");
+                Boot.GiveRacks("RETAINS");
 
                 // New game: the TWL word list, then single player, one opponent at the third
                 // difficulty.
@@ -100,7 +99,7 @@ namespace Game.Tests
             {
                 MainMenuHandler menu = Boot.StartAtMainMenu();
                 TrackTurns();
-                GiveRack("RETAINS");
+                Boot.GiveRacks("RETAINS");
                 StartComputerMatch(menu);
 
                 // Shuffle: the same tiles, in the rack's new order (a shuffle may keep the old
@@ -150,7 +149,7 @@ namespace Game.Tests
             {
                 MainMenuHandler menu = Boot.StartAtMainMenu();
                 TrackTurns();
-                GiveRack("RETAI S");
+                Boot.GiveRacks("RETAI S");
                 StartComputerMatch(menu);
                 ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
 
@@ -300,7 +299,7 @@ namespace Game.Tests
             {
                 MainMenuHandler menu = Boot.StartAtMainMenu();
                 TrackTurns();
-                GiveRack("RETAINS");
+                Boot.GiveRacks("RETAINS");
 
                 // New game, pass and play: the third and fourth players switched on, four names.
                 menu.OpenTab((int) MainMenuView.Tab.NewGame);
@@ -369,7 +368,7 @@ namespace Game.Tests
                 string folder = Boot.NewPersistentFolder();
                 MainMenuHandler menu = Boot.StartAtMainMenu(folder);
                 TrackTurns();
-                GiveRack("RETAINS");
+                Boot.GiveRacks("RETAINS");
                 StartComputerMatch(menu);
                 PlaceWord("ANT", 7, 7);
                 Window.OnPlayPressed();
@@ -419,20 +418,6 @@ namespace Game.Tests
                 Assert.Empty(MatchSessionManager.Instance.VsCPUSession.RecentMatches);
                 Assert.Empty(ListedCards());
             }
-        }
-
-        /// <summary>
-        /// The next match created gets the given rack for the local player, as a saved match hands
-        /// its racks back.
-        /// </summary>
-        private static void GiveRack(string letters)
-        {
-            GameSignals.Instance.SessionMatchCreated.AddListener(match =>
-            {
-                Elements.TilePool pool = new Elements.TilePool(match.Properties.Language);
-                HashSet<int> used = new HashSet<int>();
-                match.AddRackTiles(letters.Select(letter => pool.First(tile => tile.Letter == letter && used.Add(tile.Id)).Id).ToList());
-            });
         }
 
         /// <summary>
@@ -579,27 +564,10 @@ namespace Game.Tests
             for (int i = 0; i < word.Length; i++)
             {
                 Widgets.Tile tile = RackTiles().First(t => t.TileLink.Letter == word[i]);
-                Drag(tile, Window.Board, new Utils.Point(column + i, row));
+                Boot.Drag(tile, Window.Board, new Utils.Point(column + i, row));
                 Assert.True(Boot.Until(() => tile.Location == Window.Board));
                 Assert.Equal(new Utils.Point(column + i, row), tile.Position);
             }
-        }
-
-        /// <summary>
-        /// The pointer events a finger dragging the tile onto the board square sends.
-        /// </summary>
-        private static void Drag(Widgets.Tile tile, Widgets.Board board, Utils.Point square)
-        {
-            PointerEventData finger = new PointerEventData(EventSystem.current);
-            finger.position = tile.transform.position;
-            finger.pressPosition = finger.position;
-            tile.OnPointerDown(finger);
-            tile.OnBeginDrag(finger);
-            // The canvas maps world positions to screen pixels.
-            finger.position = board.transform.TransformPoint(board.CalculateSnapPosition(square));
-            tile.OnDrag(finger);
-            tile.OnPointerUp(finger);
-            tile.OnEndDrag(finger);
         }
     }
 }

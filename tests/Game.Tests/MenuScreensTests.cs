@@ -23,24 +23,11 @@ namespace Game.Tests
             get { return Singleton<MTXManager>.Instance; }
         }
 
-        private static string Localize(string id)
-        {
-            return StringManager.Instance.Localize(id);
-        }
-
         /// <summary>The handler of the view of that type once it has appeared.</summary>
         private static T Await<T>() where T : BaseViewHandler
         {
             Assert.True(Boot.Until(() => Boot.Popup<T>() != null, 10), typeof(T).Name + " did not appear");
             return Boot.Popup<T>();
-        }
-
-        /// <summary>The texts the open message popup shows (caption, message, buttons), or none.</summary>
-        private static string[] PopupTexts()
-        {
-            BaseView popup = ViewManager.Instance.GetWindow("PopupDialog");
-            return popup == null ? new string[0]
-                : popup.PrefabObject.GetComponentsInChildren<Text>(true).Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
         }
 
         /// <summary>The store from the main menu's Store tab, on the given page.</summary>
@@ -158,7 +145,7 @@ namespace Game.Tests
                 menu.OpenTab((int) MainMenuView.Tab.Profile);
                 ProfilePopupHandler profile = Await<ProfilePopupHandler>();
                 Assert.True(Boot.Until(() => profile.OnlineStats.gameObject.activeSelf && profile.OnlineStats.WinsValue.text == "1", 10));
-                Assert.Equal(Localize("EOG_LBL_PNAME_YOU_STRID"), profile.Caption.text);
+                Assert.Equal(Boot.Localize("EOG_LBL_PNAME_YOU_STRID"), profile.Caption.text);
                 Assert.Equal(new[] { "1", "0", "0", "100%" }, new[] { profile.OnlineStats.WinsValue.text, profile.OnlineStats.LossesValue.text, profile.OnlineStats.DrawsValue.text, profile.OnlineStats.LegendValue.text });
                 Assert.Equal(best.BestWord, ShownWord(profile.OnlineBestWord));
                 Assert.Equal(best.BestWordScore.ToString(), profile.Score.text);
@@ -170,14 +157,14 @@ namespace Game.Tests
                 OptionsPopupHandler options = Await<OptionsPopupHandler>();
                 options.OnHelpPressed();
                 Await<HelpPopupHandler>().OnDictionaryButtonPressed();
-                Assert.True(Boot.Until(() => PopupTexts().Length > 0, 5));
-                Assert.Equal(new[] { Localize("HLP_TXT_GMPLY_WRDLST_TTL_STRID"), Localize("HLP_TXT_GMPLY_WRDLST_MSG_STRID") }, PopupTexts().Take(2));
+                Assert.True(Boot.Until(() => Boot.PopupTexts().Length > 0, 5));
+                Assert.Equal(new[] { Boot.Localize("HLP_TXT_GMPLY_WRDLST_TTL_STRID"), Boot.Localize("HLP_TXT_GMPLY_WRDLST_MSG_STRID") }, Boot.PopupTexts().Take(2));
                 Await<PopupDlgHandler>().OnCloseButton();
                 Boot.Popup<HelpPopupHandler>().OnCloseButton();
 
                 options.OnAboutPressed();
                 AboutPopupHandler about = Await<AboutPopupHandler>();
-                Assert.StartsWith(Localize("CALVIREL_ABT_LEGAL_FREE_STRID"), about.AboutText.text);
+                Assert.StartsWith(Boot.Localize("CALVIREL_ABT_LEGAL_FREE_STRID"), about.AboutText.text);
             }
         }
 
@@ -293,8 +280,8 @@ namespace Game.Tests
 
                 // The back key asks before quitting: No goes on, Yes quits.
                 Input.QueueKeyPress(KeyCode.Escape);
-                Assert.True(Boot.Until(() => PopupTexts().Length > 0, 5));
-                Assert.Equal(new[] { Localize("ANDRD_TXT_BCKBTNCLS_TTL_STRID"), Localize("ANDRD_TXT_BCKBTNCLS_MSG_STRID") }, PopupTexts().Take(2));
+                Assert.True(Boot.Until(() => Boot.PopupTexts().Length > 0, 5));
+                Assert.Equal(new[] { Boot.Localize("ANDRD_TXT_BCKBTNCLS_TTL_STRID"), Boot.Localize("ANDRD_TXT_BCKBTNCLS_MSG_STRID") }, Boot.PopupTexts().Take(2));
                 Await<PopupDlgHandler>().OnLeftButton();
                 Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() == null, 5));
                 Assert.False(PlayerLoop.QuitRequested);
@@ -325,7 +312,7 @@ namespace Game.Tests
             Assert.Null(UnityEngine.Object.FindObjectOfType<NetworkErrorWidgetHandler>());
             menu.OpenTab((int) MainMenuView.Tab.NewGame);
             Assert.True(Boot.Until(() => UnityEngine.Object.FindObjectOfType<NetworkErrorWidgetHandler>() != null
-                && UnityEngine.Object.FindObjectOfType<NetworkErrorWidgetHandler>().WarningText.text == Localize("NET_ERROR_GAMES_NA_STRID"), 10));
+                && UnityEngine.Object.FindObjectOfType<NetworkErrorWidgetHandler>().WarningText.text == Boot.Localize("NET_ERROR_GAMES_NA_STRID"), 10));
             Assert.Null(Boot.Popup<NewGamePageHandler>());
         }
 
@@ -418,7 +405,7 @@ namespace Game.Tests
                     NimbleBridge_MTX.SetAvailableCatalogItems(null);
                 }
 
-                Assert.Equal(new[] { Localize("STOR_PP_PURCHASE_ERROR_STRID"), Localize("MTX_BILLING_IS_NOT_AVAILABLE_STRID") }, PopupTexts().Take(2));
+                Assert.Equal(new[] { Boot.Localize("STOR_PP_PURCHASE_ERROR_STRID"), Boot.Localize("MTX_BILLING_IS_NOT_AVAILABLE_STRID") }, Boot.PopupTexts().Take(2));
                 Assert.False(Store.IsInPurchaseProcess);
                 Assert.Equal(0, Store.CoinsBalance);
                 Assert.Equal(new[] { true, false }, adsDisabled);
@@ -427,7 +414,7 @@ namespace Game.Tests
                 // Restore purchases: nothing to restore.
                 store.OnClickRestorePurchases();
                 Assert.True(Boot.Until(() => store.RestorePurchasesInfoText.gameObject.activeSelf, 5));
-                Assert.Equal(Localize("STOR_PP_PURCHASE_RESTORE_EMPTY_STRID"), store.RestorePurchasesInfoText.text);
+                Assert.Equal(Boot.Localize("STOR_PP_PURCHASE_RESTORE_EMPTY_STRID"), store.RestorePurchasesInfoText.text);
 
                 // The customize page lists this build's board and tile themes, the defaults in use.
                 store.CustomizeToggle.isOn = true;

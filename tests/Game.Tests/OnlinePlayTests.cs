@@ -482,22 +482,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The pointer events a finger dragging the rack's tile with the letter onto the board
-        /// square sends.
+        /// The rack's tile with the letter dragged onto the board square.
         /// </summary>
         private static void Drag(char letter, int row, int col)
         {
             Widgets.Tile tile = RackTiles().First(t => t.TileLink.Letter == letter);
             Widgets.Board board = GameWindow.Board;
-            PointerEventData finger = new PointerEventData(EventSystem.current);
-            finger.position = tile.transform.position;
-            finger.pressPosition = finger.position;
-            tile.OnPointerDown(finger);
-            tile.OnBeginDrag(finger);
-            finger.position = board.transform.TransformPoint(board.CalculateSnapPosition(new Utils.Point(col, row)));
-            tile.OnDrag(finger);
-            tile.OnPointerUp(finger);
-            tile.OnEndDrag(finger);
+            Boot.Drag(tile, board, new Utils.Point(col, row));
             Assert.True(Boot.Until(() => tile.Location == board));
         }
 

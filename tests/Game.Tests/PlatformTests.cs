@@ -23,11 +23,6 @@ namespace Game.Tests
             get { return Singleton<MTXManager>.Instance; }
         }
 
-        private static string Localize(string id)
-        {
-            return StringManager.Instance.Localize(id);
-        }
-
         /// <summary>The game booted to the main menu with the guest signed in and its balance known.</summary>
         private static void StartSignedIn()
         {
@@ -49,14 +44,6 @@ namespace Game.Tests
         private static CoinsPackHandler[] CoinPacks(MTXStorePopupHandler store)
         {
             return store.PageCoins.GetComponentsInChildren<CoinsPackHandler>();
-        }
-
-        /// <summary>The texts the open message popup shows (caption, message, button), or none.</summary>
-        private static string[] PopupTexts()
-        {
-            BaseView popup = ViewManager.Instance.GetWindow("PopupDialog");
-            return popup == null ? new string[0]
-                : popup.PrefabObject.GetComponentsInChildren<Text>(true).Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
         }
 
         [Fact]
@@ -107,7 +94,7 @@ namespace Game.Tests
                 Assert.Equal(MTXManager.DEFAULT_PRICE_STRING, pack.PriceText.text);
                 pack.BuyCoins();
                 Boot.Frames(3);
-                Assert.Equal(new[] { Localize("STOR_MENU_TITLE_STRID"), Localize("MTX_YOU_MUST_BE_SIGNED_GOOGLE_PLAY_STRID") }, PopupTexts().Take(2));
+                Assert.Equal(new[] { Boot.Localize("STOR_MENU_TITLE_STRID"), Boot.Localize("MTX_YOU_MUST_BE_SIGNED_GOOGLE_PLAY_STRID") }, Boot.PopupTexts().Take(2));
                 Assert.False(Store.IsInPurchaseProcess);
                 Assert.Empty(adsDisabled);
             }

@@ -70,7 +70,7 @@ namespace Game.Tests
             using (Boot.StartServer())
             {
                 MainMenuHandler menu = Boot.StartAtMainMenu();
-                GiveFirstRack("RETAINS");
+                Boot.GiveRacks("RETAINS");
                 StartAGameAgainstTheComputer(menu);
                 ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
                 int hintsLeft = match.CurrentUser.BestWordLeft;
@@ -123,14 +123,14 @@ namespace Game.Tests
             using (Boot.StartServer())
             {
                 MainMenuHandler menu = Boot.StartAtMainMenu();
-                GiveFirstRack("JUKEBOX");
+                Boot.GiveRacks("JUKEBOX");
                 // The first to 75 points wins: the first word ends the game.
                 StartAGameAgainstTheComputer(menu, "Points75");
 
                 for (int i = 0; i < 7; i++)
                 {
                     Widgets.Tile tile = RackTiles().First(t => t.TileLink.Letter == "JUKEBOX"[i]);
-                    Drag(tile, GameWindow.Board, new Utils.Point(7 + i, 7));
+                    Boot.Drag(tile, GameWindow.Board, new Utils.Point(7 + i, 7));
                     Assert.True(Boot.Until(() => tile.Location == GameWindow.Board));
                 }
 
@@ -186,7 +186,7 @@ namespace Game.Tests
             {
                 Boot.StartAtMainMenu(folder, returning: false);
                 Assert.False(OnboardingManager.Instance.IsOnboardingDone);
-                GiveFirstRack("RETAINS");
+                Boot.GiveRacks("RETAINS");
 
                 // The first start opens the new-game page: the player picks a game against the
                 // computer, whose setup the tutorial fixes.
@@ -201,27 +201,27 @@ namespace Game.Tests
                     && Engine.IsMatchLoaded && Engine.Match.MatchFSM.CurrentState.Name == "playingTurn"));
                 TutorialElementsHolder hints = GameWindow.GetComponent<TutorialElementsHolder>();
                 Assert.True(Boot.Until(() => hints.CrossPainter.gameObject.activeInHierarchy));
-                Assert.Equal(Localize("OBR_TXT_WPLC_STRID"), hints.CrossTopText.text);
-                Assert.Equal(Localize("OBR_TXT_DRG_STRID"), hints.CrossBottomText.text);
+                Assert.Equal(Boot.Localize("OBR_TXT_WPLC_STRID"), hints.CrossTopText.text);
+                Assert.Equal(Boot.Localize("OBR_TXT_DRG_STRID"), hints.CrossBottomText.text);
 
                 // Dropped, the tile zooms the board in; the hint asks to zoom out, done here with
                 // the mouse wheel over the board.
                 Board board = GameWindow.Board;
                 BoardScaler scaler = board.GetComponent<BoardScaler>();
-                Drag(RackTiles().First(tile => tile.TileLink.Letter == 'A'), board, new Utils.Point(7, 7));
-                Assert.True(Boot.Until(() => hints.TopBoardLabel.text == Localize("OBR_TXT_ZM_STRID") && scaler.AtFullZoom));
+                Boot.Drag(RackTiles().First(tile => tile.TileLink.Letter == 'A'), board, new Utils.Point(7, 7));
+                Assert.True(Boot.Until(() => hints.TopBoardLabel.text == Boot.Localize("OBR_TXT_ZM_STRID") && scaler.AtFullZoom));
                 PointerEventData wheel = new PointerEventData(EventSystem.current);
                 wheel.position = board.transform.position;
                 wheel.scrollDelta = new Vector2(0, -20);
                 scaler.OnScroll(wheel);
 
                 // Then more letters, and Play once they make a word.
-                Assert.True(Boot.Until(() => hints.TopBoardLabel.text == Localize("OBR_TXT_PLCMRLTTR_STRID")));
+                Assert.True(Boot.Until(() => hints.TopBoardLabel.text == Boot.Localize("OBR_TXT_PLCMRLTTR_STRID")));
                 Assert.False(hints.CrossPainter.gameObject.activeInHierarchy);
-                Assert.Equal(Localize("OBR_TXT_TPEXCHNGE_STRID"), hints.BottomBoardLabel.text);
-                Drag(RackTiles().First(tile => tile.TileLink.Letter == 'N'), board, new Utils.Point(8, 7));
-                Assert.True(Boot.Until(() => hints.BottomBoardLabel.text == Localize("OBR_TXT_PLY_STRID")));
-                Drag(RackTiles().First(tile => tile.TileLink.Letter == 'T'), board, new Utils.Point(9, 7));
+                Assert.Equal(Boot.Localize("OBR_TXT_TPEXCHNGE_STRID"), hints.BottomBoardLabel.text);
+                Boot.Drag(RackTiles().First(tile => tile.TileLink.Letter == 'N'), board, new Utils.Point(8, 7));
+                Assert.True(Boot.Until(() => hints.BottomBoardLabel.text == Boot.Localize("OBR_TXT_PLY_STRID")));
+                Boot.Drag(RackTiles().First(tile => tile.TileLink.Letter == 'T'), board, new Utils.Point(9, 7));
                 Boot.Frames(2);
                 GameWindow.OnPlayPressed();
 
@@ -231,9 +231,9 @@ namespace Game.Tests
                 Assert.True(Boot.Until(() =>
                 {
                     SkipOpponentAnimation();
-                    computerHintShown |= hints.TopBoardLabel.text == Localize("OBR_TXT_CPT_STRID");
+                    computerHintShown |= hints.TopBoardLabel.text == Boot.Localize("OBR_TXT_CPT_STRID");
                     return Boot.Popup<TapToContinueDlgHandler>() != null
-                        && Boot.Popup<TapToContinueDlgHandler>().Message.text == Localize("OBR_LEAVE_GW_MESSAGE_STRID");
+                        && Boot.Popup<TapToContinueDlgHandler>().Message.text == Boot.Localize("OBR_LEAVE_GW_MESSAGE_STRID");
                 }));
                 Assert.True(computerHintShown);
                 Assert.Equal(new[] { "ANT" }, Engine.Moves.Where(move => move.Type == MoveType.play && move.PlayerId == MatchSessionManager.Instance.CurrentMatch.LocalUser.PlayerId)
@@ -256,19 +256,6 @@ namespace Game.Tests
                 Boot.StartGame(folder);
                 Assert.True(OnboardingManager.Instance.IsOnboardingDone);
             }
-        }
-
-        /// <summary>
-        /// The first rack of the next match, as a saved match hands its racks back.
-        /// </summary>
-        private static void GiveFirstRack(string letters)
-        {
-            GameSignals.Instance.SessionMatchCreated.AddListener(match =>
-            {
-                TilePool pool = new TilePool(match.Properties.Language);
-                HashSet<int> used = new HashSet<int>();
-                match.AddRackTiles(letters.Select(letter => pool.First(tile => tile.Letter == letter && used.Add(tile.Id)).Id).ToList());
-            });
         }
 
         /// <summary>
@@ -343,22 +330,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The pointer events a finger dragging the tile onto the board square sends.
-        /// </summary>
-        private static void Drag(Widgets.Tile tile, Board board, Utils.Point square)
-        {
-            PointerEventData finger = new PointerEventData(EventSystem.current);
-            finger.position = tile.transform.position;
-            finger.pressPosition = finger.position;
-            tile.OnPointerDown(finger);
-            tile.OnBeginDrag(finger);
-            finger.position = board.transform.TransformPoint(board.CalculateSnapPosition(square));
-            tile.OnDrag(finger);
-            tile.OnPointerUp(finger);
-            tile.OnEndDrag(finger);
-        }
-
-        /// <summary>
         /// The word typed into the dictionary's check field and the field left; the result shown.
         /// </summary>
         private static string Check(DictionaryDlgHandler dictionary, string word)
@@ -393,9 +364,5 @@ namespace Game.Tests
             return bubble != null && bubble.gameObject.activeInHierarchy ? bubble.GetComponentInChildren<Text>(true).text : null;
         }
 
-        private static string Localize(string key)
-        {
-            return StringManager.Instance.Localize(key);
-        }
     }
 }
