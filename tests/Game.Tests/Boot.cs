@@ -157,6 +157,29 @@ namespace Game.Tests
             tile.OnEndDrag(finger);
         }
 
+        /// <summary>
+        /// The game window's rack tiles, in rack order.
+        /// </summary>
+        public static List<Widgets.Tile> RackTiles()
+        {
+            Widgets.Rack rack = ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).Handler.Rack;
+            return Enumerable.Range(0, 7).SelectMany(i => rack.GetTilesAt(new Utils.Point(i, 0))).ToList();
+        }
+
+        /// <summary>
+        /// Presses Skip while the game window shows a skippable animation, as an impatient player
+        /// does; always true, to be chained in a wait.
+        /// </summary>
+        public static bool SkipAnimation()
+        {
+            if (GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation)
+            {
+                ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).Handler.OnSkipPressed();
+            }
+
+            return true;
+        }
+
         /// <summary>The texts the open message popup shows (caption, message, buttons), or none.</summary>
         public static string[] PopupTexts()
         {

@@ -72,7 +72,7 @@ namespace Game.Tests
 
                 PlayerBackScript mine = cards.Single(card => card.PlayerIndex == match.LocalUser.Index);
                 PlayerBackScript computer = cards.Single(card => card != mine);
-                Assert.True(Boot.Until(() => SkipAnimations() && Engine.Moves.Count > 0 && mine.UserScore == Engine.Moves[0].GetMoveScore()));
+                Assert.True(Boot.Until(() => Boot.SkipAnimation() && Engine.Moves.Count > 0 && mine.UserScore == Engine.Moves[0].GetMoveScore()));
                 Assert.Equal(MoveType.play, Engine.Moves[0].Type);
                 Assert.Equal("ANT", Engine.Moves[0].PlayedWord.ToString());
                 Assert.Equal(new[] { 'A', 'N', 'T' }, Enumerable.Range(7, 3).Select(x => Engine.Board.GetTileProxy(new Utils.Point(x, 7)).Letter));
@@ -86,7 +86,7 @@ namespace Game.Tests
                 Assert.Equal(reply.Type == MoveType.play ? reply.GetMoveScore() : 0, computerUser.Points);
                 Assert.Equal(computerUser.Points, computer.UserScore);
                 Assert.Equal(Engine.Moves[0].GetMoveScore(), mine.UserScore);
-                Assert.Equal(7, RackTiles().Count);
+                Assert.Equal(7, Boot.RackTiles().Count);
                 Assert.Equal(Engine.TilesLeft.ToString(), BagText());
                 Assert.Equal(bag - 3 - TilesDrawn(reply), GameWindow.BagCount);
             }
@@ -104,17 +104,17 @@ namespace Game.Tests
 
                 // Shuffle: the same tiles, in the rack's new order (a shuffle may keep the old
                 // one, so the player presses again).
-                List<int> before = RackTiles().Select(tile => tile.TileLink.Id).ToList();
-                for (int press = 0; press < 3 && RackTiles().Select(tile => tile.TileLink.Id).SequenceEqual(before); press++)
+                List<int> before = Boot.RackTiles().Select(tile => tile.TileLink.Id).ToList();
+                for (int press = 0; press < 3 && Boot.RackTiles().Select(tile => tile.TileLink.Id).SequenceEqual(before); press++)
                 {
                     Window.OnShufflePressed();
                     Boot.Frames(2);
                 }
 
                 Elements.Rack rack = Engine.Match.MatchData.GetPlayer(Engine.Match.MatchData.CurrentLocalPlayerId).Rack;
-                Assert.NotEqual(before, RackTiles().Select(tile => tile.TileLink.Id));
-                Assert.Equal(before.OrderBy(id => id), RackTiles().Select(tile => tile.TileLink.Id).OrderBy(id => id));
-                Assert.Equal(Enumerable.Range(0, 7).Select(i => rack.GetTileAtPosition(i).Id), RackTiles().Select(tile => tile.TileLink.Id));
+                Assert.NotEqual(before, Boot.RackTiles().Select(tile => tile.TileLink.Id));
+                Assert.Equal(before.OrderBy(id => id), Boot.RackTiles().Select(tile => tile.TileLink.Id).OrderBy(id => id));
+                Assert.Equal(Enumerable.Range(0, 7).Select(i => rack.GetTileAtPosition(i).Id), Boot.RackTiles().Select(tile => tile.TileLink.Id));
 
                 // T, N, R on the centre row is no word: Play shows the error, and nothing is
                 // scored.
@@ -130,14 +130,14 @@ namespace Game.Tests
                 Assert.Empty(Engine.Moves);
                 Assert.True(Engine.Match.MatchData.IsCurrentPlayerLocal);
                 Assert.All(Window.PlayerPlaceholder.PlayerBacks, card => Assert.Equal(0, card.UserScore));
-                Assert.Equal(4, RackTiles().Count);
+                Assert.Equal(4, Boot.RackTiles().Count);
                 Assert.Equal(3, Window.Board.GetPlayData().Count);
 
                 // Recall brings the three tiles back from the board.
                 Window.OnRecallPressed();
-                Assert.True(Boot.Until(() => RackTiles().Count == 7));
+                Assert.True(Boot.Until(() => Boot.RackTiles().Count == 7));
                 Assert.Empty(Window.Board.GetPlayData());
-                Assert.Equal(before.OrderBy(id => id), RackTiles().Select(tile => tile.TileLink.Id).OrderBy(id => id));
+                Assert.Equal(before.OrderBy(id => id), Boot.RackTiles().Select(tile => tile.TileLink.Id).OrderBy(id => id));
                 Assert.Null(Engine.Board.GetTileProxy(new Utils.Point(7, 7)));
             }
         }
@@ -194,8 +194,8 @@ namespace Game.Tests
                 WaitForTurn(4);
                 Assert.Equal(MoveType.exchange, Engine.Moves[2].Type);
                 Assert.Equal(points, match.LocalUser.Points);
-                Assert.Equal(7, RackTiles().Count);
-                Assert.Empty(RackTiles().Select(tile => tile.TileLink.Id).Intersect(shelved.Select(tile => tile.TileLink.Id)));
+                Assert.Equal(7, Boot.RackTiles().Count);
+                Assert.Empty(Boot.RackTiles().Select(tile => tile.TileLink.Id).Intersect(shelved.Select(tile => tile.TileLink.Id)));
                 Assert.Equal(bag - TilesDrawn(Engine.Moves[3]), GameWindow.BagCount);
 
                 // Pass: the turn goes to the computer with nothing scored.
@@ -227,7 +227,7 @@ namespace Game.Tests
                 setup.DifficultyComboBox.SelectedIndex = 3;
                 setup.transform.Find("TeacherGroup/Switch").GetComponent<Slider>().value = 0;
                 setup.OnPlayPressed();
-                Assert.True(Run(() => AwaitingInput() && RackTiles().Count == 7));
+                Assert.True(Run(() => AwaitingInput() && Boot.RackTiles().Count == 7));
                 ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
                 Assert.Equal(4, match.UsersCount);
                 Assert.All(match.Users.Where(user => user.IsAI), user => Assert.Equal(PlayerType.playerTypeAIStart + 3, user.PlayerType));
@@ -239,7 +239,7 @@ namespace Game.Tests
                     Assert.True(Engine.TilesLeft > 0);
                     int moves = Engine.Moves.Count;
                     Window.OnPassPressed();
-                    Assert.True(Run(() => SkipAnimations() && (TurnBegan(moves + 4) || Boot.Popup<TilesLeftPopupHandler>() != null || Engine.HasGameEnded)));
+                    Assert.True(Run(() => Boot.SkipAnimation() && (TurnBegan(moves + 4) || Boot.Popup<TilesLeftPopupHandler>() != null || Engine.HasGameEnded)));
                     Assert.False(Engine.HasGameEnded);
                 }
 
@@ -257,11 +257,11 @@ namespace Game.Tests
                 while (!Engine.HasGameEnded)
                 {
                     Boot.Popup<TilesLeftPopupHandler>().OnCloseButton();
-                    Assert.True(Run(() => SkipAnimations() && (TurnBegan(Engine.Moves.Count) || Engine.HasGameEnded)));
+                    Assert.True(Run(() => Boot.SkipAnimation() && (TurnBegan(Engine.Moves.Count) || Engine.HasGameEnded)));
                     if (!Engine.HasGameEnded)
                     {
                         Window.OnPassPressed();
-                        Assert.True(Run(() => SkipAnimations() && (Boot.Popup<TilesLeftPopupHandler>() != null || Engine.HasGameEnded)));
+                        Assert.True(Run(() => Boot.SkipAnimation() && (Boot.Popup<TilesLeftPopupHandler>() != null || Engine.HasGameEnded)));
                     }
                 }
 
@@ -283,7 +283,7 @@ namespace Game.Tests
                 // Rematch: a new match between the same players, from nought.
                 endOfGame.OnRematch();
                 endOfGame.OnCloseAnimFinished();
-                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch != match && AwaitingInput() && RackTiles().Count == 7));
+                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch != match && AwaitingInput() && Boot.RackTiles().Count == 7));
                 ScrabbleMatch rematch = MatchSessionManager.Instance.CurrentMatch;
                 Assert.Equal(match.Properties.PlayerNames, rematch.Properties.PlayerNames);
                 Assert.Empty(Engine.Moves);
@@ -331,7 +331,7 @@ namespace Game.Tests
                 for (int turn = 0; turn <= 4; turn++)
                 {
                     int player = turn % 4;
-                    Assert.True(Run(() => SkipAnimations() && Boot.Popup<PopupDlgHandler>() != null));
+                    Assert.True(Run(() => Boot.SkipAnimation() && Boot.Popup<PopupDlgHandler>() != null));
                     PopupDlgHandler notice = Boot.Popup<PopupDlgHandler>();
                     Assert.Equal("Pass the device to " + names[player] + ".", PopupText(notice));
                     Assert.False(Window.Rack.gameObject.activeSelf);
@@ -341,7 +341,7 @@ namespace Game.Tests
                     Assert.True(Window.Rack.gameObject.activeSelf);
                     Assert.Equal(match.Users[player].PlayerId, Engine.CurrentPlayerId);
                     Elements.Rack rack = Engine.Match.MatchData.GetPlayer(match.Users[player].PlayerId).Rack;
-                    Assert.Equal(Enumerable.Range(0, 7).Select(i => rack.GetTileAtPosition(i).Id), RackTiles().Select(tile => tile.TileLink.Id));
+                    Assert.Equal(Enumerable.Range(0, 7).Select(i => rack.GetTileAtPosition(i).Id), Boot.RackTiles().Select(tile => tile.TileLink.Id));
                     if (turn == 0)
                     {
                         Assert.Equal("RETAINS", RackLetters());
@@ -391,7 +391,7 @@ namespace Game.Tests
 
                 // A tap on it resumes the match as it was left.
                 card.OnClick();
-                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch == match && AwaitingInput() && RackTiles().Count == 7));
+                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch == match && AwaitingInput() && Boot.RackTiles().Count == 7));
                 Assert.Equal(board, BoardLetters());
                 Assert.Equal(rack, RackLetters());
                 Assert.Equal(scores, Window.PlayerPlaceholder.PlayerBacks.OrderBy(c => c.PlayerIndex).Select(c => c.UserScore));
@@ -466,7 +466,7 @@ namespace Game.Tests
         {
             Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("GetReady") != null && GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
             ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
-            Assert.True(Boot.Until(() => AwaitingInput() && RackTiles().Count == 7));
+            Assert.True(Boot.Until(() => AwaitingInput() && Boot.RackTiles().Count == 7));
         }
 
         /// <summary>
@@ -485,7 +485,7 @@ namespace Game.Tests
         /// </summary>
         private void WaitForTurn(int moves)
         {
-            Assert.True(Run(() => SkipAnimations() && TurnBegan(moves)));
+            Assert.True(Run(() => Boot.SkipAnimation() && TurnBegan(moves)));
         }
 
         /// <summary>
@@ -519,20 +519,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Presses Skip while an animation may be skipped, as an impatient player does; always
-        /// true, to be chained in a wait.
-        /// </summary>
-        private static bool SkipAnimations()
-        {
-            if (GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation)
-            {
-                Window.OnSkipPressed();
-            }
-
-            return true;
-        }
-
-        /// <summary>
         /// The tiles a move took from the bag: those a word laid down (an exchange puts back as
         /// many as it takes).
         /// </summary>
@@ -541,14 +527,9 @@ namespace Game.Tests
             return move.Type == MoveType.play ? move.PlayDataList.Count : 0;
         }
 
-        private static List<Widgets.Tile> RackTiles()
-        {
-            return Enumerable.Range(0, 7).SelectMany(i => Window.Rack.GetTilesAt(new Utils.Point(i, 0))).ToList();
-        }
-
         private static string RackLetters()
         {
-            return new string(RackTiles().Select(tile => tile.TileLink.Letter).ToArray());
+            return new string(Boot.RackTiles().Select(tile => tile.TileLink.Letter).ToArray());
         }
 
         private static string BagText()
@@ -563,7 +544,7 @@ namespace Game.Tests
         {
             for (int i = 0; i < word.Length; i++)
             {
-                Widgets.Tile tile = RackTiles().First(t => t.TileLink.Letter == word[i]);
+                Widgets.Tile tile = Boot.RackTiles().First(t => t.TileLink.Letter == word[i]);
                 Boot.Drag(tile, Window.Board, new Utils.Point(column + i, row));
                 Assert.True(Boot.Until(() => tile.Location == Window.Board));
                 Assert.Equal(new Utils.Point(column + i, row), tile.Position);

@@ -233,7 +233,7 @@ namespace Game.Tests
         private static bool IsPlayersTurn(int moves)
         {
             Engine.EngineAPI engine = Engine.EngineAPI.Instance;
-            SkipAnimation();
+            Boot.SkipAnimation();
             return engine.Moves.Count == moves && engine.CurrentPlayerIndex == 0 && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"
                 && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput;
         }
@@ -244,19 +244,8 @@ namespace Game.Tests
         /// </summary>
         private static DoYouLoveAppPopupHandler AwaitPrompt()
         {
-            Assert.True(Boot.Until(() => SkipAnimation() && Boot.Popup<DoYouLoveAppPopupHandler>() != null, 10), "the prompt did not appear");
+            Assert.True(Boot.Until(() => Boot.SkipAnimation() && Boot.Popup<DoYouLoveAppPopupHandler>() != null, 10), "the prompt did not appear");
             return Boot.Popup<DoYouLoveAppPopupHandler>();
-        }
-
-        /// <summary>Presses Skip while the game window shows a skippable animation; always true.</summary>
-        private static bool SkipAnimation()
-        {
-            if (GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation)
-            {
-                ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).Handler.OnSkipPressed();
-            }
-
-            return true;
         }
 
         /// <summary>The player's Pass once the player's turn has begun after the given number of moves.</summary>

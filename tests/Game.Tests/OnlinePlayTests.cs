@@ -115,7 +115,7 @@ namespace Game.Tests
                 Assert.Equal("AWAITING_USERS", random.State);
                 Assert.Equal("PUBLIC", random.Access);
                 Assert.Equal(new[] { _me }, random.Seats.Select(s => s.UserId));
-                Assert.Equal(7, RackTiles().Count);
+                Assert.Equal(7, Boot.RackTiles().Count);
             }
         }
 
@@ -208,7 +208,7 @@ namespace Game.Tests
                 // The opponent passes, the guest passes, and then resigns.
                 OpponentPlays("SKIP_TURN", null);
                 Assert.True(AwaitMyTurn(7));
-                Assert.Equal(server.State.GetMatch(matchId).Seat(_me).Rack.OrderBy(id => id), RackTiles().Select(tile => tile.TileLink.Id).OrderBy(id => id));
+                Assert.Equal(server.State.GetMatch(matchId).Seat(_me).Rack.OrderBy(id => id), Boot.RackTiles().Select(tile => tile.TileLink.Id).OrderBy(id => id));
                 GameWindow.OnPassPressed();
                 Assert.True(Boot.Until(() => server.State.GetMatch(matchId).Plays.Count == 8 && GameWindowState.Instance.CurrentState == GameWindowState.State.TheirTurn_AwaitingInput && Settled(), 15));
                 Assert.Equal("SKIP_TURN", server.State.GetMatch(matchId).Plays.Last().Type);
@@ -476,17 +476,12 @@ namespace Game.Tests
             return tileIds.Select((id, i) => new PlacedTile { Row = across ? row : row + i, Col = across ? col + i : col, TileId = id }).ToList();
         }
 
-        private static List<Widgets.Tile> RackTiles()
-        {
-            return Enumerable.Range(0, 7).SelectMany(i => GameWindow.Rack.GetTilesAt(new Utils.Point(i, 0))).ToList();
-        }
-
         /// <summary>
         /// The rack's tile with the letter dragged onto the board square.
         /// </summary>
         private static void Drag(char letter, int row, int col)
         {
-            Widgets.Tile tile = RackTiles().First(t => t.TileLink.Letter == letter);
+            Widgets.Tile tile = Boot.RackTiles().First(t => t.TileLink.Letter == letter);
             Widgets.Board board = GameWindow.Board;
             Boot.Drag(tile, board, new Utils.Point(col, row));
             Assert.True(Boot.Until(() => tile.Location == board));

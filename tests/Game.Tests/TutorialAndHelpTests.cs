@@ -129,7 +129,7 @@ namespace Game.Tests
 
                 for (int i = 0; i < 7; i++)
                 {
-                    Widgets.Tile tile = RackTiles().First(t => t.TileLink.Letter == "JUKEBOX"[i]);
+                    Widgets.Tile tile = Boot.RackTiles().First(t => t.TileLink.Letter == "JUKEBOX"[i]);
                     Boot.Drag(tile, GameWindow.Board, new Utils.Point(7 + i, 7));
                     Assert.True(Boot.Until(() => tile.Location == GameWindow.Board));
                 }
@@ -208,7 +208,7 @@ namespace Game.Tests
                 // the mouse wheel over the board.
                 Board board = GameWindow.Board;
                 BoardScaler scaler = board.GetComponent<BoardScaler>();
-                Boot.Drag(RackTiles().First(tile => tile.TileLink.Letter == 'A'), board, new Utils.Point(7, 7));
+                Boot.Drag(Boot.RackTiles().First(tile => tile.TileLink.Letter == 'A'), board, new Utils.Point(7, 7));
                 Assert.True(Boot.Until(() => hints.TopBoardLabel.text == Boot.Localize("OBR_TXT_ZM_STRID") && scaler.AtFullZoom));
                 PointerEventData wheel = new PointerEventData(EventSystem.current);
                 wheel.position = board.transform.position;
@@ -219,9 +219,9 @@ namespace Game.Tests
                 Assert.True(Boot.Until(() => hints.TopBoardLabel.text == Boot.Localize("OBR_TXT_PLCMRLTTR_STRID")));
                 Assert.False(hints.CrossPainter.gameObject.activeInHierarchy);
                 Assert.Equal(Boot.Localize("OBR_TXT_TPEXCHNGE_STRID"), hints.BottomBoardLabel.text);
-                Boot.Drag(RackTiles().First(tile => tile.TileLink.Letter == 'N'), board, new Utils.Point(8, 7));
+                Boot.Drag(Boot.RackTiles().First(tile => tile.TileLink.Letter == 'N'), board, new Utils.Point(8, 7));
                 Assert.True(Boot.Until(() => hints.BottomBoardLabel.text == Boot.Localize("OBR_TXT_PLY_STRID")));
-                Boot.Drag(RackTiles().First(tile => tile.TileLink.Letter == 'T'), board, new Utils.Point(9, 7));
+                Boot.Drag(Boot.RackTiles().First(tile => tile.TileLink.Letter == 'T'), board, new Utils.Point(9, 7));
                 Boot.Frames(2);
                 GameWindow.OnPlayPressed();
 
@@ -293,7 +293,7 @@ namespace Game.Tests
             Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("GetReady") != null && GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
             ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
             Assert.True(Boot.Until(() => GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput
-                && Engine.Match.MatchFSM.CurrentState.Name == "playingTurn" && RackTiles().Count == 7));
+                && Engine.Match.MatchFSM.CurrentState.Name == "playingTurn" && Boot.RackTiles().Count == 7));
             Assert.True(MatchSessionManager.Instance.CurrentMatch.Properties.IsTeacherEnabled);
         }
 
@@ -322,11 +322,6 @@ namespace Game.Tests
             {
                 GameWindow.OnSkipPressed();
             }
-        }
-
-        private static List<Widgets.Tile> RackTiles()
-        {
-            return Enumerable.Range(0, 7).SelectMany(i => GameWindow.Rack.GetTilesAt(new Utils.Point(i, 0))).ToList();
         }
 
         /// <summary>
