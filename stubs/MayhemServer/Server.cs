@@ -133,9 +133,9 @@ namespace MayhemServer
 						lock (State.Sync)
 						{
 							string[] parts = request.Url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-							if (parts.Length == 3 && parts[0] == "users" && parts[2] == "token")
+							if (parts.Length >= 3 && parts[parts.Length - 3] == "users" && parts[parts.Length - 1] == "token")
 							{
-								State.RestoreUser(parts[1], request.Headers["mh_device_id"]);
+								State.RestoreUser(parts[parts.Length - 2], request.Headers["mh_device_id"]);
 							}
 							reply = Route(request.HttpMethod, request.Url.AbsolutePath, request.QueryString, body, request.Headers["mh_session_key"]);
 						}
