@@ -21,6 +21,7 @@ public class MEIntroDlgView : ModalView
             return "MastersEdition/MEIntroDialog";
         }
     }
+    public override string ParentName => "AllPanels/LeftPanel/DialogContainer";
 
     /// <summary>
     /// Posts the signal that opens the landing page window; this view does not close itself.

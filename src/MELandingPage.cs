@@ -17,4 +17,5 @@ public class MELandingPageView : ModalView
             return "MastersEdition/MELandingPage";
         }
     }
+    public override string ParentName => "AllPanels/LeftPanel/DialogContainer";
 }

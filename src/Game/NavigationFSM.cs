@@ -23,6 +23,7 @@ namespace Game
         {
             _mainMenu = new State(MainMenuEnter, null);
             var meIntroWindow = new State(MEIntroWindowEnter, null);
+            var meLandingPageWindow = new State(MELandingPageWindowEnter, null);
             var randomMatchWindow = new State(RandomMatchWindowEnter, null);
             var playWithFriend = new State(PlayWithFriendsEnter, null);
 
@@ -52,6 +53,10 @@ namespace Game
             
             this.AddTransition(meIntroWindow, _mainMenu, signals.Back);
             this.AddTransition(meIntroWindow, _mainMenu, signals.BackKey);
+            this.AddTransition(meIntroWindow, meLandingPageWindow, signals.MELandingPageWindow);
+
+            this.AddTransition(meLandingPageWindow, _mainMenu, signals.Back);
+            this.AddTransition(meLandingPageWindow, _mainMenu, signals.BackKey);
 
         }
 
@@ -98,6 +103,11 @@ namespace Game
             if(ViewManager.Instance.AdvertismentManager != null)
                 ViewManager.Instance.AdvertismentManager.ShowInterstitial();
             Singleton<NavigationManager>.Instance.TransitToWindow<MEIntroDlgView>();
+        }
+
+        private void MELandingPageWindowEnter()
+        {
+            Singleton<NavigationManager>.Instance.TransitToWindow<MELandingPageView>();
         }
     }
 }

@@ -267,6 +267,16 @@ namespace Game.Tests
                 Boot.StartAtMainMenu(folder);
                 Assert.True(Singleton<LegalAgreementManager>.Instance.HasAcceptedTerms());
 
+                // The Masters Edition tab's intro closes on Back; its Enter opens the landing page
+                // in its place, which the back key leaves for the main menu.
+                ((MainMenuView) ViewManager.Instance.GetWindow("MainMenu")).Handler.OpenTab((int) MainMenuView.Tab.MastersEdition);
+                Await<MEIntroDlgHandler>().OnBack();
+                Assert.True(Boot.Until(() => Boot.Popup<MEIntroDlgHandler>() == null, 5));
+                ((MainMenuView) ViewManager.Instance.GetWindow("MainMenu")).Handler.OpenTab((int) MainMenuView.Tab.MastersEdition);
+                Await<MEIntroDlgHandler>().OnEnterPressed();
+                Await<MELandingPageHandler>();
+                Assert.Null(Boot.Popup<MEIntroDlgHandler>());
+
                 // The back key asks before quitting: No goes on, Yes quits.
                 Input.QueueKeyPress(KeyCode.Escape);
                 Assert.True(Boot.Until(() => Boot.PopupTexts().Length > 0, 5));
@@ -274,6 +284,7 @@ namespace Game.Tests
                 Await<PopupDlgHandler>().OnLeftButton();
                 Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() == null, 5));
                 Assert.False(PlayerLoop.QuitRequested);
+                Assert.Null(Boot.Popup<MELandingPageHandler>());
                 Input.QueueKeyPress(KeyCode.Escape);
                 PopupDlgHandler quit = Await<PopupDlgHandler>();
                 // Tapped within a frame, as a touch is: the quit comes at the frame's end.
