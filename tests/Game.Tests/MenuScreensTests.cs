@@ -354,6 +354,16 @@ namespace Game.Tests
                 FallEventHandler widget = UnityEngine.Object.FindObjectOfType<FallEventHandler>();
                 Assert.True(Boot.Until(() => widget.CountDownPlaceHolder.activeSelf, 10));
                 Assert.True(Events_Manager.Instance.FallEvent.IsEventRunning);
+
+                // The event's how-to-play guide, from the board's event button, captions each of its
+                // four cards.
+                ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).Handler.OnEventChallengeButtonPressed();
+                HowToPlayEventHandler guide = Await<HowToPlayEventHandler>();
+                Assert.Equal("Event howto caption card1", guide.RegCardCaption.text);
+                guide.OnNextButtonPressed();
+                guide.OnNextButtonPressed();
+                guide.OnNextButtonPressed();
+                Assert.Equal("Event howto caption card4", guide.RegCardCaption.text);
             }
         }
 
