@@ -165,6 +165,16 @@ namespace Game.Tests
                 options.OnAboutPressed();
                 AboutPopupHandler about = Await<AboutPopupHandler>();
                 Assert.StartsWith(Boot.Localize("CALVIREL_ABT_LEGAL_FREE_STRID"), about.AboutText.text);
+
+                // The user agreement, privacy and terms buttons open their links.
+                List<string> opened = new List<string>();
+                Application.LogCallback heard = (message, trace, type) => opened.Add(message);
+                Application.logMessageReceived += heard;
+                options.OnUAPressed();
+                options.OnPACPressed();
+                options.OnTOSPressed();
+                Application.logMessageReceived -= heard;
+                Assert.Equal(new[] { "user-agreement", "privacy", "terms" }.Select(page => "Application.OpenURL: https://support.example/" + page), opened);
             }
         }
 
