@@ -61,6 +61,12 @@ namespace RemoteConstants
 		public RemoteConstantsManager()
 		{
 			ForcedUpdateVersion = "0.0.0";
+			UpdateInterstitialShow = false;
+			UpdateInterstitialImageURL = string.Empty;
+			UpdateInterstitialUpdateLink = string.Empty;
+			UpdateInterstitialClosable = true;
+			UpdateInterstitialPeriod = 0;
+			UpdateMinimalVersionNotToShowInterstitial = "0.0.0";
 			CatalogVersion = 0;
 			AdsEnabled = true;
 			BestWord_Enabled = false;
@@ -97,6 +103,23 @@ namespace RemoteConstants
 		/// Lowest app version ("major.minor.build") allowed to run; "0.0.0" asks for no update.
 		/// </summary>
 		public string ForcedUpdateVersion { get; private set; }
+
+		/// <summary>
+		/// The proposal to update: shown while on and the app's version is below
+		/// UpdateMinimalVersionNotToShowInterstitial, at most once per UpdateInterstitialPeriod
+		/// minutes; its image, the link a tap opens, and whether it can be closed.
+		/// </summary>
+		public bool UpdateInterstitialShow { get; private set; }
+
+		public string UpdateInterstitialImageURL { get; private set; }
+
+		public string UpdateInterstitialUpdateLink { get; private set; }
+
+		public bool UpdateInterstitialClosable { get; private set; }
+
+		public int UpdateInterstitialPeriod { get; private set; }
+
+		public string UpdateMinimalVersionNotToShowInterstitial { get; private set; }
 
 		public int CatalogVersion { get; private set; }
 
@@ -196,6 +219,12 @@ namespace RemoteConstants
 			}
 
 			ForcedUpdateVersion = Read(json, Fields.RC_FIELD_FORCED_UPDATE_VERSION, ForcedUpdateVersion);
+			UpdateInterstitialShow = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_SHOW, UpdateInterstitialShow);
+			UpdateInterstitialImageURL = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_IMAGE_URL, UpdateInterstitialImageURL);
+			UpdateInterstitialUpdateLink = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_UPDATE_LINK, UpdateInterstitialUpdateLink);
+			UpdateInterstitialClosable = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_CLOSABLE, UpdateInterstitialClosable);
+			UpdateInterstitialPeriod = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_PERIOD, UpdateInterstitialPeriod);
+			UpdateMinimalVersionNotToShowInterstitial = Read(json, Fields.RC_FIELD_UPDATE_MINIMAL_VERSION_NOT_TO_SHOW_INTERSTITIAL, UpdateMinimalVersionNotToShowInterstitial);
 			CatalogVersion = Read(json, Fields.RC_FIELD_CATALOG_VERSION, CatalogVersion);
 			AdsEnabled = Read(json, Fields.RC_FIELD_ADS_ENABLED, AdsEnabled);
 			BestWord_Enabled = Read(json, Fields.RC_FIELD_BESTWORD_ENABLED, BestWord_Enabled);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using cyteria.bellevo.framework;
 using Engine;
@@ -80,6 +81,58 @@ namespace Game.Tests
                 Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
                 ((MainMenuView) ViewManager.Instance.GetWindow("MainMenu")).Handler.OpenTab((int) MainMenuView.Tab.NewGame);
                 Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
+            }
+        }
+
+        [Fact]
+        public void RemoteSettingsProposeAnUpdateBeforeTheMainMenuOncePerPeriodToAnOlderAppOnly()
+        {
+            string folder = Boot.NewPersistentFolder();
+            string proposal = "{ \"update.interstitial.show\": true, \"update.interstitial.imageURL\": \"https://catalog.example/update.png\", "
+                + "\"update.interstitial.updatelink\": \"https://update.example/app\", \"update.interstitial.closable\": true, "
+                + "\"update.interstitial.period\": 60, \"update.version\": \"VERSION\" }";
+            List<string> opened = new List<string>();
+            Application.LogCallback heard = (message, trace, type) =>
+            {
+                if (message.StartsWith("Application.OpenURL: "))
+                {
+                    opened.Add(message.Substring("Application.OpenURL: ".Length));
+                }
+            };
+
+            using (MayhemServer.Server server = Boot.StartServer())
+            {
+                // The app's own version (5.20.0.508) is past the proposal: the boot goes on.
+                server.Files["constants/remote_constants.json"] = proposal.Replace("VERSION", "5.20.0.508");
+                Boot.StartGame(folder);
+                Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
+                Assert.Null(Object.FindObjectOfType<UpdateProposalHandler>());
+
+                // A newer version is proposed before the main menu: a tap opens the link, and
+                // closing the proposal goes on to the main menu.
+                server.Files["constants/remote_constants.json"] = proposal.Replace("VERSION", "5.21");
+                Boot.Start(folder);
+                Application.logMessageReceived += heard;
+
+                try
+                {
+                    Assert.True(Boot.Until(() => Boot.Popup<UpdateProposalHandler>() != null));
+                    Assert.Null(ViewManager.Instance.GetWindow("MainMenu"));
+                    Boot.Popup<UpdateProposalHandler>().OnClick();
+                    Assert.Equal("https://update.example/app", Assert.Single(opened));
+                }
+                finally
+                {
+                    Application.logMessageReceived -= heard;
+                }
+
+                Boot.Popup<UpdateProposalHandler>().OnCloseClicked();
+                Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
+
+                // A start within the period proposes nothing.
+                Boot.StartGame(folder);
+                Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
+                Assert.Null(Object.FindObjectOfType<UpdateProposalHandler>());
             }
         }
     }
