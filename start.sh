@@ -10,5 +10,5 @@ SERVER=$!
 trap 'kill $SERVER 2> /dev/null' EXIT
 until (echo > "/dev/tcp/127.0.0.1/$PORT") 2> /dev/null; do sleep 0.2; done
 export MAYHEM_SERVER_URL="http://127.0.0.1:$PORT/kwyjibo/"
-export UNITY_URL_MAP="https://catalog.example/=http://127.0.0.1:$PORT/"
+export UNITY_URL_MAP="https://catalog.example/=http://127.0.0.1:$PORT/;https://assets.example/=http://127.0.0.1:$PORT/"
 dotnet player/bin/Debug/net10.0/Player.dll "$@"

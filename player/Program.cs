@@ -46,6 +46,9 @@ public static class Program
     /// </summary>
     public static GameObject CreateScene()
     {
+        // The Unity player's runtime (Mono) carries the legacy code pages, e.g. IBM437 that the
+        // zip library reads entry names in; .NET has them once registered.
+        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
         new GameObject("_Systems");
         new GameObject("EventSystem", typeof(EventSystem), typeof(SingleTouchInputModule));
         GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));

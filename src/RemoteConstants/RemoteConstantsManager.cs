@@ -58,6 +58,21 @@ namespace RemoteConstants
 			{ Speed.speedTimerFastest, "GSCTM_TXT_TMGAME_FASTEST" },
 		};
 
+		/// <summary>
+		/// The remote key of each dictionary's version.
+		/// </summary>
+		private static readonly Dictionary<DictionariesUpdater.Dicts, string> _dictionaryVersionFields = new Dictionary<DictionariesUpdater.Dicts, string>
+		{
+			{ DictionariesUpdater.Dicts.Collins, Fields.RC_FIELD_DICTIONARY_VERSION_EN_COLLINS },
+			{ DictionariesUpdater.Dicts.TWL, Fields.RC_FIELD_DICTIONARY_VERSION_EN_TWL },
+			{ DictionariesUpdater.Dicts.Merriam_Webster, Fields.RC_FIELD_DICTIONARY_VERSION_EN_MERRIAM_WEBSTER },
+			{ DictionariesUpdater.Dicts.French, Fields.RC_FIELD_DICTIONARY_VERSION_FR },
+			{ DictionariesUpdater.Dicts.Spanish, Fields.RC_FIELD_DICTIONARY_VERSION_SP },
+			{ DictionariesUpdater.Dicts.Italian, Fields.RC_FIELD_DICTIONARY_VERSION_IT },
+			{ DictionariesUpdater.Dicts.German, Fields.RC_FIELD_DICTIONARY_VERSION_DE },
+			{ DictionariesUpdater.Dicts.Portuguese, Fields.RC_FIELD_DICTIONARY_VERSION_PT },
+		};
+
 		public RemoteConstantsManager()
 		{
 			ForcedUpdateVersion = "0.0.0";
@@ -147,7 +162,8 @@ namespace RemoteConstants
 		public bool DictionariesUpdatingFeatureEnabled { get; private set; }
 
 		/// <summary>
-		/// Dictionary versions on the server; empty, so no dictionary counts as outdated.
+		/// Dictionary versions on the server, for the dictionaries the remote values name; none
+		/// until they arrive, so no dictionary counts as outdated.
 		/// </summary>
 		public Dictionary<DictionariesUpdater.Dicts, int> DictionaryVersionArray { get; private set; }
 
@@ -262,6 +278,15 @@ namespace RemoteConstants
 					names.Add(name.Value);
 				}
 				_scrabbleEvents = names.ToArray();
+			}
+
+			foreach (KeyValuePair<DictionariesUpdater.Dicts, string> field in _dictionaryVersionFields)
+			{
+				JSONNode version = json[field.Value];
+				if (version != null)
+				{
+					DictionaryVersionArray[field.Key] = version.AsInt;
+				}
 			}
 
 			RemoteConstantsReceived = true;

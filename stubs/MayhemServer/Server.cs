@@ -39,10 +39,10 @@ namespace MayhemServer
 		public string StaticRoot { get; set; }
 
 		/// <summary>
-		/// Files published by the caller (e.g. a test): path as in the static folder -> text; a GET for
-		/// one is answered before the static folder.
+		/// Files published by the caller (e.g. a test): path as in the static folder -> text, or bytes
+		/// (e.g. an archive); a GET for one is answered before the static folder.
 		/// </summary>
-		public ConcurrentDictionary<string, string> Files { get; } = new ConcurrentDictionary<string, string>();
+		public ConcurrentDictionary<string, object> Files { get; } = new ConcurrentDictionary<string, object>();
 
 		/// <summary>Base URL without trailing slash, e.g. http://127.0.0.1:18080; null while stopped.</summary>
 		public string BaseUrl { get; private set; }
@@ -126,9 +126,10 @@ namespace MayhemServer
 				try
 				{
 					// A published or static file answers a GET first (e.g. the store catalog).
-					string reply = Published(request.HttpMethod, request.Url.AbsolutePath);
-					string file = reply == null ? StaticFile(request.HttpMethod, request.Url.AbsolutePath) : null;
-					if (reply == null && file == null)
+					object published = Published(request.HttpMethod, request.Url.AbsolutePath);
+					string reply = published as string;
+					string file = published == null ? StaticFile(request.HttpMethod, request.Url.AbsolutePath) : null;
+					if (published == null && file == null)
 					{
 						lock (State.Sync)
 						{
@@ -140,7 +141,12 @@ namespace MayhemServer
 							reply = Route(request.HttpMethod, request.Url.AbsolutePath, request.QueryString, body, request.Headers["mh_session_key"]);
 						}
 					}
-					if (reply == null)
+					if (published is byte[])
+					{
+						bytes = (byte[])published;
+						contentType = "application/octet-stream";
+					}
+					else if (reply == null)
 					{
 						status = file == null ? 404 : 200;
 						bytes = file == null ? new byte[0] : File.ReadAllBytes(file);
@@ -526,12 +532,12 @@ namespace MayhemServer
 				: array.EnumerateArray().Select(e => e.ValueKind == JsonValueKind.String ? e.GetString() : e.GetRawText()).ToList();
 		}
 
-		/// <summary>The text a caller published for a GET path (tried as given, then without a base-path segment), or null.</summary>
-		private string Published(string method, string path)
+		/// <summary>The text or bytes a caller published for a GET path (tried as given, then without a base-path segment), or null.</summary>
+		private object Published(string method, string path)
 		{
 			string relative = Uri.UnescapeDataString(path).TrimStart('/');
 			int slash = relative.IndexOf('/');
-			string text = null;
+			object text = null;
 			if (method == "GET" && !Files.TryGetValue(relative, out text) && slash >= 0)
 			{
 				Files.TryGetValue(relative.Substring(slash + 1), out text);

@@ -101,8 +101,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The game-server stand-in on a free loopback port, with the game's server and catalog
-        /// settings pointed at it.
+        /// The game-server stand-in on a free loopback port, with the game's server, catalog and
+        /// dictionary-update settings pointed at it.
         /// </summary>
         public static MayhemServer.Server StartServer(string deviceId = null)
         {
@@ -110,7 +110,7 @@ namespace Game.Tests
             string url = server.Start(0);
             // The game server's API path, where the game takes its clock from.
             System.Environment.SetEnvironmentVariable("MAYHEM_SERVER_URL", url + "/kwyjibo/");
-            System.Environment.SetEnvironmentVariable("UNITY_URL_MAP", "https://catalog.example/=" + url + "/");
+            System.Environment.SetEnvironmentVariable("UNITY_URL_MAP", "https://catalog.example/=" + url + "/;https://assets.example/=" + url + "/");
             System.Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", deviceId ?? Guid.NewGuid().ToString("N"));
             return server;
         }

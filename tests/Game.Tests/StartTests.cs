@@ -1,9 +1,12 @@
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using cyteria.bellevo.framework;
 using Engine;
 using Game;
 using Network;
+using Systems;
 using UnityEngine;
 using Utils;
 using Xunit;
@@ -134,6 +137,55 @@ namespace Game.Tests
                 Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
                 Assert.Null(Object.FindObjectOfType<UpdateProposalHandler>());
             }
+        }
+
+        [Fact]
+        public void RemoteSettingsUpdateAWordListWhoseArchiveMatchesItsChecksum()
+        {
+            string folder = Boot.NewPersistentFolder();
+            string[] files = { "Common_Dict", "Common_Addr", "Common_StartingNodeAddr" };
+            MemoryStream zip = new MemoryStream();
+
+            // Version 2 of the TWL list: the Italian list's files under the TWL names.
+            using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            {
+                foreach (string file in files)
+                {
+                    using (Stream entry = archive.CreateEntry("EN_TWL_" + file + ".bytes").Open())
+                    {
+                        entry.Write(Italian(file));
+                    }
+                }
+            }
+
+            using (MayhemServer.Server server = Boot.StartServer())
+            {
+                server.Files["constants/remote_constants.json"] = "{ \"dictionary.updates.enabled\": true, \"dictionary.version.en.twl\": 2 }";
+                server.Files["dicts/dictionary.en.twl.2.zip"] = zip.ToArray();
+
+                // An archive that doesn't match its checksum is not installed.
+                server.Files["dicts/dictionary.en.twl.2.md5"] = "0123456789abcdef0123456789abcdef";
+                Boot.StartGame(folder);
+                Assert.False(SaveManager.Instance.HasKey("DictionaryVersionTWL"));
+                Assert.Equal(((TextAsset) Resources.Load("Dictionaries/EN_TWL_Common_Dict")).bytes, TwlCommonDict());
+
+                // With the matching checksum the next start installs it, and the game reads the
+                // list from the downloaded files.
+                server.Files["dicts/dictionary.en.twl.2.md5"] = System.Convert.ToHexString(System.Security.Cryptography.MD5.HashData(zip.ToArray())).ToLowerInvariant();
+                Boot.StartGame(folder);
+                Assert.Equal(2, SaveManager.Instance.GetInt("DictionaryVersionTWL", 0));
+                Assert.Equal(Italian("Common_Dict"), TwlCommonDict());
+            }
+        }
+
+        private static byte[] Italian(string file)
+        {
+            return ((TextAsset) Resources.Load("Dictionaries/IT_1_" + file)).bytes;
+        }
+
+        private static byte[] TwlCommonDict()
+        {
+            return Singleton<DictionariesUpdater>.Instance.GetDictData(Dictionary.DictType.dictEnglishTwl, Dictionary.DictCategory.common, Dictionary.DictLoader.DictFileType.dict);
         }
     }
 }
