@@ -58,9 +58,30 @@ namespace RemoteConstants
 			{ Speed.speedTimerFastest, "GSCTM_TXT_TMGAME_FASTEST" },
 		};
 
+		/// <summary>
+		/// The remote key of each dictionary's version.
+		/// </summary>
+		private static readonly Dictionary<DictionariesUpdater.Dicts, string> _dictionaryVersionFields = new Dictionary<DictionariesUpdater.Dicts, string>
+		{
+			{ DictionariesUpdater.Dicts.Collins, Fields.RC_FIELD_DICTIONARY_VERSION_EN_COLLINS },
+			{ DictionariesUpdater.Dicts.TWL, Fields.RC_FIELD_DICTIONARY_VERSION_EN_TWL },
+			{ DictionariesUpdater.Dicts.Merriam_Webster, Fields.RC_FIELD_DICTIONARY_VERSION_EN_MERRIAM_WEBSTER },
+			{ DictionariesUpdater.Dicts.French, Fields.RC_FIELD_DICTIONARY_VERSION_FR },
+			{ DictionariesUpdater.Dicts.Spanish, Fields.RC_FIELD_DICTIONARY_VERSION_SP },
+			{ DictionariesUpdater.Dicts.Italian, Fields.RC_FIELD_DICTIONARY_VERSION_IT },
+			{ DictionariesUpdater.Dicts.German, Fields.RC_FIELD_DICTIONARY_VERSION_DE },
+			{ DictionariesUpdater.Dicts.Portuguese, Fields.RC_FIELD_DICTIONARY_VERSION_PT },
+		};
+
 		public RemoteConstantsManager()
 		{
 			ForcedUpdateVersion = "0.0.0";
+			UpdateInterstitialShow = false;
+			UpdateInterstitialImageURL = string.Empty;
+			UpdateInterstitialUpdateLink = string.Empty;
+			UpdateInterstitialClosable = true;
+			UpdateInterstitialPeriod = 0;
+			UpdateMinimalVersionNotToShowInterstitial = "0.0.0";
 			CatalogVersion = 0;
 			AdsEnabled = true;
 			BestWord_Enabled = false;
@@ -98,6 +119,23 @@ namespace RemoteConstants
 		/// </summary>
 		public string ForcedUpdateVersion { get; private set; }
 
+		/// <summary>
+		/// The proposal to update: shown while on and the app's version is below
+		/// UpdateMinimalVersionNotToShowInterstitial, at most once per UpdateInterstitialPeriod
+		/// minutes; its image, the link a tap opens, and whether it can be closed.
+		/// </summary>
+		public bool UpdateInterstitialShow { get; private set; }
+
+		public string UpdateInterstitialImageURL { get; private set; }
+
+		public string UpdateInterstitialUpdateLink { get; private set; }
+
+		public bool UpdateInterstitialClosable { get; private set; }
+
+		public int UpdateInterstitialPeriod { get; private set; }
+
+		public string UpdateMinimalVersionNotToShowInterstitial { get; private set; }
+
 		public int CatalogVersion { get; private set; }
 
 		public bool BestWord_Enabled { get; private set; }
@@ -124,7 +162,8 @@ namespace RemoteConstants
 		public bool DictionariesUpdatingFeatureEnabled { get; private set; }
 
 		/// <summary>
-		/// Dictionary versions on the server; empty, so no dictionary counts as outdated.
+		/// Dictionary versions on the server, for the dictionaries the remote values name; none
+		/// until they arrive, so no dictionary counts as outdated.
 		/// </summary>
 		public Dictionary<DictionariesUpdater.Dicts, int> DictionaryVersionArray { get; private set; }
 
@@ -196,6 +235,12 @@ namespace RemoteConstants
 			}
 
 			ForcedUpdateVersion = Read(json, Fields.RC_FIELD_FORCED_UPDATE_VERSION, ForcedUpdateVersion);
+			UpdateInterstitialShow = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_SHOW, UpdateInterstitialShow);
+			UpdateInterstitialImageURL = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_IMAGE_URL, UpdateInterstitialImageURL);
+			UpdateInterstitialUpdateLink = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_UPDATE_LINK, UpdateInterstitialUpdateLink);
+			UpdateInterstitialClosable = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_CLOSABLE, UpdateInterstitialClosable);
+			UpdateInterstitialPeriod = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_PERIOD, UpdateInterstitialPeriod);
+			UpdateMinimalVersionNotToShowInterstitial = Read(json, Fields.RC_FIELD_UPDATE_MINIMAL_VERSION_NOT_TO_SHOW_INTERSTITIAL, UpdateMinimalVersionNotToShowInterstitial);
 			CatalogVersion = Read(json, Fields.RC_FIELD_CATALOG_VERSION, CatalogVersion);
 			AdsEnabled = Read(json, Fields.RC_FIELD_ADS_ENABLED, AdsEnabled);
 			BestWord_Enabled = Read(json, Fields.RC_FIELD_BESTWORD_ENABLED, BestWord_Enabled);
@@ -233,6 +278,15 @@ namespace RemoteConstants
 					names.Add(name.Value);
 				}
 				_scrabbleEvents = names.ToArray();
+			}
+
+			foreach (KeyValuePair<DictionariesUpdater.Dicts, string> field in _dictionaryVersionFields)
+			{
+				JSONNode version = json[field.Value];
+				if (version != null)
+				{
+					DictionaryVersionArray[field.Key] = version.AsInt;
+				}
 			}
 
 			RemoteConstantsReceived = true;

@@ -1,8 +1,12 @@
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using cyteria.bellevo.framework;
 using Engine;
 using Game;
 using Network;
+using Systems;
 using UnityEngine;
 using Utils;
 using Xunit;
@@ -81,6 +85,107 @@ namespace Game.Tests
                 ((MainMenuView) ViewManager.Instance.GetWindow("MainMenu")).Handler.OpenTab((int) MainMenuView.Tab.NewGame);
                 Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
             }
+        }
+
+        [Fact]
+        public void RemoteSettingsProposeAnUpdateBeforeTheMainMenuOncePerPeriodToAnOlderAppOnly()
+        {
+            string folder = Boot.NewPersistentFolder();
+            string proposal = "{ \"update.interstitial.show\": true, \"update.interstitial.imageURL\": \"https://catalog.example/update.png\", "
+                + "\"update.interstitial.updatelink\": \"https://update.example/app\", \"update.interstitial.closable\": true, "
+                + "\"update.interstitial.period\": 60, \"update.version\": \"VERSION\" }";
+            List<string> opened = new List<string>();
+            Application.LogCallback heard = (message, trace, type) =>
+            {
+                if (message.StartsWith("Application.OpenURL: "))
+                {
+                    opened.Add(message.Substring("Application.OpenURL: ".Length));
+                }
+            };
+
+            using (MayhemServer.Server server = Boot.StartServer())
+            {
+                // The app's own version (5.20.0.508) is past the proposal: the boot goes on.
+                server.Files["constants/remote_constants.json"] = proposal.Replace("VERSION", "5.20.0.508");
+                Boot.StartGame(folder);
+                Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
+                Assert.Null(Object.FindObjectOfType<UpdateProposalHandler>());
+
+                // A newer version is proposed before the main menu: a tap opens the link, and
+                // closing the proposal goes on to the main menu.
+                server.Files["constants/remote_constants.json"] = proposal.Replace("VERSION", "5.21");
+                Boot.Start(folder);
+                Application.logMessageReceived += heard;
+
+                try
+                {
+                    Assert.True(Boot.Until(() => Boot.Popup<UpdateProposalHandler>() != null));
+                    Assert.Null(ViewManager.Instance.GetWindow("MainMenu"));
+                    Boot.Popup<UpdateProposalHandler>().OnClick();
+                    Assert.Equal("https://update.example/app", Assert.Single(opened));
+                }
+                finally
+                {
+                    Application.logMessageReceived -= heard;
+                }
+
+                Boot.Popup<UpdateProposalHandler>().OnCloseClicked();
+                Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
+
+                // A start within the period proposes nothing.
+                Boot.StartGame(folder);
+                Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("MainMenu") != null));
+                Assert.Null(Object.FindObjectOfType<UpdateProposalHandler>());
+            }
+        }
+
+        [Fact]
+        public void RemoteSettingsUpdateAWordListWhoseArchiveMatchesItsChecksum()
+        {
+            string folder = Boot.NewPersistentFolder();
+            string[] files = { "Common_Dict", "Common_Addr", "Common_StartingNodeAddr" };
+            MemoryStream zip = new MemoryStream();
+
+            // Version 2 of the TWL list: the Italian list's files under the TWL names.
+            using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            {
+                foreach (string file in files)
+                {
+                    using (Stream entry = archive.CreateEntry("EN_TWL_" + file + ".bytes").Open())
+                    {
+                        entry.Write(Italian(file));
+                    }
+                }
+            }
+
+            using (MayhemServer.Server server = Boot.StartServer())
+            {
+                server.Files["constants/remote_constants.json"] = "{ \"dictionary.updates.enabled\": true, \"dictionary.version.en.twl\": 2 }";
+                server.Files["dicts/dictionary.en.twl.2.zip"] = zip.ToArray();
+
+                // An archive that doesn't match its checksum is not installed.
+                server.Files["dicts/dictionary.en.twl.2.md5"] = "0123456789abcdef0123456789abcdef";
+                Boot.StartGame(folder);
+                Assert.False(SaveManager.Instance.HasKey("DictionaryVersionTWL"));
+                Assert.Equal(((TextAsset) Resources.Load("Dictionaries/EN_TWL_Common_Dict")).bytes, TwlCommonDict());
+
+                // With the matching checksum the next start installs it, and the game reads the
+                // list from the downloaded files.
+                server.Files["dicts/dictionary.en.twl.2.md5"] = System.Convert.ToHexString(System.Security.Cryptography.MD5.HashData(zip.ToArray())).ToLowerInvariant();
+                Boot.StartGame(folder);
+                Assert.Equal(2, SaveManager.Instance.GetInt("DictionaryVersionTWL", 0));
+                Assert.Equal(Italian("Common_Dict"), TwlCommonDict());
+            }
+        }
+
+        private static byte[] Italian(string file)
+        {
+            return ((TextAsset) Resources.Load("Dictionaries/IT_1_" + file)).bytes;
+        }
+
+        private static byte[] TwlCommonDict()
+        {
+            return Singleton<DictionariesUpdater>.Instance.GetDictData(Dictionary.DictType.dictEnglishTwl, Dictionary.DictCategory.common, Dictionary.DictLoader.DictFileType.dict);
         }
     }
 }
