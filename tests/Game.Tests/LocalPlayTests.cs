@@ -301,7 +301,8 @@ namespace Game.Tests
                 TrackTurns();
                 Boot.GiveRacks("RETAINS");
 
-                // New game, pass and play: the third and fourth players switched on, four names.
+                // New game, pass and play: the third and fourth players switched on, four names,
+                // the third left empty, which takes its seat's default name.
                 menu.OpenTab((int) MainMenuView.Tab.NewGame);
                 Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
                 Boot.Popup<NewGamePageHandler>().OnPassAndPlay();
@@ -311,10 +312,10 @@ namespace Game.Tests
                 setup.OnToggle3ValueChanged(true);
                 setup.PlayerToggle[3].isOn = true;
                 setup.OnToggle4ValueChanged(true);
-                string[] names = { "Ann", "Bob", "Cid", "Dee" };
+                string[] names = { "Ann", "Bob", "Player 3", "Dee" };
                 for (int i = 0; i < 4; i++)
                 {
-                    setup.PlayerNames[i].text = names[i];
+                    setup.PlayerNames[i].text = i == 2 ? string.Empty : names[i];
                 }
 
                 setup.OnPlayerNameChanged();
