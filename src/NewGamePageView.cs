@@ -334,7 +334,7 @@ public class NewGamePageView : ResizablePopupView {
     /// </summary>
     public void ResumeLocalGame() {
         ScrabbleMatch currentMatch = GetLocalMatchSession().RecentMatches.First();
-        Singleton<MatchSessionManager>.Instance.ResumeMatch(currentMatch);
+        Singleton<MatchSessionManager>.Instance.ResumeMatch(currentMatch, MatchSessionManager.MatchResumingProps.matchResumingGoToGameScene);
     }
 
     public void OnHelpNoAds() {

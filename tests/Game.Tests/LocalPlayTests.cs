@@ -399,7 +399,7 @@ namespace Game.Tests
                 Assert.Equal(2, Engine.Moves.Count);
 
                 // Leave again, and ask for a new game against the computer: the game in progress
-                // is offered to go on or be dropped; dropping deletes it and opens the setup.
+                // is offered to go on or be dropped; Continue resumes it as it was left.
                 Window.OnLeavePressed();
                 Assert.True(Run(() => !Engine.IsMatchLoaded && ListedCards().Count == 1));
                 menu.OpenTab((int) MainMenuView.Tab.NewGame);
@@ -408,7 +408,18 @@ namespace Game.Tests
                 Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() != null));
                 PopupDlgHandler inProgress = Boot.Popup<PopupDlgHandler>();
                 Assert.Equal(StringManager.Instance.Localize("GSETPP_TXT_GMINPRGSNGLPLYR_TTL_STRID"), inProgress.Caption.text);
-                inProgress.OnLeftButton();
+                inProgress.OnRightButton();
+                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch == match && AwaitingInput() && Boot.RackTiles().Count == 7));
+                Assert.Equal(board, BoardLetters());
+
+                // Leave and ask once more: dropping the game deletes it and opens the setup.
+                Window.OnLeavePressed();
+                Assert.True(Run(() => !Engine.IsMatchLoaded && ListedCards().Count == 1));
+                menu.OpenTab((int) MainMenuView.Tab.NewGame);
+                Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
+                Boot.Popup<NewGamePageHandler>().OnSinglePlayer();
+                Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() != null));
+                Boot.Popup<PopupDlgHandler>().OnLeftButton();
                 Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
                 Assert.Empty(ListedCards());
                 Assert.Empty(MatchSessionManager.Instance.VsCPUSession.RecentMatches);
