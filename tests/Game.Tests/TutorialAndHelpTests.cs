@@ -86,7 +86,8 @@ namespace Game.Tests
                 Assert.Equal(Squares(hint), Squares(GameWindow.Board.GetPlayData()));
                 Assert.Equal(hintsLeft - 1, match.CurrentUser.BestWordLeft);
 
-                // Played, the seven tiles bring the bingo popup, then the new best word's.
+                // Played, the seven tiles bring the bingo popup, then the new best word's; Skip
+                // (of the appearing animation) is pressed on each before it is closed.
                 GameWindow.OnPlayPressed();
                 Assert.True(Boot.Until(() => Boot.Popup<BingoPopupHandler>() != null));
                 Move played = Engine.Moves.Single();
@@ -97,11 +98,13 @@ namespace Game.Tests
                 Assert.Equal(word, Label(bingo, "_bingoWord"));
                 Assert.Equal(points, Label(bingo, "_totalPoints"));
                 Assert.Equal("Word: " + (played.GetMoveScore() - 50) + " points", Label(bingo, "_originalPoints"));
+                bingo.OnSkipButton();
                 bingo.Close();
                 Assert.True(Boot.Until(() => Boot.Popup<BestWordPopupHandler>() != null));
                 BestWordPopupHandler best = Boot.Popup<BestWordPopupHandler>();
                 Assert.Equal(word, Label(best, "_bestWord"));
                 Assert.Equal(points, Label(best, "_scorePoints"));
+                best.OnSkipButton();
                 best.Close();
 
                 // The next turn the player passes: the teacher shows the best play the rack had,
