@@ -7,8 +7,9 @@ namespace Systems
 {
 	/// <summary>
 	/// The "rate us" prompt: after a happy moment the player is asked whether they love the app;
-	/// yes leads to the store rating page, and the answer is remembered. The prompt is used only
-	/// when the remote configuration turns it on, and not again within its cooldown.
+	/// yes leads to the store rating page, and the answer is remembered; no offers to contact
+	/// customer support. The prompt is used only when the remote configuration turns it on, and not
+	/// again within its cooldown.
 	/// </summary>
 	public class RateAppManager : Singleton<RateAppManager>, IInitializable, ILoggable
 	{
@@ -63,7 +64,15 @@ namespace Systems
 				};
 				ratePopup.RateMePopupHandler.RemindLaterAction = () => Finish(onDone);
 			};
-			lovePopup.DoYouLoveAppPopupHandler.NoAction = () => Finish(onDone);
+			lovePopup.DoYouLoveAppPopupHandler.NoAction = () => {
+				ContactUsPopupView contactPopup = ContactUsPopupView.Create();
+				contactPopup.ContactUsPopupHandler.ContactUsAction = () => {
+					new OpenTeslaLink();
+					Finish(onDone);
+				};
+				contactPopup.ContactUsPopupHandler.CancelAction = () => Finish(onDone);
+				contactPopup.ContactUsPopupHandler.CloseAction = () => Finish(onDone);
+			};
 			lovePopup.DoYouLoveAppPopupHandler.CloseAction = () => Finish(onDone);
 		}
 

@@ -197,26 +197,33 @@ namespace Game.Tests
                     ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
 
                     // The player passes; before the computer's turn the prompt asks whether the
-                    // player loves the game: yes, then remind me later.
+                    // player loves the game: no, which offers to contact us; Contact us opens the
+                    // support page (the About page's).
                     PassAtTheTurn(0);
+                    AwaitPrompt().OnButtonPressed(2);
+                    Await<ContactUsPopupHandler>().OnButtonPressed(3);
+                    Assert.Equal("https://support.example/contact", Assert.Single(opened));
+
+                    // The computer's move asks nothing; the player's next pass asks again: yes,
+                    // then remind me later.
+                    PassAtTheTurn(2);
                     AwaitPrompt().OnButtonPressed(3);
                     Await<RateMePopupHandler>().OnButtonPressed(2);
                     Assert.False(SaveManager.Instance.GetBool(SaveItemName.RATE_THIS_APP_RATED, false));
 
-                    // The computer's move asks nothing; the player's next pass asks again: yes,
-                    // rate, which opens the store page.
-                    PassAtTheTurn(2);
+                    // And the next: yes, rate, which opens the store page.
+                    PassAtTheTurn(4);
                     AwaitPrompt().OnButtonPressed(3);
                     Await<RateMePopupHandler>().OnButtonPressed(1);
                     Assert.True(SaveManager.Instance.GetBool(SaveItemName.RATE_THIS_APP_RATED, false));
-                    Assert.Equal(2, SaveManager.Instance.GetInt(SaveItemName.RATE_THIS_APP_COUNT, 0));
-                    Assert.StartsWith("https://play.google.com/store/apps/details?id=", Assert.Single(opened));
+                    Assert.Equal(3, SaveManager.Instance.GetInt(SaveItemName.RATE_THIS_APP_COUNT, 0));
+                    Assert.StartsWith("https://play.google.com/store/apps/details?id=", opened[1]);
 
                     // Once rated, the player is not asked again: the turn comes back to the player.
-                    PassAtTheTurn(4);
-                    Assert.True(Boot.Until(() => IsPlayersTurn(6)));
+                    PassAtTheTurn(6);
+                    Assert.True(Boot.Until(() => IsPlayersTurn(8)));
                     Assert.Null(UnityEngine.Object.FindObjectOfType<DoYouLoveAppPopupHandler>());
-                    Assert.Equal(2, SaveManager.Instance.GetInt(SaveItemName.RATE_THIS_APP_COUNT, 0));
+                    Assert.Equal(3, SaveManager.Instance.GetInt(SaveItemName.RATE_THIS_APP_COUNT, 0));
                 }
                 finally
                 {
