@@ -301,7 +301,8 @@ namespace Game.Tests
                 TrackTurns();
                 Boot.GiveRacks("RETAINS");
 
-                // New game, pass and play: the third and fourth players switched on, four names.
+                // New game, pass and play: the third and fourth players switched on, four names,
+                // the third left empty, which takes its seat's default name.
                 menu.OpenTab((int) MainMenuView.Tab.NewGame);
                 Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
                 Boot.Popup<NewGamePageHandler>().OnPassAndPlay();
@@ -311,10 +312,10 @@ namespace Game.Tests
                 setup.OnToggle3ValueChanged(true);
                 setup.PlayerToggle[3].isOn = true;
                 setup.OnToggle4ValueChanged(true);
-                string[] names = { "Ann", "Bob", "Cid", "Dee" };
+                string[] names = { "Ann", "Bob", "Player 3", "Dee" };
                 for (int i = 0; i < 4; i++)
                 {
-                    setup.PlayerNames[i].text = names[i];
+                    setup.PlayerNames[i].text = i == 2 ? string.Empty : names[i];
                 }
 
                 setup.OnPlayerNameChanged();
@@ -398,7 +399,7 @@ namespace Game.Tests
                 Assert.Equal(2, Engine.Moves.Count);
 
                 // Leave again, and ask for a new game against the computer: the game in progress
-                // is offered to go on or be dropped; dropping deletes it and opens the setup.
+                // is offered to go on or be dropped; Continue resumes it as it was left.
                 Window.OnLeavePressed();
                 Assert.True(Run(() => !Engine.IsMatchLoaded && ListedCards().Count == 1));
                 menu.OpenTab((int) MainMenuView.Tab.NewGame);
@@ -407,7 +408,18 @@ namespace Game.Tests
                 Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() != null));
                 PopupDlgHandler inProgress = Boot.Popup<PopupDlgHandler>();
                 Assert.Equal(StringManager.Instance.Localize("GSETPP_TXT_GMINPRGSNGLPLYR_TTL_STRID"), inProgress.Caption.text);
-                inProgress.OnLeftButton();
+                inProgress.OnRightButton();
+                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch == match && AwaitingInput() && Boot.RackTiles().Count == 7));
+                Assert.Equal(board, BoardLetters());
+
+                // Leave and ask once more: dropping the game deletes it and opens the setup.
+                Window.OnLeavePressed();
+                Assert.True(Run(() => !Engine.IsMatchLoaded && ListedCards().Count == 1));
+                menu.OpenTab((int) MainMenuView.Tab.NewGame);
+                Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
+                Boot.Popup<NewGamePageHandler>().OnSinglePlayer();
+                Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() != null));
+                Boot.Popup<PopupDlgHandler>().OnLeftButton();
                 Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
                 Assert.Empty(ListedCards());
                 Assert.Empty(MatchSessionManager.Instance.VsCPUSession.RecentMatches);
