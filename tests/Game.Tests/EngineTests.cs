@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Local matches started as the new-game popups start them, played through the engine the
+    /// Local matches started from the main menu's new game page, played through the engine the
     /// way the game window and the computer player send their moves.
     /// </summary>
     public class EngineTests
@@ -30,168 +30,147 @@ namespace Game.Tests
         [Fact]
         public void AWordIsValidatedExecutedAndScoredWithPremiumSquaresAndTheBingo()
         {
-            Boot.StartGame();
-            StartMatch(true, "RETAINS");
-            Assert.Equal("RETAINS", RackOf("0"));
+            using (Boot.StartServer())
+            {
+                MainMenuHandler menu = Boot.StartAtMainMenu();
+                StartMatch(menu, true, "RETAINS");
+                Assert.Equal("RETAINS", RackOf("0"));
 
-            // Columns 1-7: T on a double letter, S on the double-word centre, seven tiles +50.
-            Assert.Equal(66, Engine.CalculatePoints(MoveType.play, Place("0", "RETAINS", 1, 7)));
+                // Columns 1-7: T on a double letter, S on the double-word centre, seven tiles +50.
+                Assert.Equal(66, Engine.CalculatePoints(MoveType.play, Place("0", "RETAINS", 1, 7)));
 
-            Play(Place("0", "RETAINS", 4, 7));
-            Move move = Engine.Moves[0];
-            Assert.Equal(MoveType.play, move.Type);
-            Assert.True(move.IsBingo);
-            Assert.Equal(64, move.GetMoveScore());
-            Assert.Equal(64, Engine.GetPlayerScoreByIndex(0).Points);
-            Assert.Equal('R', Engine.Match.MatchData.Board.GetTile(new Utils.Point(4, 7)).Letter);
-            Assert.Equal('S', Engine.Match.MatchData.Board.GetTile(new Utils.Point(10, 7)).Letter);
-            // The rack is refilled from the bag: 100 tiles - 7 - 7 - 7.
-            Assert.True(Until(() => RackOf("0").Length == 7));
-            Assert.Equal(79, Engine.TilesLeft);
+                Play(Place("0", "RETAINS", 4, 7));
+                Move move = Engine.Moves[0];
+                Assert.Equal(MoveType.play, move.Type);
+                Assert.True(move.IsBingo);
+                Assert.Equal(64, move.GetMoveScore());
+                Assert.Equal(64, Engine.GetPlayerScoreByIndex(0).Points);
+                Assert.Equal('R', Engine.Match.MatchData.Board.GetTile(new Utils.Point(4, 7)).Letter);
+                Assert.Equal('S', Engine.Match.MatchData.Board.GetTile(new Utils.Point(10, 7)).Letter);
+                // The rack is refilled from the bag: 100 tiles - 7 - 7 - 7.
+                Assert.True(Until(() => RackOf("0").Length == 7));
+                Assert.Equal(79, Engine.TilesLeft);
+            }
         }
 
         [Fact]
         public void PlaysOffTheDictionaryOutOfLineOrNotTouchingAreRefused()
         {
-            Boot.StartGame();
-            StartMatch(false, "RETAINS");
-            EngineSignals signals = Singleton<EngineSignals>.Instance;
-            signals.WordNotInDictionary.AddListener(words => _heard.Add("WordNotInDictionary:" + string.Join(",", words)));
-            Hear(signals.GeneralValidationError, "GeneralValidationError");
-            Hear(signals.TilesMustBeOnSameAxis, "TilesMustBeOnSameAxis");
-            Hear(signals.TilesMustTouchExistingTile, "TilesMustTouchExistingTile");
-            Hear(signals.ValidationEnded, "ValidationEnded");
-
-            Assert.Contains("WordNotInDictionary:TSR", Refused(Place("0", "TSR", 6, 7)));
-
-            List<PlayData> notInLine = Place("0", "RE", 7, 7);
-            notInLine[1] = new PlayData(8, 8, notInLine[1].TileId, notInLine[1].Letter);
-            Assert.Contains("TilesMustBeOnSameAxis", Refused(notInLine));
-
-            // The refused attempts left the board and rack alone; the player still has the turn.
-            Assert.Null(Engine.Match.MatchData.Board.GetTile(new Utils.Point(7, 7)));
-            Assert.Equal("RETAINS", RackOf("0"));
-            Assert.Empty(Engine.Moves);
-            Play(Place("0", "RETAINS", 4, 7));
-            Assert.True(TurnOf("1", 1));
-
-            Rack rack = Engine.Match.MatchData.GetPlayer("1").Rack;
-            List<PlayData> apart = new List<PlayData>
+            using (Boot.StartServer())
             {
-                new PlayData(0, 0, rack.GetTileAtPosition(0).Id, rack.GetTileAtPosition(0).Letter),
-                new PlayData(1, 0, rack.GetTileAtPosition(1).Id, rack.GetTileAtPosition(1).Letter)
-            };
-            Assert.Contains("TilesMustTouchExistingTile", Refused(apart));
-            Assert.Single(Engine.Moves);
-            Assert.Equal("1", Engine.CurrentPlayerId);
+                MainMenuHandler menu = Boot.StartAtMainMenu();
+                StartMatch(menu, false, "RETAINS");
+                EngineSignals signals = Singleton<EngineSignals>.Instance;
+                signals.WordNotInDictionary.AddListener(words => _heard.Add("WordNotInDictionary:" + string.Join(",", words)));
+                Hear(signals.GeneralValidationError, "GeneralValidationError");
+                Hear(signals.TilesMustBeOnSameAxis, "TilesMustBeOnSameAxis");
+                Hear(signals.TilesMustTouchExistingTile, "TilesMustTouchExistingTile");
+                Hear(signals.ValidationEnded, "ValidationEnded");
+
+                Assert.Contains("WordNotInDictionary:TSR", Refused(Place("0", "TSR", 6, 7)));
+
+                List<PlayData> notInLine = Place("0", "RE", 7, 7);
+                notInLine[1] = new PlayData(8, 8, notInLine[1].TileId, notInLine[1].Letter);
+                Assert.Contains("TilesMustBeOnSameAxis", Refused(notInLine));
+
+                // The refused attempts left the board and rack alone; the player still has the turn.
+                Assert.Null(Engine.Match.MatchData.Board.GetTile(new Utils.Point(7, 7)));
+                Assert.Equal("RETAINS", RackOf("0"));
+                Assert.Empty(Engine.Moves);
+                Play(Place("0", "RETAINS", 4, 7));
+                Assert.True(TurnOf("1", 1));
+
+                Rack rack = Engine.Match.MatchData.GetPlayer("1").Rack;
+                List<PlayData> apart = new List<PlayData>
+                {
+                    new PlayData(0, 0, rack.GetTileAtPosition(0).Id, rack.GetTileAtPosition(0).Letter),
+                    new PlayData(1, 0, rack.GetTileAtPosition(1).Id, rack.GetTileAtPosition(1).Letter)
+                };
+                Assert.Contains("TilesMustTouchExistingTile", Refused(apart));
+                Assert.Single(Engine.Moves);
+                Assert.Equal("1", Engine.CurrentPlayerId);
+            }
         }
 
         [Fact]
         public void ExchangeAndPassAreScorelessAndSixOfThemEndTheGameWithTheRackPenalties()
         {
-            Boot.StartGame();
-            EndGameCondition? ended = null;
-            Singleton<EngineSignals>.Instance.GameEndDataCompleted.AddListener(condition => ended = condition);
-            StartMatch(false);
-
-            int bag = Engine.TilesLeft;
-            Rack rack = Engine.Match.MatchData.GetPlayer("0").Rack;
-            List<Tile> given = Enumerable.Range(0, 3).Select(rack.GetTileAtPosition).ToList();
-            List<Tile> kept = Enumerable.Range(3, 4).Select(rack.GetTileAtPosition).ToList();
-            // The tiles as the exchange dialog hands them to the engine.
-            Engine.ValidateMove(MoveType.exchange, given.Select(tile => new PlayData(0, 0, tile.Id, tile.Letter)).ToList());
-            Assert.True(TurnOf("1", 1));
-
-            Assert.Equal(MoveType.exchange, Engine.Moves.Last().Type);
-            Assert.Equal(bag, Engine.TilesLeft);
-            Assert.Equal(7, rack.Size);
-            Assert.All(kept, tile => Assert.NotNull(rack.GetTile(tile.Id)));
-            Assert.All(given, tile => Assert.Null(rack.GetTile(tile.Id)));
-
-            // Five passes follow: the sixth scoreless turn in a row ends the game.
-            for (int pass = 1; pass <= 5; pass++)
+            using (Boot.StartServer())
             {
-                GameView.OnPassPressed();
-                Assert.True(pass < 5 ? TurnOf(((pass + 1) % 2).ToString(), pass + 1) : Until(() => ended != null));
-                Assert.Equal(MoveType.pass, Engine.Moves.Last().Type);
+                MainMenuHandler menu = Boot.StartAtMainMenu();
+                EndGameCondition? ended = null;
+                Singleton<EngineSignals>.Instance.GameEndDataCompleted.AddListener(condition => ended = condition);
+                StartMatch(menu, false);
+
+                int bag = Engine.TilesLeft;
+                Rack rack = Engine.Match.MatchData.GetPlayer("0").Rack;
+                List<Tile> given = Enumerable.Range(0, 3).Select(rack.GetTileAtPosition).ToList();
+                List<Tile> kept = Enumerable.Range(3, 4).Select(rack.GetTileAtPosition).ToList();
+                // The tiles as the exchange dialog hands them to the engine.
+                Engine.ValidateMove(MoveType.exchange, given.Select(tile => new PlayData(0, 0, tile.Id, tile.Letter)).ToList());
+                Assert.True(TurnOf("1", 1));
+
+                Assert.Equal(MoveType.exchange, Engine.Moves.Last().Type);
+                Assert.Equal(bag, Engine.TilesLeft);
+                Assert.Equal(7, rack.Size);
+                Assert.All(kept, tile => Assert.NotNull(rack.GetTile(tile.Id)));
+                Assert.All(given, tile => Assert.Null(rack.GetTile(tile.Id)));
+
+                // Five passes follow: the sixth scoreless turn in a row ends the game.
+                for (int pass = 1; pass <= 5; pass++)
+                {
+                    GameView.OnPassPressed();
+                    Assert.True(pass < 5 ? TurnOf(((pass + 1) % 2).ToString(), pass + 1) : Until(() => ended != null));
+                    Assert.Equal(MoveType.pass, Engine.Moves.Last().Type);
+                }
+
+                Assert.Equal(EndGameCondition.scorelessPlays, ended);
+                Assert.True(Engine.HasGameEnded);
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Equal(-RackPoints(i), Engine.GetPlayerScoreByIndex(i).Points);
+                }
             }
-
-            Assert.Equal(EndGameCondition.scorelessPlays, ended);
-            Assert.True(Engine.HasGameEnded);
-            for (int i = 0; i < 2; i++)
-            {
-                Assert.Equal(-RackPoints(i), Engine.GetPlayerScoreByIndex(i).Points);
-            }
-        }
-
-        [Fact]
-        public void TheComputerFindsAWordInItsRackAndPlaysIt()
-        {
-            Boot.StartGame();
-            StartMatch(true, "", "RETAINS");
-            GameView.OnPassPressed();
-            // The computer's tiles fly onto the board; headless, the flight ends as on screen.
-            Widgets.OpponentScoreAnimation flight = GameView.Handler.opponentAnimation;
-            Assert.True(Until(() => flight.IsAnimationGoing || Engine.Moves.Count == 2 && Engine.CurrentPlayerId == "0"));
-            flight.OnComplete.Invoke();
-            Assert.True(TurnOf("0", 2));
-
-            Move move = Engine.Moves.Last();
-            Assert.Equal(2, Engine.Moves.Count);
-            Assert.Equal("1", move.PlayerId);
-            Assert.Equal(MoveType.play, move.Type);
-            List<char> rackLetters = "RETAINS".ToList();
-            Assert.All(move.PlayDataList, tile => Assert.True(rackLetters.Remove(tile.Letter)));
-            Assert.All(move.WordList, word => Assert.True(Engine.Match.Rules.IsWordInDictionary(word.ToString()), word.ToString()));
-            // The easiest computer keeps under 20 points a turn.
-            Assert.InRange(move.GetMoveScore(), 1, 19);
-            Assert.Equal(move.GetMoveScore(), Engine.GetPlayerScoreByIndex(1).Points);
-            Assert.Equal(7, RackOf("1").Length);
         }
 
         [Fact]
         public void ASpanishMatchLooksUpAndScoresAWordWithEnye()
         {
-            // The word list chosen in the settings decides the language of new matches.
-            Boot.StartGame();
-            Singleton<GameSettings>.Instance.WordsList = Dictionary.WordsListDict.wordsListSWL;
-            StartMatch(false, "AÑO");
+            using (Boot.StartServer())
+            {
+                // The word list chosen in the settings decides the language of new matches.
+                MainMenuHandler menu = Boot.StartAtMainMenu();
+                Singleton<GameSettings>.Instance.WordsList = Dictionary.WordsListDict.wordsListSWL;
+                StartMatch(menu, false, "AÑO");
 
-            Assert.Equal(LangID.SPA_ES, Engine.MatchLanguage);
-            Assert.True(Engine.Match.Rules.IsWordInDictionary("AÑO"));
-            Assert.False(Engine.Match.Rules.IsWordInDictionary("AÑX"));
+                Assert.Equal(LangID.SPA_ES, Engine.MatchLanguage);
+                Assert.True(Engine.Match.Rules.IsWordInDictionary("AÑO"));
+                Assert.False(Engine.Match.Rules.IsWordInDictionary("AÑX"));
 
-            // A 1 + Ñ 8 + O 1 on the double-word centre.
-            Play(Place("0", "AÑO", 6, 7));
-            Assert.True(TurnOf("1", 1));
-            Assert.Equal(20, Engine.Moves[0].GetMoveScore());
-            Assert.Equal(20, Engine.GetPlayerScoreByIndex(0).Points);
+                // A 1 + Ñ 8 + O 1 on the double-word centre.
+                Play(Place("0", "AÑO", 6, 7));
+                Assert.True(TurnOf("1", 1));
+                Assert.Equal(20, Engine.Moves[0].GetMoveScore());
+                Assert.Equal(20, Engine.GetPlayerScoreByIndex(0).Points);
+            }
         }
 
         /// <summary>
-        /// Starts a match against the computer or a pass-and-play match as the new-game popups do,
-        /// and runs it to the first player's turn. Racks given (in player order) are handed to the
-        /// new match the way a saved match hands its racks back.
+        /// Starts a match against the computer or a pass-and-play match from the main menu's new
+        /// game page, with the setup its popup shows, and runs it to the first player's turn.
+        /// Racks given (in player order) are handed to the new match the way a saved match hands
+        /// its racks back.
         /// </summary>
-        private void StartMatch(bool vsComputer, params string[] racks)
+        private void StartMatch(MainMenuHandler menu, bool vsComputer, params string[] racks)
         {
-            GameSignals gameSignals = Singleton<GameSignals>.Instance;
             Boot.GiveRacks(racks);
-            gameSignals.TransitToGameScene.AddListener(() =>
-            {
-                Singleton<UISignals>.Instance.GameWindow.PostOnce();
-                if (vsComputer)
-                {
-                    GetReadyView.Create();
-                }
-            });
-
-            MatchSessionManager sessions = Singleton<MatchSessionManager>.Instance;
+            menu.OpenTab((int) MainMenuView.Tab.NewGame);
+            Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
             if (vsComputer)
             {
-                MatchSessionManager.SinglePlayerSetupData setup = new MatchSessionManager.SinglePlayerSetupData();
-                setup.PlayerNames.AddRange(new[] { "You", "Computer" });
-                sessions.CreateSinglePlayerMatch(setup, false);
+                Boot.Popup<NewGamePageHandler>().OnSinglePlayer();
+                Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
+                Boot.Popup<SinglePlayerPopupHandler>().OnPlayPressed();
 
                 // The get-ready intro ends on an animator event while the window waits for it.
                 Assert.True(Boot.Until(() => GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
@@ -200,9 +179,9 @@ namespace Game.Tests
             }
             else
             {
-                MatchSessionManager.PassAndPlaySetupData setup = new MatchSessionManager.PassAndPlaySetupData();
-                setup.PlayerNames.AddRange(new[] { "Ann", "Bob" });
-                sessions.CreatePassAndPlayMatch(setup, false);
+                Boot.Popup<NewGamePageHandler>().OnPassAndPlay();
+                Assert.True(Boot.Until(() => Boot.Popup<PassAndPlayPopupHandler>() != null));
+                Boot.Popup<PassAndPlayPopupHandler>().OnPlayPressed();
             }
 
             Assert.True(TurnOf("0", 0));

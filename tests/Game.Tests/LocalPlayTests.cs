@@ -37,7 +37,7 @@ namespace Game.Tests
             {
                 MainMenuHandler menu = Boot.StartAtMainMenu();
                 TrackTurns();
-                Boot.GiveRacks("RETAINS");
+                Boot.GiveRacks("RETAINS", "RETAINS");
 
                 // New game: the TWL word list, then single player, one opponent at the third
                 // difficulty.
@@ -77,13 +77,19 @@ namespace Game.Tests
                 Assert.Equal("ANT", Engine.Moves[0].PlayedWord.ToString());
                 Assert.Equal(new[] { 'A', 'N', 'T' }, Enumerable.Range(7, 3).Select(x => Engine.Board.GetTileProxy(new Utils.Point(x, 7)).Letter));
 
-                // The computer replies on its turn (a word, as a rule); the turn comes back with
-                // the rack refilled.
+                // The computer finds a word in its rack and plays it on its turn; the turn comes
+                // back with the rack refilled.
                 WaitForTurn(2);
                 Move reply = Engine.Moves[1];
                 ScrabbleUser computerUser = match.Users.Single(user => user.IsAI);
                 Assert.Equal(computerUser.PlayerId, reply.PlayerId);
-                Assert.Equal(reply.Type == MoveType.play ? reply.GetMoveScore() : 0, computerUser.Points);
+                Assert.Equal(MoveType.play, reply.Type);
+                List<char> rackLetters = "RETAINS".ToList();
+                Assert.All(reply.PlayDataList, tile => Assert.True(rackLetters.Remove(tile.Letter)));
+                Assert.All(reply.WordList, word => Assert.True(Engine.Match.Rules.IsWordInDictionary(word.ToString()), word.ToString()));
+                // The third level keeps under 60 points a turn.
+                Assert.InRange(reply.GetMoveScore(), 1, 59);
+                Assert.Equal(reply.GetMoveScore(), computerUser.Points);
                 Assert.Equal(computerUser.Points, computer.UserScore);
                 Assert.Equal(Engine.Moves[0].GetMoveScore(), mine.UserScore);
                 Assert.Equal(7, Boot.RackTiles().Count);

@@ -103,35 +103,35 @@ namespace Game.Tests
         [Fact]
         public void TheTurnEndAdCheckSkipsTheAdWhenNoneIsLoaded()
         {
-            Boot.StartGame();
-            Singleton<GameSignals>.Instance.TransitToGameScene.AddListener(() =>
+            using (Boot.StartServer())
             {
-                Singleton<UISignals>.Instance.GameWindow.PostOnce();
-                GetReadyView.Create();
-            });
-            MatchSessionManager.SinglePlayerSetupData setup = new MatchSessionManager.SinglePlayerSetupData();
-            setup.PlayerNames.AddRange(new[] { "You", "Computer" });
-            Singleton<MatchSessionManager>.Instance.CreateSinglePlayerMatch(setup, false);
-            Assert.True(Boot.Until(() => GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
-            ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
-            Engine.EngineAPI engine = Singleton<Engine.EngineAPI>.Instance;
-            Assert.True(Boot.Until(() => engine.IsMatchLoaded && engine.CurrentPlayerId == "0" && engine.CurrentMove == null
-                && engine.Match.MatchFSM.CurrentState != null && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"));
+                MainMenuHandler menu = Boot.StartAtMainMenu();
+                menu.OpenTab((int) MainMenuView.Tab.NewGame);
+                Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
+                Boot.Popup<NewGamePageHandler>().OnSinglePlayer();
+                Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
+                Boot.Popup<SinglePlayerPopupHandler>().OnPlayPressed();
+                Assert.True(Boot.Until(() => GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
+                ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
+                Engine.EngineAPI engine = Singleton<Engine.EngineAPI>.Instance;
+                Assert.True(Boot.Until(() => engine.IsMatchLoaded && engine.CurrentPlayerId == "0" && engine.CurrentMove == null
+                    && engine.Match.MatchFSM.CurrentState != null && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"));
 
-            List<string> heard = new List<string>();
-            GameSignals signals = Singleton<GameSignals>.Instance;
-            signals.AdsShown.AddListener(() => heard.Add("AdsShown"));
-            signals.TurnEnd.AddListener(() => heard.Add("TurnEnd"));
-            signals.TurnEndUnconditional.AddListener(() => heard.Add("TurnEndUnconditional"));
+                List<string> heard = new List<string>();
+                GameSignals signals = Singleton<GameSignals>.Instance;
+                signals.AdsShown.AddListener(() => heard.Add("AdsShown"));
+                signals.TurnEnd.AddListener(() => heard.Add("TurnEnd"));
+                signals.TurnEndUnconditional.AddListener(() => heard.Add("TurnEndUnconditional"));
 
-            // The player's own move ends the turn: ads are on in this build, but none is loaded.
-            ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).OnPassPressed();
-            Assert.True(Boot.Until(() => heard.Contains("TurnEndUnconditional")));
+                // The player's own move ends the turn: ads are on in this build, but none is loaded.
+                ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).OnPassPressed();
+                Assert.True(Boot.Until(() => heard.Contains("TurnEndUnconditional")));
 
-            Assert.True(Singleton<RemoteConstants.RemoteConstantsManager>.Instance.AdsEnabled);
-            Assert.False(Singleton<AdManager>.Instance.IsLoaded);
-            Assert.Equal(new[] { "AdsShown", "TurnEndUnconditional" }, heard.Take(2));
-            Assert.DoesNotContain("TurnEnd", heard);
+                Assert.True(Singleton<RemoteConstants.RemoteConstantsManager>.Instance.AdsEnabled);
+                Assert.False(Singleton<AdManager>.Instance.IsLoaded);
+                Assert.Equal(new[] { "AdsShown", "TurnEndUnconditional" }, heard.Take(2));
+                Assert.DoesNotContain("TurnEnd", heard);
+            }
         }
 
         [Fact]
