@@ -26,6 +26,11 @@ namespace RemoteConstants
 
 		private string[] _scrabbleEvents = new string[0];
 
+		/// <summary>
+		/// The remote values as they came; the ad settings are read from here.
+		/// </summary>
+		private JSONNode _json = new JSONObject();
+
 		[Inject]
 		public ILifeCycle LifeCycle { get; set; }
 
@@ -195,6 +200,7 @@ namespace RemoteConstants
 				return;
 			}
 
+			_json = json;
 			ForcedUpdateVersion = Read(json, Fields.RC_FIELD_FORCED_UPDATE_VERSION, ForcedUpdateVersion);
 			CatalogVersion = Read(json, Fields.RC_FIELD_CATALOG_VERSION, CatalogVersion);
 			AdsEnabled = Read(json, Fields.RC_FIELD_ADS_ENABLED, AdsEnabled);
@@ -314,39 +320,39 @@ namespace RemoteConstants
 		#region IAdConstants
 
 		public bool AdsEnabled { get; private set; }
-		public int AdsDelayOnError { get { return 60; } }
-		public bool AdsExtendedLogging { get { return false; } }
-		public int AdsBannerCycleTime { get { return 30; } }
-		public string AdsBannerPortraitUnitId { get { return string.Empty; } }
-		public string AdsBannerLandscapeUnitId { get { return string.Empty; } }
-		public UIUtils.VerticalAlignment AdsBannerLandscapeMainMenuPosition { get { return UIUtils.VerticalAlignment.Bottom; } }
-		public UIUtils.VerticalAlignment AdsBannerPortraitMainMenuPosition { get { return UIUtils.VerticalAlignment.Bottom; } }
-		public UIUtils.VerticalAlignment AdsBannerPortraitGameBoardPosition { get { return UIUtils.VerticalAlignment.Top; } }
-		public UIUtils.VerticalAlignment AdsBannerLandscapeDictionaryPosition { get { return UIUtils.VerticalAlignment.Bottom; } }
-		public UIUtils.VerticalAlignment AdsBannerPortraitDictionaryPosition { get { return UIUtils.VerticalAlignment.Bottom; } }
-		public int AdsInterstitialSecondsBeforeSkip { get { return 5; } }
-		public string AdsInterstitialUnitId { get { return string.Empty; } }
-		public bool AdsImaEnabled { get { return false; } }
-		public string AdsImaTag { get { return string.Empty; } }
-		public int AdsInterstitialLoadinScreenWatchdogTime { get { return 10; } }
-		public bool AdsNormalImaEnabledCellular { get { return false; } }
-		public bool AdsNormalInterstitialEnabledCellular { get { return true; } }
-		public int AdsNormalInterstitialTurnsPerAd { get { return 3; } }
-		public int AdsNormalInterstitialTurnsPerAdCellular { get { return 3; } }
-		public int AdsNormalInterstitialStandardToIma { get { return 1; } }
-		public int AdsNormalInterstitialStandardToImaCellular { get { return 1; } }
-		public bool AdsSpeedImaEnabledCellular { get { return false; } }
-		public bool AdsSpeedInterstitialEnabledCellular { get { return true; } }
-		public int AdsSpeedInterstitialTurnsPerAd { get { return 3; } }
-		public int AdsSpeedInterstitialTurnsPerAdCellular { get { return 3; } }
-		public int AdsSpeedInterstitialStandardToIma { get { return 1; } }
-		public int AdsSpeedInterstitialStandardToImaCellular { get { return 1; } }
-		public bool AdsMultiAIImaEnabledCellular { get { return false; } }
-		public bool AdsMultiAIInterstitialEnabledCellular { get { return true; } }
-		public int AdsMultiAIInterstitialTurnsPerAd { get { return 3; } }
-		public int AdsMultiAIInterstitialTurnsPerAdCellular { get { return 3; } }
-		public int AdsMultiAIInterstitialStandardToIma { get { return 1; } }
-		public int AdsMultiAIInterstitialStandardToImaCellular { get { return 1; } }
+		public int AdsDelayOnError { get { return Read(_json, Fields.RC_FIELD_ADS_DELAYONERROR, 60); } }
+		public bool AdsExtendedLogging { get { return Read(_json, Fields.RC_FIELD_ADS_EXTENDEDLOGGING, false); } }
+		public int AdsBannerCycleTime { get { return Read(_json, Fields.RC_FIELD_BANNER_AD_CYCLE_TIME, 30); } }
+		public string AdsBannerPortraitUnitId { get { return Read(_json, Fields.RC_FIELD_BANNER_PORTRAIT_UNIT_ID, string.Empty); } }
+		public string AdsBannerLandscapeUnitId { get { return Read(_json, Fields.RC_FIELD_BANNER_LANDSCAPE_UNIT_ID, string.Empty); } }
+		public UIUtils.VerticalAlignment AdsBannerLandscapeMainMenuPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_LANDSCAPE_MAIN_MENU_POSITION, (int) UIUtils.VerticalAlignment.Bottom); } }
+		public UIUtils.VerticalAlignment AdsBannerPortraitMainMenuPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_PORTRAIT_MAIN_MENU_POSITION, (int) UIUtils.VerticalAlignment.Bottom); } }
+		public UIUtils.VerticalAlignment AdsBannerPortraitGameBoardPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_PORTRAIT_GAME_BOARD_POSITION, (int) UIUtils.VerticalAlignment.Top); } }
+		public UIUtils.VerticalAlignment AdsBannerLandscapeDictionaryPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_LANDSCAPE_DICTIONARY_POSITION, (int) UIUtils.VerticalAlignment.Bottom); } }
+		public UIUtils.VerticalAlignment AdsBannerPortraitDictionaryPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_PORTRAIT_DICTIONARY_POSITION, (int) UIUtils.VerticalAlignment.Bottom); } }
+		public int AdsInterstitialSecondsBeforeSkip { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SECONDS_BEFORE_SKIP, 5); } }
+		public string AdsInterstitialUnitId { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_GOOGLE_ADS_UNIT_ID, string.Empty); } }
+		public bool AdsImaEnabled { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_IMA_ENABLED, false); } }
+		public string AdsImaTag { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_IMA_TAG, string.Empty); } }
+		public int AdsInterstitialLoadinScreenWatchdogTime { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_LOADING_SCREEN_WATCHDOG_TIME, 10); } }
+		public bool AdsNormalImaEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_IMA_ENABLED, false); } }
+		public bool AdsNormalInterstitialEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_GOOGLE_ADS_ENABLED, true); } }
+		public int AdsNormalInterstitialTurnsPerAd { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_TURNS_PER_AD, 3); } }
+		public int AdsNormalInterstitialTurnsPerAdCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_TURNS_PER_AD, 3); } }
+		public int AdsNormalInterstitialStandardToIma { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_STANDARD_TO_IMA_RATIO, 1); } }
+		public int AdsNormalInterstitialStandardToImaCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_STANDARD_TO_IMA_RATIO, 1); } }
+		public bool AdsSpeedImaEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_IMA_ENABLED, false); } }
+		public bool AdsSpeedInterstitialEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_GOOGLE_ADS_ENABLED, true); } }
+		public int AdsSpeedInterstitialTurnsPerAd { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_TURNS_PER_AD, 3); } }
+		public int AdsSpeedInterstitialTurnsPerAdCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_TURNS_PER_AD, 3); } }
+		public int AdsSpeedInterstitialStandardToIma { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_STANDARD_TO_IMA_RATIO, 1); } }
+		public int AdsSpeedInterstitialStandardToImaCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_STANDARD_TO_IMA_RATIO, 1); } }
+		public bool AdsMultiAIImaEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_IMA_ENABLED, false); } }
+		public bool AdsMultiAIInterstitialEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_GOOGLE_ADS_ENABLED, true); } }
+		public int AdsMultiAIInterstitialTurnsPerAd { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_TURNS_PER_AD, 3); } }
+		public int AdsMultiAIInterstitialTurnsPerAdCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_TURNS_PER_AD, 3); } }
+		public int AdsMultiAIInterstitialStandardToIma { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_STANDARD_TO_IMA_RATIO, 1); } }
+		public int AdsMultiAIInterstitialStandardToImaCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_STANDARD_TO_IMA_RATIO, 1); } }
 
 		#endregion
 	}

@@ -103,34 +103,52 @@ namespace Game.Tests
         [Fact]
         public void TheTurnEndAdCheckSkipsTheAdWhenNoneIsLoaded()
         {
-            using (Boot.StartServer())
+            List<string> logged = new List<string>();
+            UnityEngine.Application.LogCallback log = (message, trace, type) => logged.Add(message);
+
+            using (MayhemServer.Server server = Boot.StartServer())
             {
-                MainMenuHandler menu = Boot.StartAtMainMenu();
-                menu.OpenTab((int) MainMenuView.Tab.NewGame);
-                Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
-                Boot.Popup<NewGamePageHandler>().OnSinglePlayer();
-                Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
-                Boot.Popup<SinglePlayerPopupHandler>().OnPlayPressed();
-                Assert.True(Boot.Until(() => GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
-                ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
-                Engine.EngineAPI engine = Singleton<Engine.EngineAPI>.Instance;
-                Assert.True(Boot.Until(() => engine.IsMatchLoaded && engine.CurrentPlayerId == "0" && engine.CurrentMove == null
-                    && engine.Match.MatchFSM.CurrentState != null && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"));
+                // The remote settings name the interstitial's unit id.
+                server.Files["constants/remote_constants.json"] = "{ \"CatalogVersion\": 0, \"ads.AdsEnabled\": true, \"ads.interstitial.UnitID\": \"test-interstitial\" }";
+                UnityEngine.Application.logMessageReceived += log;
 
-                List<string> heard = new List<string>();
-                GameSignals signals = Singleton<GameSignals>.Instance;
-                signals.AdsShown.AddListener(() => heard.Add("AdsShown"));
-                signals.TurnEnd.AddListener(() => heard.Add("TurnEnd"));
-                signals.TurnEndUnconditional.AddListener(() => heard.Add("TurnEndUnconditional"));
+                try
+                {
+                    MainMenuHandler menu = Boot.StartAtMainMenu();
+                    menu.OpenTab((int) MainMenuView.Tab.NewGame);
+                    Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
+                    Boot.Popup<NewGamePageHandler>().OnSinglePlayer();
+                    Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
+                    Boot.Popup<SinglePlayerPopupHandler>().OnPlayPressed();
+                    Assert.True(Boot.Until(() => GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
+                    ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
+                    Engine.EngineAPI engine = Singleton<Engine.EngineAPI>.Instance;
+                    Assert.True(Boot.Until(() => engine.IsMatchLoaded && engine.CurrentPlayerId == "0" && engine.CurrentMove == null
+                        && engine.Match.MatchFSM.CurrentState != null && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"));
 
-                // The player's own move ends the turn: ads are on in this build, but none is loaded.
-                ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).OnPassPressed();
-                Assert.True(Boot.Until(() => heard.Contains("TurnEndUnconditional")));
+                    List<string> heard = new List<string>();
+                    GameSignals signals = Singleton<GameSignals>.Instance;
+                    signals.AdsShown.AddListener(() => heard.Add("AdsShown"));
+                    signals.TurnEnd.AddListener(() => heard.Add("TurnEnd"));
+                    signals.TurnEndUnconditional.AddListener(() => heard.Add("TurnEndUnconditional"));
 
-                Assert.True(Singleton<RemoteConstants.RemoteConstantsManager>.Instance.AdsEnabled);
-                Assert.False(Singleton<AdManager>.Instance.IsLoaded);
-                Assert.Equal(new[] { "AdsShown", "TurnEndUnconditional" }, heard.Take(2));
-                Assert.DoesNotContain("TurnEnd", heard);
+                    // The player's own move ends the turn: ads are on in this build, and the
+                    // interstitial was asked for with the unit id of the settings, but none is
+                    // loaded.
+                    ((GameWindowView) ViewManager.Instance.GetWindow("GameWindow")).OnPassPressed();
+                    Assert.True(Boot.Until(() => heard.Contains("TurnEndUnconditional")));
+
+                    Assert.True(Singleton<RemoteConstants.RemoteConstantsManager>.Instance.AdsEnabled);
+                    Assert.Contains(logged, message => message.Contains("no ad for test-interstitial"));
+                    Assert.DoesNotContain(logged, message => message.Contains("Unit ID for interstitial is not set"));
+                    Assert.False(Singleton<AdManager>.Instance.IsLoaded);
+                    Assert.Equal(new[] { "AdsShown", "TurnEndUnconditional" }, heard.Take(2));
+                    Assert.DoesNotContain("TurnEnd", heard);
+                }
+                finally
+                {
+                    UnityEngine.Application.logMessageReceived -= log;
+                }
             }
         }
 
