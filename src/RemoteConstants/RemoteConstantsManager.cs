@@ -13,7 +13,7 @@ namespace RemoteConstants
 	/// <summary>
 	/// Settings the remote configuration can change (keys in Fields). Until remote values arrive
 	/// RemoteConstantsReceived stays false and every value is its default: no forced update, no
-	/// remote-driven feature (events, best word, local notes, dictionary updates, no-ads for coins,
+	/// remote-driven feature (update proposal, events, best word, local notes, dictionary updates, no-ads for coins,
 	/// sunset), ads on as in the free build, and the three timer modes offered. The values are
 	/// read once at start from the JSON file the game's asset CDN publishes; then
 	/// GameSignals.NewRemoteConstants tells the listeners.
@@ -25,11 +25,6 @@ namespace RemoteConstants
 		private readonly WebClient _client = new WebClient(false);
 
 		private string[] _scrabbleEvents = new string[0];
-
-		/// <summary>
-		/// The remote values as they came; the ad settings are read from here.
-		/// </summary>
-		private JSONNode _json = new JSONObject();
 
 		[Inject]
 		public ILifeCycle LifeCycle { get; set; }
@@ -89,6 +84,39 @@ namespace RemoteConstants
 			UpdateMinimalVersionNotToShowInterstitial = "0.0.0";
 			CatalogVersion = 0;
 			AdsEnabled = true;
+			AdsDelayOnError = 60;
+			AdsExtendedLogging = false;
+			AdsBannerCycleTime = 30;
+			AdsBannerPortraitUnitId = string.Empty;
+			AdsBannerLandscapeUnitId = string.Empty;
+			AdsBannerLandscapeMainMenuPosition = UIUtils.VerticalAlignment.Bottom;
+			AdsBannerPortraitMainMenuPosition = UIUtils.VerticalAlignment.Bottom;
+			AdsBannerPortraitGameBoardPosition = UIUtils.VerticalAlignment.Top;
+			AdsBannerLandscapeDictionaryPosition = UIUtils.VerticalAlignment.Bottom;
+			AdsBannerPortraitDictionaryPosition = UIUtils.VerticalAlignment.Bottom;
+			AdsInterstitialSecondsBeforeSkip = 5;
+			AdsInterstitialUnitId = string.Empty;
+			AdsImaEnabled = false;
+			AdsImaTag = string.Empty;
+			AdsInterstitialLoadinScreenWatchdogTime = 10;
+			AdsNormalImaEnabledCellular = false;
+			AdsNormalInterstitialEnabledCellular = true;
+			AdsNormalInterstitialTurnsPerAd = 3;
+			AdsNormalInterstitialTurnsPerAdCellular = 3;
+			AdsNormalInterstitialStandardToIma = 1;
+			AdsNormalInterstitialStandardToImaCellular = 1;
+			AdsSpeedImaEnabledCellular = false;
+			AdsSpeedInterstitialEnabledCellular = true;
+			AdsSpeedInterstitialTurnsPerAd = 3;
+			AdsSpeedInterstitialTurnsPerAdCellular = 3;
+			AdsSpeedInterstitialStandardToIma = 1;
+			AdsSpeedInterstitialStandardToImaCellular = 1;
+			AdsMultiAIImaEnabledCellular = false;
+			AdsMultiAIInterstitialEnabledCellular = true;
+			AdsMultiAIInterstitialTurnsPerAd = 3;
+			AdsMultiAIInterstitialTurnsPerAdCellular = 3;
+			AdsMultiAIInterstitialStandardToIma = 1;
+			AdsMultiAIInterstitialStandardToImaCellular = 1;
 			BestWord_Enabled = false;
 			RateAppFeatureOn = false;
 			RateAppCooldownMinutes = 24 * 60;
@@ -239,7 +267,6 @@ namespace RemoteConstants
 				return;
 			}
 
-			_json = json;
 			ForcedUpdateVersion = Read(json, Fields.RC_FIELD_FORCED_UPDATE_VERSION, ForcedUpdateVersion);
 			UpdateInterstitialShow = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_SHOW, UpdateInterstitialShow);
 			UpdateInterstitialImageURL = Read(json, Fields.RC_FIELD_UPDATE_INTERSTITIAL_IMAGE_URL, UpdateInterstitialImageURL);
@@ -249,6 +276,39 @@ namespace RemoteConstants
 			UpdateMinimalVersionNotToShowInterstitial = Read(json, Fields.RC_FIELD_UPDATE_MINIMAL_VERSION_NOT_TO_SHOW_INTERSTITIAL, UpdateMinimalVersionNotToShowInterstitial);
 			CatalogVersion = Read(json, Fields.RC_FIELD_CATALOG_VERSION, CatalogVersion);
 			AdsEnabled = Read(json, Fields.RC_FIELD_ADS_ENABLED, AdsEnabled);
+			AdsDelayOnError = Read(json, Fields.RC_FIELD_ADS_DELAYONERROR, AdsDelayOnError);
+			AdsExtendedLogging = Read(json, Fields.RC_FIELD_ADS_EXTENDEDLOGGING, AdsExtendedLogging);
+			AdsBannerCycleTime = Read(json, Fields.RC_FIELD_BANNER_AD_CYCLE_TIME, AdsBannerCycleTime);
+			AdsBannerPortraitUnitId = Read(json, Fields.RC_FIELD_BANNER_PORTRAIT_UNIT_ID, AdsBannerPortraitUnitId);
+			AdsBannerLandscapeUnitId = Read(json, Fields.RC_FIELD_BANNER_LANDSCAPE_UNIT_ID, AdsBannerLandscapeUnitId);
+			AdsBannerLandscapeMainMenuPosition = (UIUtils.VerticalAlignment) Read(json, Fields.RC_FIELD_BANNER_LANDSCAPE_MAIN_MENU_POSITION, (int) AdsBannerLandscapeMainMenuPosition);
+			AdsBannerPortraitMainMenuPosition = (UIUtils.VerticalAlignment) Read(json, Fields.RC_FIELD_BANNER_PORTRAIT_MAIN_MENU_POSITION, (int) AdsBannerPortraitMainMenuPosition);
+			AdsBannerPortraitGameBoardPosition = (UIUtils.VerticalAlignment) Read(json, Fields.RC_FIELD_BANNER_PORTRAIT_GAME_BOARD_POSITION, (int) AdsBannerPortraitGameBoardPosition);
+			AdsBannerLandscapeDictionaryPosition = (UIUtils.VerticalAlignment) Read(json, Fields.RC_FIELD_BANNER_LANDSCAPE_DICTIONARY_POSITION, (int) AdsBannerLandscapeDictionaryPosition);
+			AdsBannerPortraitDictionaryPosition = (UIUtils.VerticalAlignment) Read(json, Fields.RC_FIELD_BANNER_PORTRAIT_DICTIONARY_POSITION, (int) AdsBannerPortraitDictionaryPosition);
+			AdsInterstitialSecondsBeforeSkip = Read(json, Fields.RC_FIELD_INTERSTITIAL_SECONDS_BEFORE_SKIP, AdsInterstitialSecondsBeforeSkip);
+			AdsInterstitialUnitId = Read(json, Fields.RC_FIELD_INTERSTITIAL_GOOGLE_ADS_UNIT_ID, AdsInterstitialUnitId);
+			AdsImaEnabled = Read(json, Fields.RC_FIELD_INTERSTITIAL_IMA_ENABLED, AdsImaEnabled);
+			AdsImaTag = Read(json, Fields.RC_FIELD_INTERSTITIAL_IMA_TAG, AdsImaTag);
+			AdsInterstitialLoadinScreenWatchdogTime = Read(json, Fields.RC_FIELD_INTERSTITIAL_LOADING_SCREEN_WATCHDOG_TIME, AdsInterstitialLoadinScreenWatchdogTime);
+			AdsNormalImaEnabledCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_IMA_ENABLED, AdsNormalImaEnabledCellular);
+			AdsNormalInterstitialEnabledCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_GOOGLE_ADS_ENABLED, AdsNormalInterstitialEnabledCellular);
+			AdsNormalInterstitialTurnsPerAd = Read(json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_TURNS_PER_AD, AdsNormalInterstitialTurnsPerAd);
+			AdsNormalInterstitialTurnsPerAdCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_TURNS_PER_AD, AdsNormalInterstitialTurnsPerAdCellular);
+			AdsNormalInterstitialStandardToIma = Read(json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_STANDARD_TO_IMA_RATIO, AdsNormalInterstitialStandardToIma);
+			AdsNormalInterstitialStandardToImaCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_STANDARD_TO_IMA_RATIO, AdsNormalInterstitialStandardToImaCellular);
+			AdsSpeedImaEnabledCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_IMA_ENABLED, AdsSpeedImaEnabledCellular);
+			AdsSpeedInterstitialEnabledCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_GOOGLE_ADS_ENABLED, AdsSpeedInterstitialEnabledCellular);
+			AdsSpeedInterstitialTurnsPerAd = Read(json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_TURNS_PER_AD, AdsSpeedInterstitialTurnsPerAd);
+			AdsSpeedInterstitialTurnsPerAdCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_TURNS_PER_AD, AdsSpeedInterstitialTurnsPerAdCellular);
+			AdsSpeedInterstitialStandardToIma = Read(json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_STANDARD_TO_IMA_RATIO, AdsSpeedInterstitialStandardToIma);
+			AdsSpeedInterstitialStandardToImaCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_STANDARD_TO_IMA_RATIO, AdsSpeedInterstitialStandardToImaCellular);
+			AdsMultiAIImaEnabledCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_IMA_ENABLED, AdsMultiAIImaEnabledCellular);
+			AdsMultiAIInterstitialEnabledCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_GOOGLE_ADS_ENABLED, AdsMultiAIInterstitialEnabledCellular);
+			AdsMultiAIInterstitialTurnsPerAd = Read(json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_TURNS_PER_AD, AdsMultiAIInterstitialTurnsPerAd);
+			AdsMultiAIInterstitialTurnsPerAdCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_TURNS_PER_AD, AdsMultiAIInterstitialTurnsPerAdCellular);
+			AdsMultiAIInterstitialStandardToIma = Read(json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_STANDARD_TO_IMA_RATIO, AdsMultiAIInterstitialStandardToIma);
+			AdsMultiAIInterstitialStandardToImaCellular = Read(json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_STANDARD_TO_IMA_RATIO, AdsMultiAIInterstitialStandardToImaCellular);
 			BestWord_Enabled = Read(json, Fields.RC_FIELD_BESTWORD_ENABLED, BestWord_Enabled);
 			BestWord_RefreshTimeout = Read(json, Fields.RC_FIELD_BESTWORD_REFRESHTIMEOUT, BestWord_RefreshTimeout);
 			RateAppFeatureOn = Read(json, Fields.RC_FIELD_RATE_APP_FEATURE_ON, RateAppFeatureOn);
@@ -374,39 +434,39 @@ namespace RemoteConstants
 		#region IAdConstants
 
 		public bool AdsEnabled { get; private set; }
-		public int AdsDelayOnError { get { return Read(_json, Fields.RC_FIELD_ADS_DELAYONERROR, 60); } }
-		public bool AdsExtendedLogging { get { return Read(_json, Fields.RC_FIELD_ADS_EXTENDEDLOGGING, false); } }
-		public int AdsBannerCycleTime { get { return Read(_json, Fields.RC_FIELD_BANNER_AD_CYCLE_TIME, 30); } }
-		public string AdsBannerPortraitUnitId { get { return Read(_json, Fields.RC_FIELD_BANNER_PORTRAIT_UNIT_ID, string.Empty); } }
-		public string AdsBannerLandscapeUnitId { get { return Read(_json, Fields.RC_FIELD_BANNER_LANDSCAPE_UNIT_ID, string.Empty); } }
-		public UIUtils.VerticalAlignment AdsBannerLandscapeMainMenuPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_LANDSCAPE_MAIN_MENU_POSITION, (int) UIUtils.VerticalAlignment.Bottom); } }
-		public UIUtils.VerticalAlignment AdsBannerPortraitMainMenuPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_PORTRAIT_MAIN_MENU_POSITION, (int) UIUtils.VerticalAlignment.Bottom); } }
-		public UIUtils.VerticalAlignment AdsBannerPortraitGameBoardPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_PORTRAIT_GAME_BOARD_POSITION, (int) UIUtils.VerticalAlignment.Top); } }
-		public UIUtils.VerticalAlignment AdsBannerLandscapeDictionaryPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_LANDSCAPE_DICTIONARY_POSITION, (int) UIUtils.VerticalAlignment.Bottom); } }
-		public UIUtils.VerticalAlignment AdsBannerPortraitDictionaryPosition { get { return (UIUtils.VerticalAlignment) Read(_json, Fields.RC_FIELD_BANNER_PORTRAIT_DICTIONARY_POSITION, (int) UIUtils.VerticalAlignment.Bottom); } }
-		public int AdsInterstitialSecondsBeforeSkip { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SECONDS_BEFORE_SKIP, 5); } }
-		public string AdsInterstitialUnitId { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_GOOGLE_ADS_UNIT_ID, string.Empty); } }
-		public bool AdsImaEnabled { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_IMA_ENABLED, false); } }
-		public string AdsImaTag { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_IMA_TAG, string.Empty); } }
-		public int AdsInterstitialLoadinScreenWatchdogTime { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_LOADING_SCREEN_WATCHDOG_TIME, 10); } }
-		public bool AdsNormalImaEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_IMA_ENABLED, false); } }
-		public bool AdsNormalInterstitialEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_GOOGLE_ADS_ENABLED, true); } }
-		public int AdsNormalInterstitialTurnsPerAd { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_TURNS_PER_AD, 3); } }
-		public int AdsNormalInterstitialTurnsPerAdCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_TURNS_PER_AD, 3); } }
-		public int AdsNormalInterstitialStandardToIma { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_STANDARD_TO_IMA_RATIO, 1); } }
-		public int AdsNormalInterstitialStandardToImaCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_NORMAL_CELLULAR_STANDARD_TO_IMA_RATIO, 1); } }
-		public bool AdsSpeedImaEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_IMA_ENABLED, false); } }
-		public bool AdsSpeedInterstitialEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_GOOGLE_ADS_ENABLED, true); } }
-		public int AdsSpeedInterstitialTurnsPerAd { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_TURNS_PER_AD, 3); } }
-		public int AdsSpeedInterstitialTurnsPerAdCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_TURNS_PER_AD, 3); } }
-		public int AdsSpeedInterstitialStandardToIma { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_STANDARD_TO_IMA_RATIO, 1); } }
-		public int AdsSpeedInterstitialStandardToImaCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_SPEEDPLAY_CELLULAR_STANDARD_TO_IMA_RATIO, 1); } }
-		public bool AdsMultiAIImaEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_IMA_ENABLED, false); } }
-		public bool AdsMultiAIInterstitialEnabledCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_GOOGLE_ADS_ENABLED, true); } }
-		public int AdsMultiAIInterstitialTurnsPerAd { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_TURNS_PER_AD, 3); } }
-		public int AdsMultiAIInterstitialTurnsPerAdCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_TURNS_PER_AD, 3); } }
-		public int AdsMultiAIInterstitialStandardToIma { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_STANDARD_TO_IMA_RATIO, 1); } }
-		public int AdsMultiAIInterstitialStandardToImaCellular { get { return Read(_json, Fields.RC_FIELD_INTERSTITIAL_MULTIAI_CELLULAR_STANDARD_TO_IMA_RATIO, 1); } }
+		public int AdsDelayOnError { get; private set; }
+		public bool AdsExtendedLogging { get; private set; }
+		public int AdsBannerCycleTime { get; private set; }
+		public string AdsBannerPortraitUnitId { get; private set; }
+		public string AdsBannerLandscapeUnitId { get; private set; }
+		public UIUtils.VerticalAlignment AdsBannerLandscapeMainMenuPosition { get; private set; }
+		public UIUtils.VerticalAlignment AdsBannerPortraitMainMenuPosition { get; private set; }
+		public UIUtils.VerticalAlignment AdsBannerPortraitGameBoardPosition { get; private set; }
+		public UIUtils.VerticalAlignment AdsBannerLandscapeDictionaryPosition { get; private set; }
+		public UIUtils.VerticalAlignment AdsBannerPortraitDictionaryPosition { get; private set; }
+		public int AdsInterstitialSecondsBeforeSkip { get; private set; }
+		public string AdsInterstitialUnitId { get; private set; }
+		public bool AdsImaEnabled { get; private set; }
+		public string AdsImaTag { get; private set; }
+		public int AdsInterstitialLoadinScreenWatchdogTime { get; private set; }
+		public bool AdsNormalImaEnabledCellular { get; private set; }
+		public bool AdsNormalInterstitialEnabledCellular { get; private set; }
+		public int AdsNormalInterstitialTurnsPerAd { get; private set; }
+		public int AdsNormalInterstitialTurnsPerAdCellular { get; private set; }
+		public int AdsNormalInterstitialStandardToIma { get; private set; }
+		public int AdsNormalInterstitialStandardToImaCellular { get; private set; }
+		public bool AdsSpeedImaEnabledCellular { get; private set; }
+		public bool AdsSpeedInterstitialEnabledCellular { get; private set; }
+		public int AdsSpeedInterstitialTurnsPerAd { get; private set; }
+		public int AdsSpeedInterstitialTurnsPerAdCellular { get; private set; }
+		public int AdsSpeedInterstitialStandardToIma { get; private set; }
+		public int AdsSpeedInterstitialStandardToImaCellular { get; private set; }
+		public bool AdsMultiAIImaEnabledCellular { get; private set; }
+		public bool AdsMultiAIInterstitialEnabledCellular { get; private set; }
+		public int AdsMultiAIInterstitialTurnsPerAd { get; private set; }
+		public int AdsMultiAIInterstitialTurnsPerAdCellular { get; private set; }
+		public int AdsMultiAIInterstitialStandardToIma { get; private set; }
+		public int AdsMultiAIInterstitialStandardToImaCellular { get; private set; }
 
 		#endregion
 	}
