@@ -158,6 +158,40 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// New game, single player, Play, with the setup the popup shows.
+        /// </summary>
+        public static void StartComputerMatch(MainMenuHandler menu)
+        {
+            menu.OpenTab((int) MainMenuView.Tab.NewGame);
+            Assert.True(Until(() => Popup<NewGamePageHandler>() != null));
+            Popup<NewGamePageHandler>().OnSinglePlayer();
+            Assert.True(Until(() => Popup<SinglePlayerPopupHandler>() != null));
+            Popup<SinglePlayerPopupHandler>().OnPlayPressed();
+            EnterGame();
+        }
+
+        /// <summary>
+        /// Once the game window opens on the new match, the get-ready intro is played to its end
+        /// (an animator event), and the player's turn is waited for.
+        /// </summary>
+        public static void EnterGame()
+        {
+            Assert.True(Until(() => ViewManager.Instance.GetWindow("GetReady") != null && GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
+            ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
+            Assert.True(Until(() => AwaitingInput() && RackTiles().Count == 7));
+        }
+
+        /// <summary>
+        /// True once the window waits for the player on the match's turn.
+        /// </summary>
+        public static bool AwaitingInput()
+        {
+            Engine.EngineAPI engine = Singleton<Engine.EngineAPI>.Instance;
+            return engine.IsMatchLoaded && engine.Match.MatchFSM.CurrentState != null && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"
+                && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput;
+        }
+
+        /// <summary>
         /// The game window's rack tiles, in rack order.
         /// </summary>
         public static List<Widgets.Tile> RackTiles()

@@ -164,21 +164,14 @@ namespace Game.Tests
         private void StartMatch(MainMenuHandler menu, bool vsComputer, params string[] racks)
         {
             Boot.GiveRacks(racks);
-            menu.OpenTab((int) MainMenuView.Tab.NewGame);
-            Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
             if (vsComputer)
             {
-                Boot.Popup<NewGamePageHandler>().OnSinglePlayer();
-                Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
-                Boot.Popup<SinglePlayerPopupHandler>().OnPlayPressed();
-
-                // The get-ready intro ends on an animator event while the window waits for it.
-                Assert.True(Boot.Until(() => GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
-                GetReadyView getReady = (GetReadyView) ViewManager.Instance.GetWindow("GetReady");
-                ((GetReadyHandler) getReady.ViewHandler).OnGetReadyComplete();
+                Boot.StartComputerMatch(menu);
             }
             else
             {
+                menu.OpenTab((int) MainMenuView.Tab.NewGame);
+                Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
                 Boot.Popup<NewGamePageHandler>().OnPassAndPlay();
                 Assert.True(Boot.Until(() => Boot.Popup<PassAndPlayPopupHandler>() != null));
                 Boot.Popup<PassAndPlayPopupHandler>().OnPlayPressed();

@@ -49,7 +49,7 @@ namespace Game.Tests
                 SinglePlayerPopupHandler setup = Boot.Popup<SinglePlayerPopupHandler>();
                 setup.DifficultyComboBox.SelectedIndex = 2;
                 setup.OnPlayPressed();
-                EnterGame();
+                Boot.EnterGame();
 
                 ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
                 Assert.Equal(Dictionary.WordsListDict.wordsListTWL, Engine.Dictionary.WordsListDict);
@@ -106,7 +106,7 @@ namespace Game.Tests
                 MainMenuHandler menu = Boot.StartAtMainMenu();
                 TrackTurns();
                 Boot.GiveRacks("RETAINS");
-                StartComputerMatch(menu);
+                Boot.StartComputerMatch(menu);
 
                 // Shuffle: the same tiles, in the rack's new order (a shuffle may keep the old
                 // one, so the player presses again).
@@ -132,7 +132,7 @@ namespace Game.Tests
                 Assert.StartsWith("TNR is not in the ", PopupText(error));
                 Assert.EndsWith(" word list.", PopupText(error));
                 error.OnCenterButton();
-                Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() == null && AwaitingInput()));
+                Assert.True(Boot.Until(() => Boot.Popup<PopupDlgHandler>() == null && Boot.AwaitingInput()));
                 Assert.Empty(Engine.Moves);
                 Assert.True(Engine.Match.MatchData.IsCurrentPlayerLocal);
                 Assert.All(Window.PlayerPlaceholder.PlayerBacks, card => Assert.Equal(0, card.UserScore));
@@ -156,7 +156,7 @@ namespace Game.Tests
                 MainMenuHandler menu = Boot.StartAtMainMenu();
                 TrackTurns();
                 Boot.GiveRacks("RETAI S");
-                StartComputerMatch(menu);
+                Boot.StartComputerMatch(menu);
                 ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
 
                 // A, the blank, T: the blank dropped on the board asks for its letter, N.
@@ -233,7 +233,7 @@ namespace Game.Tests
                 setup.DifficultyComboBox.SelectedIndex = 3;
                 setup.transform.Find("TeacherGroup/Switch").GetComponent<Slider>().value = 0;
                 setup.OnPlayPressed();
-                Assert.True(Run(() => AwaitingInput() && Boot.RackTiles().Count == 7));
+                Assert.True(Run(() => Boot.AwaitingInput() && Boot.RackTiles().Count == 7));
                 ScrabbleMatch match = MatchSessionManager.Instance.CurrentMatch;
                 Assert.Equal(4, match.UsersCount);
                 Assert.All(match.Users.Where(user => user.IsAI), user => Assert.Equal(PlayerType.playerTypeAIStart + 3, user.PlayerType));
@@ -289,7 +289,7 @@ namespace Game.Tests
                 // Rematch: a new match between the same players, from nought.
                 endOfGame.OnRematch();
                 endOfGame.OnCloseAnimFinished();
-                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch != match && AwaitingInput() && Boot.RackTiles().Count == 7));
+                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch != match && Boot.AwaitingInput() && Boot.RackTiles().Count == 7));
                 ScrabbleMatch rematch = MatchSessionManager.Instance.CurrentMatch;
                 Assert.Equal(match.Properties.PlayerNames, rematch.Properties.PlayerNames);
                 Assert.Empty(Engine.Moves);
@@ -376,7 +376,7 @@ namespace Game.Tests
                 MainMenuHandler menu = Boot.StartAtMainMenu(folder);
                 TrackTurns();
                 Boot.GiveRacks("RETAINS");
-                StartComputerMatch(menu);
+                Boot.StartComputerMatch(menu);
                 PlaceWord("ANT", 7, 7);
                 Window.OnPlayPressed();
                 WaitForTurn(2);
@@ -398,7 +398,7 @@ namespace Game.Tests
 
                 // A tap on it resumes the match as it was left.
                 card.OnClick();
-                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch == match && AwaitingInput() && Boot.RackTiles().Count == 7));
+                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch == match && Boot.AwaitingInput() && Boot.RackTiles().Count == 7));
                 Assert.Equal(board, BoardLetters());
                 Assert.Equal(rack, RackLetters());
                 Assert.Equal(scores, Window.PlayerPlaceholder.PlayerBacks.OrderBy(c => c.PlayerIndex).Select(c => c.UserScore));
@@ -415,7 +415,7 @@ namespace Game.Tests
                 PopupDlgHandler inProgress = Boot.Popup<PopupDlgHandler>();
                 Assert.Equal(StringManager.Instance.Localize("GSETPP_TXT_GMINPRGSNGLPLYR_TTL_STRID"), inProgress.Caption.text);
                 inProgress.OnRightButton();
-                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch == match && AwaitingInput() && Boot.RackTiles().Count == 7));
+                Assert.True(Run(() => MatchSessionManager.Instance.CurrentMatch == match && Boot.AwaitingInput() && Boot.RackTiles().Count == 7));
                 Assert.Equal(board, BoardLetters());
 
                 // Leave and ask once more: dropping the game deletes it and opens the setup.
@@ -436,19 +436,6 @@ namespace Game.Tests
                 Assert.Empty(MatchSessionManager.Instance.VsCPUSession.RecentMatches);
                 Assert.Empty(ListedCards());
             }
-        }
-
-        /// <summary>
-        /// New game, single player, Play, with the setup the popup shows.
-        /// </summary>
-        private static void StartComputerMatch(MainMenuHandler menu)
-        {
-            menu.OpenTab((int) MainMenuView.Tab.NewGame);
-            Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
-            Boot.Popup<NewGamePageHandler>().OnSinglePlayer();
-            Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
-            Boot.Popup<SinglePlayerPopupHandler>().OnPlayPressed();
-            EnterGame();
         }
 
         /// <summary>
@@ -477,17 +464,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Once the game window opens on the new match, the get-ready intro is played to its end
-        /// (an animator event), and the player's turn is waited for.
-        /// </summary>
-        private static void EnterGame()
-        {
-            Assert.True(Boot.Until(() => ViewManager.Instance.GetWindow("GetReady") != null && GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
-            ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
-            Assert.True(Boot.Until(() => AwaitingInput() && Boot.RackTiles().Count == 7));
-        }
-
-        /// <summary>
         /// The number of moves when a turn last began (the window finished the turn change).
         /// </summary>
         private int _turnBeganAt = -1;
@@ -512,7 +488,7 @@ namespace Game.Tests
         /// </summary>
         private bool TurnBegan(int moves)
         {
-            return Engine.Moves.Count == moves && _turnBeganAt == moves && AwaitingInput();
+            return Engine.Moves.Count == moves && _turnBeganAt == moves && Boot.AwaitingInput();
         }
 
         /// <summary>
@@ -525,15 +501,6 @@ namespace Game.Tests
             System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
             PlayerLoop.RunUntil(() => condition() || clock.Elapsed.TotalSeconds > seconds, double.MaxValue, false);
             return condition();
-        }
-
-        /// <summary>
-        /// True once the window waits for the player on the match's turn.
-        /// </summary>
-        private static bool AwaitingInput()
-        {
-            return Engine.IsMatchLoaded && Engine.Match.MatchFSM.CurrentState != null && Engine.Match.MatchFSM.CurrentState.Name == "playingTurn"
-                && GameWindowState.Instance.CurrentState == GameWindowState.State.AwaitingInput;
         }
 
         /// <summary>

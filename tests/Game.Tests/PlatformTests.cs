@@ -114,14 +114,7 @@ namespace Game.Tests
 
                 try
                 {
-                    MainMenuHandler menu = Boot.StartAtMainMenu();
-                    menu.OpenTab((int) MainMenuView.Tab.NewGame);
-                    Assert.True(Boot.Until(() => Boot.Popup<NewGamePageHandler>() != null));
-                    Boot.Popup<NewGamePageHandler>().OnSinglePlayer();
-                    Assert.True(Boot.Until(() => Boot.Popup<SinglePlayerPopupHandler>() != null));
-                    Boot.Popup<SinglePlayerPopupHandler>().OnPlayPressed();
-                    Assert.True(Boot.Until(() => GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation));
-                    ((GetReadyHandler) ViewManager.Instance.GetWindow("GetReady").ViewHandler).OnGetReadyComplete();
+                    Boot.StartComputerMatch(Boot.StartAtMainMenu());
                     Engine.EngineAPI engine = Singleton<Engine.EngineAPI>.Instance;
                     Assert.True(Boot.Until(() => engine.IsMatchLoaded && engine.CurrentPlayerId == "0" && engine.CurrentMove == null
                         && engine.Match.MatchFSM.CurrentState != null && engine.Match.MatchFSM.CurrentState.Name == "playingTurn"));
