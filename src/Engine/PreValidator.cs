@@ -36,10 +36,10 @@ namespace Engine
 					if (_match.Rules.CanPlay)
 						signal = signals.MustValidateTiles;
 					break;
-				// Resign and nudge are always accepted. nudge_forfeit is not listed, so it goes to
-				// the invalid branch.
+				// Resign, nudge and a nudge that forces the forfeit are always accepted.
 				case MoveType.forfeit:
 				case MoveType.nudge:
+				case MoveType.nudge_forfeit:
 					signal = signals.MoveValid;
 					break;
 				default:

@@ -130,6 +130,8 @@ namespace Game{
 					
 				break;
 			case MoveType.nudge:
+			// The server answers a nudge with a forced forfeit (NUDGED_FORFEIT) in a timer match.
+			case MoveType.nudge_forfeit:
 				
 				_client.PostPlayNudge (this);
 					

@@ -236,6 +236,7 @@ namespace MayhemServer
 			{
 				MatchRecord match;
 				if (matchId == null || !_matches.TryGetValue(matchId, out match)) { throw new MayhemError("NO_SUCH_RESOURCE", "matchId"); }
+				MarkNudgeDue(match);
 				return match;
 			}
 		}
@@ -330,6 +331,7 @@ namespace MayhemServer
 		{
 			lock (Sync)
 			{
+				foreach (MatchRecord m in _matches.Values) { MarkNudgeDue(m); }
 				List<MatchRecord> all = _matches.Values.Where(m =>
 				{
 					SeatRecord seat = m.Seat(userId);
@@ -670,6 +672,17 @@ namespace MayhemServer
 		public static long NextNudgeDate(MatchRecord match, SeatRecord seat)
 		{
 			return match.CurrentTurnUserId == seat.UserId ? match.TurnStartMs + NudgeDelayMs(match.Speed) : 0;
+		}
+
+		/// <summary>Once the current player's nudge time has passed, the match counts as changed (once), so clients fetch its nudge.</summary>
+		private void MarkNudgeDue(MatchRecord match)
+		{
+			SeatRecord seat = match.Seat(match.CurrentTurnUserId);
+			long next = seat == null ? 0 : NextNudgeDate(match, seat);
+			if (next != 0 && NowMs >= next && match.LastUpdatedMs < next)
+			{
+				match.LastUpdatedMs = Stamp();
+			}
 		}
 
 		public static string NudgeAvailability(MatchRecord match, SeatRecord seat)

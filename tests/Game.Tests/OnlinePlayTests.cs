@@ -136,17 +136,38 @@ namespace Game.Tests
                 Assert.True(Boot.Until(() => server.State.GetMatch(declined).IsOver && Row(declined) == null, 15));
                 Assert.True(server.State.GetMatch(declined).Seat(_me).HasResigned);
 
-                // A second challenge, accepted, opens.
-                string accepted = server.State.CreateMatch(friend.Id, new List<string> { _me }, "ENGLISH_TWL", "TIMER_FASTER", true, 2).Id;
+                // A second challenge, accepted, opens; the friend's turn has 6 s left.
+                string accepted = server.State.CreateMatch(friend.Id, new List<string> { _me }, "ENGLISH_TWL", "TIMER_FASTEST", true, 2).Id;
+                long timeUp;
+                lock (server.State.Sync)
+                {
+                    MatchRecord match = server.State.GetMatch(accepted);
+                    match.TurnStartMs -= MayhemServer.State.NudgeDelayMs("TIMER_FASTEST") - 6000;
+                    timeUp = MayhemServer.State.NextNudgeDate(match, match.Seat(friend.Id));
+                }
                 PullToRefresh();
                 Assert.True(Boot.Until(() => Boot.Popup<IncomingSpeedPlayDlgHandler>() != null, 15));
                 Boot.Popup<IncomingSpeedPlayDlgHandler>().OnAcceptButton();
 
                 Assert.True(Boot.Until(() => CurrentMatch != null && CurrentMatch.MatchID == accepted && Engine.IsMatchLoaded
-                    && GameWindowState.Instance.CurrentState == GameWindowState.State.TheirTurn_AwaitingInput, 15));
+                    && GameWindowState.Instance.CurrentState == GameWindowState.State.TheirTurn_AwaitingInput && Settled(), 15));
                 Assert.True(CurrentMatch.IsTimerMode());
                 Assert.False(server.State.GetMatch(accepted).IsOver);
                 Assert.Null(Boot.Popup<IncomingSpeedPlayDlgHandler>());
+                Assert.False(GameWindow.ForceForfeitButton.gameObject.activeInHierarchy);
+
+                // The friend lets the turn's time run out; the open game's next poll (asked for at
+                // once by a return to focus) shows Force forfeit, which ends the match, the friend
+                // forfeiting.
+                Assert.True(Boot.Until(() => CurrentMatch.TimerModeMatchTimeRemaining == 0 && MayhemServer.State.NowMs >= timeUp, 15));
+                PlayerLoop.SendApplicationFocus(false);
+                PlayerLoop.SendApplicationFocus(true);
+                Assert.True(Boot.Until(() => GameWindow.ForceForfeitButton.gameObject.activeInHierarchy && Settled(), 15));
+                GameWindow.OnForceForfeitPressed();
+                Assert.True(Boot.Until(() => server.State.GetMatch(accepted).IsOver, 15));
+                Assert.Equal("NUDGED_FORFEIT", server.State.GetMatch(accepted).Plays.Last().Type);
+                Assert.Equal("RESIGNED", server.State.GetMatch(accepted).Seat(friend.Id).Status);
+                Assert.True(Boot.Until(() => UnityEngine.Object.FindObjectOfType<EndOfGameHandler>() != null, 15));
             }
         }
 
@@ -174,6 +195,8 @@ namespace Game.Tests
                 Assert.True(CurrentMatch.IsNudgeAvailable);
                 GameWindow.OnNudgePressed();
                 Assert.True(Boot.Until(() => server.State.GetMatch(matchId).Seat(opponent.Id).NudgeCount == 1 && Settled(), 15));
+                Assert.Equal("NUDGE", server.State.GetMatch(matchId).Plays.Last().Type);
+                Assert.False(server.State.GetMatch(matchId).IsOver);
 
                 // The opponent answers with CATS; the game polls and shows it.
                 OpponentPlays("PLAY_WORD", Tiles(7, 10, theirs, true));
