@@ -344,7 +344,7 @@ namespace Game.Tests
                     + "\"timermodes.fastest.enabled\": false, \"events\": [\"winterEvent2016\"] }";
                 System.DateTime now = System.DateTime.UtcNow;
                 server.Files["events/prod/winterEvent2016"] = "{ \"on\": true, \"starttime\": \"" + now.AddDays(-1).ToString("MM.dd.yyyy HH:mm") + "\", \"endtime\": \""
-                    + now.AddDays(10).ToString("MM.dd.yyyy HH:mm") + "\", \"IsTieredEvent\": false, \"tasksMaxValues\": [1,1,1,1,1,1,1,1,1,1,1,1] }";
+                    + now.AddDays(10).ToString("MM.dd.yyyy HH:mm") + "\", \"IsTieredEvent\": false, \"tasksMaxValues\": [1,2,3,4,5,6,7,8,9,10,11,12] }";
                 System.Environment.SetEnvironmentVariable("UNITY_URL_MAP", System.Environment.GetEnvironmentVariable("UNITY_URL_MAP") + ";https://cdn.events-assets.example/=" + server.BaseUrl + "/");
 
                 // Today's best word on the server, played by two other players.
@@ -381,6 +381,13 @@ namespace Game.Tests
                 guide.OnNextButtonPressed();
                 guide.OnNextButtonPressed();
                 Assert.Equal("Event howto caption card4", guide.RegCardCaption.text);
+
+                // Got it joins the event; its widget lists the visible tasks, each with its target
+                // count.
+                guide.OnGotItPressed();
+                Assert.True(Boot.Until(() => widget.TasksListPlaceholder.activeSelf, 10));
+                Assert.Equal(new[] { "Start 1 games", "Win 2 games", "Score 3 points in total" },
+                    widget.TasksListPlaceholder.GetComponentsInChildren<QuestScript>().Where(quest => quest.gameObject.activeInHierarchy).Select(quest => quest.Description.text));
             }
         }
 
@@ -401,6 +408,9 @@ namespace Game.Tests
             using (Boot.StartServer())
             {
                 MainMenuHandler menu = Boot.StartAtMainMenu();
+                List<string> errors = new List<string>();
+                Application.LogCallback heard = (message, trace, type) => errors.Add(message);
+                Application.logMessageReceived += heard;
 
                 // The Coins page: the catalog's one coin pack at its cost, the balance the server gave.
                 MTXStorePopupHandler store = OpenStore(menu, MTXStorePopupView.Page.Coins);
@@ -447,6 +457,15 @@ namespace Game.Tests
                 store.CustomizeToggle.isOn = true;
                 store.ActivatePage((int) MTXStorePopupView.Page.Customize);
                 Assert.Equal(new[] { "classicStoreTheme", "luxuryStoreTheme", "modernStoreTheme*", "classicStoreTileSet", "luxuryStoreTileSet", "modernStoreTileSet*" }, ThemeRows(store));
+                // Each card shows its theme's name and description.
+                Application.logMessageReceived -= heard;
+                Assert.DoesNotContain(errors, message => message.Contains("Cannot localize"));
+                BoardStyleHandler[] boards = Enumerable.Range(0, 3).Select(i => store.BoardsSection.GetChild(i).GetComponent<BoardStyleHandler>()).ToArray();
+                TilesStyleHandler[] tiles = Enumerable.Range(0, 3).Select(i => store.TilesSection.GetChild(i).GetComponent<TilesStyleHandler>()).ToArray();
+                Assert.Equal(new[] { "Stor board classic name", "Stor board luxury name", "Stor board modern name", "Stor tiles classic name", "Stor tiles luxury name", "Stor tiles modern name" },
+                    boards.Select(card => card.Name.text).Concat(tiles.Select(card => card.Name.text)));
+                Assert.Equal(new[] { "Stor board classic description", "Stor board luxury description", "Stor board modern description", "Stor tiles classic description", "Stor tiles luxury description", "Stor tiles modern description" },
+                    boards.Select(card => card.Description.text).Concat(tiles.Select(card => card.Description.text)));
             }
         }
     }
