@@ -344,7 +344,7 @@ namespace Game.Tests
                     + "\"timermodes.fastest.enabled\": false, \"events\": [\"winterEvent2016\"] }";
                 System.DateTime now = System.DateTime.UtcNow;
                 server.Files["events/prod/winterEvent2016"] = "{ \"on\": true, \"starttime\": \"" + now.AddDays(-1).ToString("MM.dd.yyyy HH:mm") + "\", \"endtime\": \""
-                    + now.AddDays(10).ToString("MM.dd.yyyy HH:mm") + "\", \"IsTieredEvent\": false, \"tasksMaxValues\": [1,2,3,4,5,6,7,8,9,10,11,12] }";
+                    + now.AddDays(10.5).ToString("MM.dd.yyyy HH:mm") + "\", \"IsTieredEvent\": false, \"tasksMaxValues\": [1,2,3,4,5,6,7,8,9,10,11,12] }";
                 System.Environment.SetEnvironmentVariable("UNITY_URL_MAP", System.Environment.GetEnvironmentVariable("UNITY_URL_MAP") + ";https://cdn.events-assets.example/=" + server.BaseUrl + "/");
 
                 // Today's best word on the server, played by two other players.
@@ -371,6 +371,7 @@ namespace Game.Tests
                 FallEventHandler widget = UnityEngine.Object.FindObjectOfType<FallEventHandler>();
                 Assert.True(Boot.Until(() => widget.CountDownPlaceHolder.activeSelf, 10));
                 Assert.True(Events_Manager.Instance.FallEvent.IsEventRunning);
+                Assert.True(Boot.Until(() => widget.CountDownPlaceHolder.GetComponentsInChildren<Text>().Any(text => text.text == "10 days left")));
 
                 // The event's how-to-play guide, from the board's event button, captions each of its
                 // four cards.

@@ -156,6 +156,7 @@ namespace Game.Tests
                 int mine = match.LocalUser.Points;
                 int computer = match.Users.Single(user => user != match.LocalUser).Points;
                 EndOfGameHandler endOfGame = UnityEngine.Object.FindObjectOfType<EndOfGameHandler>();
+                Assert.Equal("You reached 75 points first.", endOfGame.transform.Find("EOGWindow/EOGWBody/EOGCause").GetComponent<Text>().text);
                 endOfGame.OnCloseEOG();
                 endOfGame.OnCloseAnimFinished();
                 Assert.True(Boot.Until(() => ParentWindow.IsInMainMenu));
