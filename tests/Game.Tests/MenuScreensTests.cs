@@ -152,7 +152,7 @@ namespace Game.Tests
                 Assert.Equal("1200", profile.ELOValue.text);
                 profile.OnCloseButton();
 
-                // Settings tab: Help, one of its topics, then About with its legal text.
+                // Settings tab: Help, one of its topics, then About with the version and the user id.
                 menu.OpenTab((int) MainMenuView.Tab.Settings);
                 OptionsPopupHandler options = Await<OptionsPopupHandler>();
                 options.OnHelpPressed();
@@ -164,7 +164,7 @@ namespace Game.Tests
 
                 options.OnAboutPressed();
                 AboutPopupHandler about = Await<AboutPopupHandler>();
-                Assert.StartsWith(Boot.Localize("CALVIREL_ABT_LEGAL_FREE_STRID"), about.AboutText.text);
+                Assert.StartsWith("Version 5.20.0.508\r\nID: " + NetworkClient.Instance.MainLoggedInClient.SynergyUid, about.AboutText.text);
 
                 // The user agreement, privacy and terms buttons open their links.
                 List<string> opened = new List<string>();
