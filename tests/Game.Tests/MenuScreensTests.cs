@@ -384,11 +384,12 @@ namespace Game.Tests
                 Assert.Equal("Event howto caption card4", guide.RegCardCaption.text);
 
                 // Got it joins the event; its widget lists the visible tasks, each with its target
-                // count.
+                // count and its own progress.
                 guide.OnGotItPressed();
                 Assert.True(Boot.Until(() => widget.TasksListPlaceholder.activeSelf, 10));
-                Assert.Equal(new[] { "Start 1 games", "Win 2 games", "Score 3 points in total" },
-                    widget.TasksListPlaceholder.GetComponentsInChildren<QuestScript>().Where(quest => quest.gameObject.activeInHierarchy).Select(quest => quest.Description.text));
+                Assert.Equal(new[] { "Start 1 games 0/1", "Win 2 games 0/2", "Score 3 points in total 0/3" },
+                    widget.TasksListPlaceholder.GetComponentsInChildren<QuestScript>().Where(quest => quest.gameObject.activeInHierarchy)
+                        .Select(quest => quest.Description.text + " " + quest.transform.Find("_progress").GetComponent<Text>().text));
             }
         }
 
