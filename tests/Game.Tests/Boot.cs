@@ -58,7 +58,8 @@ namespace Game.Tests
                 legal.LegalAgreementPopupHandler.OnAcceptButtonPressed();
             }
 
-            Assert.True(Until(() => states.CurrentState is GameGS));
+            // A word-list update before GameGS may wait out its 40 s request timeout, then shows its result.
+            Assert.True(Until(() => states.CurrentState is GameGS, 60));
         }
 
         /// <summary>
