@@ -75,7 +75,7 @@ public class OnlineTurnInfoView : BaseTurnInfoView
 			// the oldest move was not a play. If a play move produced no text, the description
 			// stays hidden.
 			if (move == null || move.Type != MoveType.play){	
-				moveString = StringManager.Instance.Localize("MENU_TXT_GMCRD_STRTD_STRID");
+				moveString = StringManager.Instance.Localize("MENU_TXT_GMCRD_STRTD_STRID").Replace("[PLAYER_NAME]", ((OnlineUser)MatchAttached.GetUserByIndex(0)).IsLoggedUser ? UserExtensions.LocalPlayerName(false) : MatchAttached.GetUserByIndex(0).Username);
 			}
 		}
 		

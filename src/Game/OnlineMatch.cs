@@ -219,7 +219,9 @@ namespace Game
 
         /// <summary>
         /// Rebuilds the players from the match's users, one per seat; an empty seat gets its
-        /// index as player id. The seated opponents' ids are what a rematch invites.
+        /// index as player id. Each takes its score and resignation from the server's match data,
+        /// so a listed match shows them before it is opened. The seated opponents' ids are what a
+        /// rematch invites.
         /// </summary>
         public void UpdateUsers(MayhemScrabbleMatchData matchData)
         {
@@ -241,7 +243,11 @@ namespace Game
                 OnlineUser onlineUser = new OnlineUser(user, PlayerType(_mayhemMatch, i), playerId, i);
                 if (matchData != null && i < matchData.Users.Count)
                 {
-                    onlineUser.RefundGiven = matchData.Users[i].IsRefundGiven;
+                    MayhemMatchUserData userData = matchData.Users[i];
+                    onlineUser.RefundGiven = userData.IsRefundGiven;
+                    onlineUser.Points = userData.UserScore;
+                    onlineUser.ScoreModifier = userData.Bonus - userData.Penality;
+                    onlineUser.HasForfeited = userData.Status == "RESIGNED" || userData.Status == "RESIGNED_NOPENALTY";
                     if (!_mayhemMatch.IsLoggedUser(playerId))
                     {
                         OnlineProperties.OpponentMayhemUserIds.Add(playerId);

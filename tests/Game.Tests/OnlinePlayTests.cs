@@ -62,6 +62,9 @@ namespace Game.Tests
                 Assert.Equal("MyTurnGameList", ListOf(mine));
                 Assert.Equal("TheirTurnGameList", ListOf(theirs));
                 Assert.Equal("CompletedGameList", ListOf(over));
+                Assert.Equal(Boot.Localize("MENU_TXT_GMCRD_STRTD_STRID").Replace("[PLAYER_NAME]", "Player" + opponent.Id), Row(theirs).Description.text);
+                Assert.Equal(Boot.Localize("CTIH_STR_MATCHSTATE_WON_STRID"), Row(over).Description.text);
+                Assert.True(((CompletedTurnInfoHandler) Row(over)).PlaceIcon.gameObject.activeSelf);
 
                 // Meanwhile the opponent plays in one game and resigns the other; a pull on the
                 // list shows it.
@@ -239,17 +242,20 @@ namespace Game.Tests
                 Assert.True(Boot.Until(() => ((ParentWindowView) ViewManager.Instance.GetWindow("ParentWindow")).IsInMainMenu && Settled(), 15));
                 Assert.True(server.State.GetMatch(matchId).IsOver);
 
-                // The finished game moves to the completed list; opened, it shows the final scores
-                // at its end, and its card in the list shows them too.
+                // The finished game moves to the completed list, its card showing the final scores
+                // and the loss; opened, it shows the same scores at its end, the opponent first as
+                // the winner by resignation.
                 int myScore = server.State.GetMatch(matchId).Seat(_me).FinalScore;
                 int theirScore = server.State.GetMatch(matchId).Seat(opponent.Id).FinalScore;
                 PullToRefresh();
                 Assert.True(Boot.Until(() => ListOf(matchId) == "CompletedGameList", 15));
+                Assert.Equal(myScore + " - " + theirScore, Row(matchId).MatchScores.text);
+                Assert.Equal(Boot.Localize("CTIH_STR_MATCHSTATE_LOST_STRID"), Row(matchId).Description.text);
                 Row(matchId).OnClick();
                 Assert.True(Boot.Until(() => UnityEngine.Object.FindObjectOfType<EndOfGameHandler>() != null, 15));
                 // The screen's animation starts the count with this event.
                 UnityEngine.Object.FindObjectOfType<EndOfGameHandler>().StartScoreCounterAnim();
-                Assert.True(Boot.Until(() => FinalScore(1) == myScore.ToString() && FinalScore(2) == theirScore.ToString()));
+                Assert.True(Boot.Until(() => FinalScore(1) == theirScore.ToString() && FinalScore(2) == myScore.ToString()));
                 Assert.Equal(myScore + " - " + theirScore, Row(matchId).MatchScores.text);
             }
         }
