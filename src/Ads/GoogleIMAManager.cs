@@ -63,7 +63,7 @@ namespace Ads
 				{
 					_imaLoaded = true;
 					AdSignals.Instance.ImaLoaded.Post();
-					// After ShowIma, _lastImaShown stays false until ImaStarted. A load that
+					// After ShowIma, _lastImaShown stays false until ImaStarted or ImaError. A load that
 					// arrives in that gap shows again with the same skip delay.
 					if (!_lastImaShown)
 					{
@@ -136,6 +136,7 @@ namespace Ads
 					// The delay adds up rather than being replaced. With the default of 120, two
 					// errors before the countdown runs out mean a wait of about 240 seconds.
 					_timeToReload += _reloadOnErrorDelay;
+					_lastImaShown = true;
 					_imaAdReloadRequired = true;
 					AdSignals.Instance.ImaFailed.Post(e.ErrorDescription);
 					if (this.IsLogEnabled())
