@@ -134,6 +134,15 @@ public class AvatarSquareScript : MonoBehaviour, INetworkTextureUpdatedHandler<s
 		}
 	}
 
+	private void CancelPendingImageRequest()
+	{
+		if (_networkSpriteListener != null && Singleton<WebImageCache>.Instance != null)
+		{
+			Singleton<WebImageCache>.Instance.RemoveRequests(_networkSpriteListener);
+			_networkSpriteListener = null;
+		}
+	}
+
 	private void HideAvatarScrabble()
 	{
 		if (_avatarScrabble != null)
@@ -178,6 +187,8 @@ public class AvatarSquareScript : MonoBehaviour, INetworkTextureUpdatedHandler<s
 		string userName, string pictureProfileURL,
 		Authenticator auth, bool localPlayer = false, bool showIcon = true)
 	{
+		CancelPendingImageRequest();
+
 		if (auth == Authenticator.FACEBOOK && showIcon)
 		{
 			SocialIcon = AvatarSpriteConfig.GetSprite(_fbSocialIcon);
@@ -212,12 +223,14 @@ public class AvatarSquareScript : MonoBehaviour, INetworkTextureUpdatedHandler<s
 
 	public void UpdateAvatarLocal(string userName)
 	{
+		CancelPendingImageRequest();
 		SocialIcon = null;
 		AddAvatarScrabble(userName);
 	}
 
 	public void UpdateAvatarAI(int index)
 	{
+		CancelPendingImageRequest();
 		SocialIcon = null;
 		// No separator is added, so index 2 looks up "aiAvatar2".
 		Picture = AvatarSpriteConfig.GetSprite(_aiIcon + index.ToString());
