@@ -250,7 +250,7 @@ public class ChatDlgHandler : BaseViewHandler, ILoggable
         // On Android the input row and emoticon panel are hidden while the keyboard shrinks the
         // view, so the input is active only when not shrunk. On other platforms it stays active.
         bool uiInputActive = !_shrinkedByKeyboard || !Game.DefineConstants.IsAndroid;
-        if (_shrinkedByKeyboard)
+        if (_shrinkedByKeyboard && Game.DefineConstants.IsAndroid)
         {
             const double eps = 0.05;
             const float minKeyboardHeight = 100f;
