@@ -34,22 +34,20 @@ public class DeclinedSpeedPlayPopupView : PopupView
 	public override void OnCreate()
 	{
 		// Any popup-wide close request closes this popup too.
-		Singleton<UISignals>.Instance.CloseAvailablePopups.AddListener(() => 
-		{ 
-			Close (); 
-		});
+		Singleton<UISignals>.Instance.CloseAvailablePopups.AddListener(OnCloseAvailablePopups);
 		base.OnCreate();
 	}
 
 	public override void OnDestroy()
 	{
-		// This lambda is a new delegate instance, so it does not match the one added in OnCreate
-		// and the listener stays registered.
-		Singleton<UISignals>.Instance.CloseAvailablePopups.RemoveListener(() => 
-		{ 
-			Close (); 
-		});
+		// The same method is removed here that was added in OnCreate, so the listener is unregistered.
+		Singleton<UISignals>.Instance.CloseAvailablePopups.RemoveListener(OnCloseAvailablePopups);
 		base.OnDestroy();
+	}
+
+	private void OnCloseAvailablePopups()
+	{
+		Close ();
 	}
 
 	public void DoClose()
