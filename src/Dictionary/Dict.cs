@@ -403,6 +403,10 @@ namespace Dictionary
 			}
 
 			int nodeIdx = GetNodeIdxFromLetter(currentNodeIdx, letter);
+			if (nodeIdx == -1)
+			{
+				return -1;
+			}
 			
 			return GetNodeAddress(nodeIdx);
 		}
