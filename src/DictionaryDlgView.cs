@@ -31,16 +31,18 @@ public class DictionaryDlgView : ModalView
         gameSignals.PassToPlayerPopupClosed.AddListener(OnShowRackContent);
         gameSignals.LanguageSelected.AddListener(OnLanguageSelected);
 
-        // Without a match only the listeners are set up; the content is filled later by
-        // OnMatchInit.
-        if (Singleton<EngineAPI>.Instance.Match == null)
-            return;
-
         Handler.WordValidMessage = StringManager.Instance.Localize("GSCNPP_TXT_WRDLST_VLDMSG_STRID");
         Handler.WordInvalidMessage = StringManager.Instance.Localize("GSCNPP_TXT_WRDLST_INVLDMSG_STRID");
         Handler.NoTwoLetterWords = StringManager.Instance.Localize("GSCNPP_TXT_WRDLST_NO2LTTRWRDS_STRID");
         // The filter only lets letters into the input field.
         Handler.InputField.onValidateInput = ValidateInput;
+
+        // Without a match the content is filled later by OnMatchInit.
+        if (Singleton<EngineAPI>.Instance.Match == null)
+        {
+            base.OnCreate();
+            return;
+        }
 
         Handler.SwitchToTab(0);
         UpdateMainField();
