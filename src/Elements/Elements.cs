@@ -508,9 +508,8 @@ namespace Elements
                 }
             }
                 
-            // A shorter newOrder whose ids all exist still passes, and the rack then drops the
-            // tiles not listed.
-            if (reorderedTiles.Count == newOrder.Length)
+            // The rack is replaced only when newOrder lists as many tiles as the rack holds.
+            if ((reorderedTiles.Count == newOrder.Length) && (reorderedTiles.Count == Size))
             {
                 _rackData.RackTiles.Clear();
                 _rackData.RackTiles.AddRange(reorderedTiles);
