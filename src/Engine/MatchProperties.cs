@@ -77,7 +77,7 @@ namespace Engine
 
 			_endGameCondition = rhs._endGameCondition;
 			if(rhs._racks.Count > 0 || thereWasForceUpdate)
-				_racks = new List<List<int>>(rhs._racks);
+				_racks = rhs._racks.ConvertAll(rack => new List<int>(rack));
 			
 			_isItRematch = rhs._isItRematch;
 			_isItNewMatch = rhs._isItNewMatch;
@@ -253,8 +253,8 @@ namespace Engine
 		}
 
 		/// <summary>
-		/// Inner lists are cleared too, so any list still sharing a rack from CopyFrom is emptied
-		/// as well.
+		/// Inner lists are cleared too, so any list still sharing a rack taken through Racks is
+		/// emptied as well.
 		/// </summary>
 		public void ClearRacks() {
 			foreach (var rack in _racks) {
