@@ -373,6 +373,7 @@ public class FallEventTasksList : MonoBehaviour
 		// Reusing from index 0 requires the widget map to be refilled by the following
 		// AddQuestWithInfo calls.
 		_enabledQuestCount = 0;
+		_questWidgets.Clear();
 	}
 
 	public void UpdateLocalization()
