@@ -273,9 +273,9 @@ public class FastScrollContent : MonoBehaviour, ILoggable
             // the band become candidates for reuse.
             if (itemTop > _viewportTop && itemBottom <= _viewportBottom)
             {
-                // The first row more than two rows below the band's top is the first row actually
-                // inside the viewport.
-                if (!foundFirst && itemTop > _viewportTop + cellHeight * ADDITIONAL_CARDS_MULTIPLIER)
+                // The first row whose bottom lies more than two rows below the band's top is the
+                // top row of the viewport, even when it is partly scrolled past.
+                if (!foundFirst && itemBottom > _viewportTop + cellHeight * ADDITIONAL_CARDS_MULTIPLIER)
                 {
                     foundFirst = true;
                     if (_firstVisibleIndex != i)
