@@ -395,6 +395,7 @@ internal class FriendsListView : ModalView, FastScrollContent.IFastScrollDelegat
       // full screen.
       position -= placeOnTop ? 50f : ScrollAreaTransform.rect.height / 2f;
       position = Mathf.Clamp(position, 0f, (Handler.ScrollContent.transform as RectTransform).rect.height - ScrollAreaTransform.rect.height);
+      _needHandleValueChanged = false;
       Handler.RefreshableScrollRect.PerformAutoscrollToPositionY(position, Handler.AutomaticScrollTime);
     }
   }
@@ -404,7 +405,6 @@ internal class FriendsListView : ModalView, FastScrollContent.IFastScrollDelegat
     if (_selectedIndex >= 0)
     {
       // Keeps the alpha bar still during the scroll. The caller selects the letter itself.
-      _needHandleValueChanged = false;
       ScrollTo(_selectedIndex, false);
     }
   }
@@ -439,7 +439,7 @@ internal class FriendsListView : ModalView, FastScrollContent.IFastScrollDelegat
       found = FindNearestUserIndex(users, firstLetter, x => x >= 0);
       if (found == INVALID_INDEX)
       {
-        firstLetter = _contacts[ListExtensions.Last(users)].Username[0];
+        firstLetter = _contacts[ListExtensions.Last(users)].DisplayName[0];
         found = FindNearestUserIndex(users, firstLetter, x => x == 0);
       }
     }
@@ -452,12 +452,9 @@ internal class FriendsListView : ModalView, FastScrollContent.IFastScrollDelegat
         found = users.Count - 1;
       }
     }
-    // Cleared before the autoscroll so that Update does not move the alpha bar back while the list
-    // is moving.
-    _needHandleValueChanged = false;
     if (found != INVALID_INDEX)
     {
-      ScrollTo(_searchResult[found], true);
+      ScrollTo(ContactsToSelected(_searchResult[found]), true);
     }
     else
     {
@@ -468,6 +465,9 @@ internal class FriendsListView : ModalView, FastScrollContent.IFastScrollDelegat
   public void ScrollToTop()
   {
     float position = _scrollRectHasOffset ? Handler.RefreshableScrollRect.ContentVerticalShift : 0;
+    // Cleared before the autoscroll so that Update does not move the alpha bar back while the list
+    // is moving.
+    _needHandleValueChanged = false;
     Handler.RefreshableScrollRect.PerformAutoscrollToPositionY(position, Handler.AutomaticScrollTime);
   }
 
