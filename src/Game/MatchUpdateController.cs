@@ -229,12 +229,10 @@ namespace Game
 				{
 					RemoveHandlersWithMatch(_matchHidingInProgress, match);
 					_hiddenMatches.Remove(match);
-					// The completed match is removed from the session only when no other hide
-					// request started right after it.
-					if (!ProcessMatchHiding())
-					{
-						Singleton<MatchSessionManager>.Instance.RemoveCompletedMatch(match);
-					}
+					// The completed match is removed from the session, then the next queued hide
+					// request is started.
+					Singleton<MatchSessionManager>.Instance.RemoveCompletedMatch(match);
+					ProcessMatchHiding();
 
 					// Saves again so the stored ids no longer include the match that was just
 					// hidden on the server.
