@@ -393,12 +393,13 @@ namespace Game
 						signal.Post();
 						
 						// A missing match ID shows the default error and also reports that the
-						// match is already over. The machine then waits, since no signal is posted
-						// on this path.
+						// match is already over. The machine then ends the pass through failed.
 						if(error == NetworkError.errorMayhemNoSuchMatchID)
 						{
 							Singleton<EngineSignals>.Instance.MatchAlreadyOverError.Post();
 						}
+						
+						_parent._failedSignal.Post();
 					}
 				}
 				else if(requestType == RequestType.MAYHEM_GET_PLAYS)
