@@ -81,8 +81,11 @@ namespace Game{
 				
 				// Only one pending move is held, so a second move arriving while an update is
 				// running replaces the first.
+				bool alreadyWaiting = _currentPendingMove != null;
 				_currentPendingMove = move;
-				CoroutineCreator.Instance.DelayAction(WaitingForFinishingUpdate, 0.1f);
+				if (!alreadyWaiting) {
+					CoroutineCreator.Instance.DelayAction(WaitingForFinishingUpdate, 0.1f);
+				}
 			}
 			else
 			{
@@ -327,6 +330,11 @@ namespace Game{
 							
 						}
 					}
+				} else {
+					Singleton<EngineSignals>.Instance.ValidationAbortedOnRequestFailed.Send (_lastMove);
+					Singleton<NetworkErrorsSignals>.Instance.NetworkMayhemPostPlayNetworkError.Post ();
+					
+					_lastMove = Move.CreateEmpty (MoveType.invalidType);
 				}
 			} else {
 				if (NetworkUtils.IsTileSwapFailBagTooSmallError (errorData)) {
