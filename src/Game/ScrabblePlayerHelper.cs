@@ -266,7 +266,7 @@ namespace Game
 				int rank = previousRank;
 				// A change in forfeit status also starts a new rank, so a forfeited player never
 				// shares a rank with a player who has not forfeited.
-				if (points != previousPoints || hasForfeited != forfeited)
+				if (index == 0 || points != previousPoints || hasForfeited != forfeited)
 				{
 					rank += 1;
 				}
