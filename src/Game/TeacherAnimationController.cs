@@ -107,6 +107,7 @@ namespace Game
 				}
 				
 				yield return new WaitForSeconds (0.2f);
+				if (!_isAnimationGoing) yield break;
 			}
 
 			// The best word is shown only when the player had a word and scored below the tutor.
@@ -143,6 +144,7 @@ namespace Game
 			// ends.
 			while (_isWordAnimationComplete) {
 				yield return null;
+				if (!_isAnimationGoing) yield break;
 			}
 			
 			CoroutineCreator.Instance.StartCoroutine (ShowScoreDifferential (teacherMove, playerMove));
@@ -176,6 +178,7 @@ namespace Game
 				}
 				
 				yield return new WaitForSeconds (0.2f);
+				if (!_isAnimationGoing) yield break;
 			}
 
 			OnAnimationEnded (_currentAnimationFeedback);
