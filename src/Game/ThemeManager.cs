@@ -129,7 +129,8 @@ namespace Game
 
 		public Widgets.BoardStyle GetEventBoardStyle(string tag)
 		{
-			return _themes.BoardThemes.Find(theme => (theme.BrandID == Brand.Calvirel) && (!string.IsNullOrEmpty(theme.PrizeTag)) && theme.PrizeTag.Equals(tag)).BoardStyle;
+			BoardTheme result = _themes.BoardThemes.Find(theme => (theme.BrandID == Brand.Calvirel) && (!string.IsNullOrEmpty(theme.PrizeTag)) && theme.PrizeTag.Equals(tag));
+			return result == null ? null : result.BoardStyle;
 		}
 
 		public void UpdateThemeFromGameSettings()
