@@ -226,7 +226,8 @@ public class GameWindowHandler : BaseViewHandler, ISwipeReciever, ISwipeIgnore,I
         list.Remove(GetTransformForHudElement(GameWindowState.HudElements.ChatBtn));
 
         SetInteractableForRectTransformList(list, value);
-        SetInteractableForChat(value);
+        if (elements.Contains(GameWindowState.HudElements.ChatBtn))
+            SetInteractableForChat(value);
     }
 
     public bool IsActive(GameWindowState.HudElements element)
