@@ -1704,6 +1704,7 @@ public class GameWindowState : Singleton<GameWindowState>, ILoggable
 
 	public void OnScoreAnimationComplete()
     {
+        _handler.scoreAnimation.OnComplete.RemoveListener(OnScoreAnimationComplete);
         EngineSignals.Instance.MoveAnimCompleted.Post();
     }
     public bool GameWindowStateCanBeUpdated { get; set; }
