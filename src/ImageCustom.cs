@@ -24,9 +24,9 @@ public class ImageCustom : Image
 
     protected override void OnPopulateMesh(VertexHelper toFill)
     {
-        // When no sprite is set, or when the image is Sliced with SliceGrid, the standard Image
+        // When no sprite is set, or when SliceGrid is selected, the standard Image
         // mesh is used. For any other sprite type, the custom slice types still apply.
-        if (overrideSprite == null || (type == Type.Sliced && SliceType == SlicedType.SliceGrid))
+        if (overrideSprite == null || SliceType == SlicedType.SliceGrid)
         {
             base.OnPopulateMesh(toFill);
             return;
