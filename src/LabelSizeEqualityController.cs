@@ -23,8 +23,8 @@ public class LabelSizeEqualityController : MonoBehaviour
 	private IEnumerator UpdateSize()
 	{
 		yield return null;
-		// Starts at 1000, so the applied size is never larger than 1000; it can never be null.
-		int? minSize = 1000;
+		// Starts as null, so it stays null when no label reports a positive size.
+		int? minSize = null;
 
 		for (int i = 0; i < _items.Count; i++)
 		{
