@@ -26,12 +26,11 @@ namespace Network
         {
             _headers.Clear ();
             // Replaces every existing field. Lines with no colon are skipped, a repeated name
-            // keeps its first value, and a value that itself holds a colon keeps only the text
-            // before that colon.
+            // keeps its first value, and a value that itself holds a colon is kept whole.
             string[] headersArr = headers.Split (new string[] { "\r\n" }, System.StringSplitOptions.RemoveEmptyEntries);
             char[] separator = new char[]{ ':' };
             foreach (string s in headersArr) {
-                string[] fieldArr = s.Split (separator, System.StringSplitOptions.RemoveEmptyEntries);
+                string[] fieldArr = s.Split (separator, 2, System.StringSplitOptions.RemoveEmptyEntries);
                 try {
                     _headers.Add (fieldArr [0].Trim (), fieldArr [1].Trim ());
                 } catch (System.IndexOutOfRangeException) {
