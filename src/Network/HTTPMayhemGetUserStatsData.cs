@@ -17,7 +17,7 @@ namespace Network
 		}
 		
 		/// <summary>
-		/// Rank is not copied, so a copy always has an empty rank.
+		/// Copies every field, including Rank.
 		/// </summary>
 		public MayhemGetUserStatsData(MayhemGetUserStatsData copy)
 		{
@@ -25,6 +25,7 @@ namespace Network
 			UserId = copy.UserId;
 			Value = copy.Value;
 			StringValue = copy.StringValue;
+			Rank = copy.Rank;
 		}
 	}
 	
