@@ -288,9 +288,9 @@ namespace Network {
 			_needSerializeMatches = true;
 			_timeOfLastSerializeRequst = DateTime.Now;
 			_needSerializeCompletedMatches = true;
-			// The last call decides the flag, so a partial save requested after a full one within
-			// the debounce window is written as partial.
-			_needSerializeAsFullUpdate = fullUpdate;
+			// A pending full update stays until written, so a partial save requested after a full
+			// one within the debounce window is still written as full.
+			_needSerializeAsFullUpdate = _needSerializeAsFullUpdate || fullUpdate;
 		}
 	}
 }
