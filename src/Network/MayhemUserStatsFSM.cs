@@ -64,8 +64,8 @@ namespace Network
 		}
 
 		/// <summary>
-		/// Resolves the backend id of one user from its social id and stores it on the client's
-		/// logged user.
+		/// Resolves the backend id of one user from its social id and stores it on that
+		/// user.
 		/// </summary>
 		private class DownloadMayhemUsersHandler : IGameDataListener, ILoggable
 		{
@@ -99,9 +99,8 @@ namespace Network
 						if(client != null)
 						{
 							string mayhemUserID = MayhemSocialClient.MayhemUserUriToID(data.User.URI);
-							// Writes to the client's logged user, not to _user; the two are the
-							// same object only when _user is that client's current login.
-							User user = client.LoggedUser;
+							// Writes to _user, the user this request was made for.
+							User user = _user;
 							user.MayhemID = mayhemUserID;
 							user.SignupTime = data.User.SignupTime;
 							RiverManager.Instance.MayhemAuthSuccess(user.AuthentificationMethod, "DownloadMayhemUsers RequestSucceed", user.MayhemID);
