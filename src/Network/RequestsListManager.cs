@@ -125,6 +125,8 @@ namespace Network
                         RemoveFromListeners(request);
                         request.Shutdown();
                     });
+                    _activeRequestList.Clear();
+                    _pendingRequestList.Clear();
                 }
                 else
                 {
@@ -264,8 +266,10 @@ namespace Network
             });
             _completedList.AddRange(completedList);
 
-            // Cancelled active requests are dropped without OnCompletion or Shutdown.
+            // Cancelled active requests go to the cancelled list so their completion still runs.
+            List<IRequest> cancelledActiveList = _activeRequestList.FindAll(request => request.Cancelled);
             _activeRequestList.RemoveAll(request => request.Cancelled);
+            _cancelledList.AddRange(cancelledActiveList);
 
             // Active requests that report Pending again are requeued, so they are executed on the
             // next update.
