@@ -617,9 +617,8 @@ namespace Network
             foreach (KeyValuePair<string, AuthentificatorEntry> kvp in _authentificatorEntries)
             {
                 // Above 5100 users in one provider, every user without HasScrabble is dropped.
-                // RemoveAll compacts the list, so the stored indexes in the id dictionaries no
-                // longer line up with it. This runs only during load, before the entry is searched
-                // by id.
+                // RemoveAll compacts the list, so the id dictionaries are rebuilt from the
+                // remaining users afterwards. This runs only during load.
                 if (kvp.Value.Users.Count > 5100)
                 {
 					// Null slots left by Remove would throw here when the predicate reads
@@ -629,6 +628,12 @@ namespace Network
 					{
 						return !user.HasScrabble;
 					});
+					List<User> keptUsers = new List<User>(kvp.Value.Users);
+					kvp.Value.ClearUsers();
+					foreach (User keptUser in keptUsers)
+					{
+						kvp.Value.Add(keptUser);
+					}
                     modified = true;
                 }
             }
