@@ -46,6 +46,13 @@ public class WebImageCache : Singleton<WebImageCache>, IInitializable, IImageReq
 	public void RemoveRequests(IWebImageHolder requestor)
 	{
 		List<string> list = new List<string>();
+		foreach (WebImageCache.CachedImageInfo cachedImageInfo in this._downloadedImages.Values)
+		{
+			if (cachedImageInfo.Image != null)
+			{
+				cachedImageInfo.Image.RemoveHolder(requestor);
+			}
+		}
 		foreach (KeyValuePair<string, WebImage> keyValuePair in this._imagesInProgress)
 		{
 			keyValuePair.Value.RemoveHolder(requestor);
