@@ -108,9 +108,8 @@ public class NetworkErrorWidgetHandler : BaseViewHandler
         // off and the start width restored, so the slide animates from the old width.
         csf.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
         csf.SetLayoutHorizontal();
-        // The final width adds xMax to the fitted width; with a centred pivot, a 300 wide rect
-        // gives 300 + 150 = 450.
-        _backgroundFinalSize = backgroundRect.rect.width + backgroundRect.rect.xMax;
+        // The final width is the fitted width; a 300 wide rect gives 300.
+        _backgroundFinalSize = backgroundRect.rect.width;
         csf.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
         backgroundRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, backgroundStartSize);
         yield return StartCoroutine(AnimateBackgroundSlide(backgroundRect, backgroundStartSize, _backgroundFinalSize));
