@@ -514,6 +514,9 @@ public class NetworkRefreshableScrollRect : ShieldedScrollRect, ILoggable
 		// do not show refreshing on disabled/refreshing
 		if (_state == States.Disabled || (_state == States.Refreshing && !_forceShowRefreshing) || !_isConnectedToNetwork || (ShouldBeRefreshingCondition != null && ShouldBeRefreshingCondition()))
 		{
+			if (_state == States.Release) {
+				State = States.Refreshing;
+			}
 			return;
 		}
 
