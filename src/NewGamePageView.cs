@@ -31,11 +31,9 @@ public class NewGamePageView : ResizablePopupView {
         gameSignals.ReceivedCoinBalanceFromServer.AddListener(OnReceivedCoinBalanceFromServer);
         gameSignals.TransitToGameScene.AddListener(TransitToGameScene);
 
-        Singleton<UISignals>.Instance.CloseAvailablePopups.AddListener(() => {
-            Close();
-        });
-        Singleton<UISignals>.Instance.GameWindowStateAttached.AddListener(() => { Close(); });
-        Singleton<UISignals>.Instance.AwaitingMatchesLimitUI.AddListener(() => { Close(); });
+        Singleton<UISignals>.Instance.CloseAvailablePopups.AddListener(CloseOnSignal);
+        Singleton<UISignals>.Instance.GameWindowStateAttached.AddListener(CloseOnSignal);
+        Singleton<UISignals>.Instance.AwaitingMatchesLimitUI.AddListener(CloseOnSignal);
 
         // The language selector must exist before base.OnCreate, because the handler is given its
         // toggle right after.
@@ -66,13 +64,15 @@ public class NewGamePageView : ResizablePopupView {
         gameSignals.ReceivedCoinBalanceFromServer.RemoveListener(OnReceivedCoinBalanceFromServer);
         gameSignals.TransitToGameScene.RemoveListener(TransitToGameScene);
 
-        Singleton<UISignals>.Instance.CloseAvailablePopups.RemoveListener(() => {
-            Close();
-        });
-        Singleton<UISignals>.Instance.GameWindowStateAttached.RemoveListener(() => { Close(); });
-        Singleton<UISignals>.Instance.AwaitingMatchesLimitUI.RemoveListener(() => { Close(); });
+        Singleton<UISignals>.Instance.CloseAvailablePopups.RemoveListener(CloseOnSignal);
+        Singleton<UISignals>.Instance.GameWindowStateAttached.RemoveListener(CloseOnSignal);
+        Singleton<UISignals>.Instance.AwaitingMatchesLimitUI.RemoveListener(CloseOnSignal);
         _langSelect.Close();
         base.OnDestroy();
+    }
+
+    private void CloseOnSignal() {
+        Close();
     }
 
     /// <summary>
