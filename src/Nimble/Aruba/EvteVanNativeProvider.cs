@@ -152,8 +152,11 @@ namespace Nimble.Aruba
             m_message = message;
 
             yield return adImage.Load(m_message.getRender().m_asset);
+            if (adImage.IsLoaded())
+            {
 			CreateUITextures();
             IsLoaded = true;
+            }
             NimbleBridge_ArubaMessageProvider.NimbleBridge_ArubaMessageProvider_LoadInterstitialComplete(message.getType(), IsLoaded);
         }
 
