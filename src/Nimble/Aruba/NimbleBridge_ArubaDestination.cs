@@ -9,6 +9,9 @@ namespace Nimble.Aruba
         [DllImport("NimbleCInterface")]
         static extern void NimbleBridge_ArubaDestination_Dispose(NimbleBridge_ArubaDestination wrapper);
 
+        [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_ArubaDestination_Dispose")]
+        static extern void NimbleBridge_ArubaDestination_DisposeHandle(IntPtr handle);
+
         [DllImport("NimbleCInterface")]
         static extern string NimbleBridge_ArubaDestination_ToString(NimbleBridge_ArubaDestination wrapper);
 
@@ -35,7 +38,7 @@ namespace Nimble.Aruba
 
         protected override bool ReleaseHandle()
         {
-            NimbleBridge_ArubaDestination_Dispose(this);
+            NimbleBridge_ArubaDestination_DisposeHandle(handle);
             return true;
         }
         
