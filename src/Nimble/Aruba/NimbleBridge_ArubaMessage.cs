@@ -91,6 +91,9 @@ namespace Nimble.Aruba
         [DllImport("NimbleCInterface")]
         private static extern void NimbleBridge_ArubaMessage_Dispose(NimbleBridge_ArubaMessage wrapper);
 
+        [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_ArubaMessage_Dispose")]
+        private static extern void NimbleBridge_ArubaMessage_DisposeHandle(IntPtr wrapper);
+
         [DllImport("NimbleCInterface")]
         private static extern bool NimbleBridge_ArubaMessage_isEmpty(NimbleBridge_ArubaMessage wrapper);
 
@@ -156,7 +159,7 @@ namespace Nimble.Aruba
 
         protected override bool ReleaseHandle()
         {
-            NimbleBridge_ArubaMessage_Dispose(this);
+            NimbleBridge_ArubaMessage_DisposeHandle(handle);
             return true;
         }
 
