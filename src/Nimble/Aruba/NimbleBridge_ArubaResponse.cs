@@ -6,6 +6,9 @@ namespace Nimble.Aruba {
         [DllImport("NimbleCInterface")]
         private static extern void NimbleBridge_ArubaResponse_Dispose(NimbleBridge_ArubaResponse wrapper);
 
+        [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_ArubaResponse_Dispose")]
+        private static extern void NimbleBridge_ArubaResponse_Dispose(IntPtr wrapper);
+
         [DllImport("NimbleCInterface")]
         private static extern string NimbleBridge_ArubaResponse_ToString(NimbleBridge_ArubaResponse wrapper);
 
@@ -30,7 +33,7 @@ namespace Nimble.Aruba {
 
         protected override bool ReleaseHandle()
         {
-            NimbleBridge_ArubaResponse_Dispose(this);
+            NimbleBridge_ArubaResponse_Dispose(handle);
             return true;
         }
 
