@@ -108,13 +108,17 @@ public class NimbleBridge_FriendsNotificationService
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 	delegate void BridgeDisconnectedCallback(int disconnectedReason, IntPtr callbackDataPtr);
 
+	private static readonly BridgeConnectCallback connectCallback = OnConnectCallback;
+	private static readonly BridgeNotificationCallback notificationCallback = OnNotificationCallback;
+	private static readonly BridgeDisconnectedCallback disconnectedCallback = OnDisconnectedCallback;
+
 	[MonoPInvokeCallback(typeof(BridgeConnectCallback))]
 	static void OnConnectCallback(IntPtr errorPtr, IntPtr callbackDataPtr)
 	{
 		var calbackHelper = NimbleBridge_CallbackHelper.Get();
 		var error = new NimbleBridge_Error(errorPtr);
 		var callback = (ConnectCallback)calbackHelper.GetData(callbackDataPtr);
-		calbackHelper.RunOnMainThread(callbackDataPtr, () => callback(error));
+		calbackHelper.RunOnMainThread(callbackDataPtr, () => { if (callback != null) callback(error); });
 	}
 
 	[MonoPInvokeCallback(typeof(BridgeNotificationCallback))]
@@ -195,10 +199,10 @@ public class NimbleBridge_FriendsNotificationService
 	{
 		var calbackHelper = NimbleBridge_CallbackHelper.Get();
 		// The callback may be null. The helper receives whatever is passed, and OnConnectCallback
-		// will invoke the stored delegate.
+		// will invoke the stored delegate when it is not null.
 		IntPtr callbackData = calbackHelper.MakeCallbackData(callback);
 
-		NimbleBridge_FriendsNotificationService_connect(OnConnectCallback, callbackData);
+		NimbleBridge_FriendsNotificationService_connect(connectCallback, callbackData);
 	}
 
 	/// <summary>
@@ -246,7 +250,7 @@ public class NimbleBridge_FriendsNotificationService
 		// listener is active.
 		return new NotificationListener(
 			NimbleBridge_FriendsNotificationService_addFriendsNotificationListener(
-				OnNotificationCallback, callbackData));
+				notificationCallback, callbackData));
 	}
 
 	/// <summary>
@@ -281,7 +285,7 @@ public class NimbleBridge_FriendsNotificationService
 
 		return new DisconnectedListener(
 			NimbleBridge_FriendsNotificationService_addFriendsDisconnectedListener(
-				OnDisconnectedCallback, callbackData));
+				disconnectedCallback, callbackData));
 	}
 
 	/// <summary>
