@@ -99,6 +99,9 @@ public class NimbleBridge_GoogleService
 
     #region Callback Actions
 
+    // Held in a static field so the delegate passed to native code stays reachable.
+    private static readonly BridgeRequestCallback requestCallbackDelegate = OnRequestCallback;
+
     [MonoPInvokeCallback(typeof(BridgeRequestCallback))]
     private static void OnRequestCallback(string data, IntPtr errorPtr, IntPtr callbackDataPtr)
     {
@@ -157,7 +160,7 @@ public class NimbleBridge_GoogleService
 
             // The native call has to copy whatever it needs from scopesPtr, because the array is
             // freed as soon as this call returns.
-            NimbleBridge_GoogleService_login(scopesPtr, OnRequestCallback, callbackDataPtr);
+            NimbleBridge_GoogleService_login(scopesPtr, requestCallbackDelegate, callbackDataPtr);
         }
         finally
         {
@@ -177,14 +180,14 @@ public class NimbleBridge_GoogleService
     {
         var callbackDataPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
 
-        NimbleBridge_GoogleService_requestServerAuthCode(serverClientId, OnRequestCallback, callbackDataPtr);
+        NimbleBridge_GoogleService_requestServerAuthCode(serverClientId, requestCallbackDelegate, callbackDataPtr);
     }
 
     public void RequestUserInfo(RequestCallback callback)
     {
         var callbackDataPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
 
-        NimbleBridge_GoogleService_requestUserInfo(OnRequestCallback, callbackDataPtr);
+        NimbleBridge_GoogleService_requestUserInfo(requestCallbackDelegate, callbackDataPtr);
     }
 
     #endregion Interface functions
