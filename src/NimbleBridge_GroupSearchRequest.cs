@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// @brief Holds parameters for a basic search query
 /// @ingroup GroupsBridge
@@ -101,9 +102,9 @@ public class NimbleBridge_GroupSearchRequest
                 NimbleBridge_Log.LOGES("Groups", "Attribute name cannot be empty.");
                 return false;
             }
-            // The double is formatted with the current culture, so a locale using a comma as the
-            // decimal separator gives e.g. "rating=2,5".
-            queryParamValues.Add(attributeName+"="+value);
+            // The double is formatted with the invariant culture, so the decimal separator is
+            // always a period, e.g. "rating=2.5".
+            queryParamValues.Add(attributeName+"="+value.ToString(CultureInfo.InvariantCulture));
             return true;
         }
         /// @brief Add a filter for querying groups
@@ -117,9 +118,9 @@ public class NimbleBridge_GroupSearchRequest
                 NimbleBridge_Log.LOGES("Groups", "Attribute minValue must be less than maxValue.");
                 return false;
             }
-            // Both bounds use culture-dependent formatting, as in the single-value double
+            // Both bounds use invariant formatting, as in the single-value double
             // overload.
-            queryParamValues.Add(attributeName+"="+minValue+":"+maxValue);
+            queryParamValues.Add(attributeName+"="+minValue.ToString(CultureInfo.InvariantCulture)+":"+maxValue.ToString(CultureInfo.InvariantCulture));
             return true;
         }
         /// @brief Add a filter for querying groups
@@ -139,11 +140,11 @@ public class NimbleBridge_GroupSearchRequest
             }
             string queryParamValue = attributeName+"=";
             if (hasMinValue) {
-                queryParamValue += minValue;
+                queryParamValue += minValue.ToString(CultureInfo.InvariantCulture);
             }
             queryParamValue += ":";
             if (hasMaxValue) {
-                queryParamValue += maxValue;
+                queryParamValue += maxValue.ToString(CultureInfo.InvariantCulture);
             }
             queryParamValues.Add(queryParamValue);
             return true;
