@@ -142,7 +142,11 @@ public class NimbleBridge_InboxNotificationService
         // The managed callback is stored with the helper. The returned pointer comes back as
         // callbackDataPtr in OnConnectCallback.
         IntPtr callbackData = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        NimbleBridge_InboxNotificationService_connect(OnConnectCallback, callbackData);
+        if (ConnectCB == null)
+        {
+            ConnectCB = OnConnectCallback;
+        }
+        NimbleBridge_InboxNotificationService_connect(ConnectCB, callbackData);
     }
 
     public void Disconnect()
@@ -165,7 +169,11 @@ public class NimbleBridge_InboxNotificationService
         // Each call makes a new helper entry. Keep the returned listener to remove the
         // registration later.
         IntPtr callbackData = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        return new NotificationListener(NimbleBridge_InboxNotificationService_addInboxNotificationListener(OnNotificationCallback, callbackData));
+        if (NotificationCB == null)
+        {
+            NotificationCB = OnNotificationCallback;
+        }
+        return new NotificationListener(NimbleBridge_InboxNotificationService_addInboxNotificationListener(NotificationCB, callbackData));
     }
 
     public void RemoveInboxNotificationListener([NotNull] NotificationListener listener)
@@ -183,7 +191,11 @@ public class NimbleBridge_InboxNotificationService
     public DisconnectedListener AddInboxDisconnectedListener([NotNull] DisconnectedCallback callback)
     {
         IntPtr callbackData = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        return new DisconnectedListener(NimbleBridge_InboxNotificationService_addInboxDisconnectedListener(OnDisconnectedCallback, callbackData));
+        if (DisconnectedCB == null)
+        {
+            DisconnectedCB = OnDisconnectedCallback;
+        }
+        return new DisconnectedListener(NimbleBridge_InboxNotificationService_addInboxDisconnectedListener(DisconnectedCB, callbackData));
     }
 
     public void RemoveInboxDisconnectedListener([NotNull] DisconnectedListener listener)
