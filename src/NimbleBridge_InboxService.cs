@@ -96,8 +96,12 @@ public class NimbleBridge_InboxService
         IntPtr callbackPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
         // The static method OnFetchInboxCallback is passed rather than the caller's delegate, so
         // native code only ever receives a function marked for reverse P/Invoke.
+        if (fetchInboxCallback == null)
+        {
+            fetchInboxCallback = OnFetchInboxCallback;
+        }
         NimbleBridge_InboxService_fetchInboxMessages(maxResults,
-            OnFetchInboxCallback, callbackPtr);
+            fetchInboxCallback, callbackPtr);
     }
 
     /// <summary>
@@ -111,8 +115,12 @@ public class NimbleBridge_InboxService
         IntPtr callbackPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
         // The cursor marks where fetching resumes. The cursor handed to FetchInboxCallback can be
         // passed back here to fetch the next page.
+        if (fetchInboxWithCursorCallback == null)
+        {
+            fetchInboxWithCursorCallback = OnFetchInboxCallback;
+        }
         NimbleBridge_InboxService_fetchInboxMessagesWithCursor(cursor, maxResults,
-            OnFetchInboxCallback, callbackPtr);
+            fetchInboxWithCursorCallback, callbackPtr);
     }
 
     /// <summary>
@@ -125,7 +133,11 @@ public class NimbleBridge_InboxService
         IntPtr callbackPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
         // Sending and fetching broadcasts share OnBroadcastCallback, so both report results as an
         // array of broadcast messages plus an error.
-        NimbleBridge_InboxService_sendBroadcastMessage(broadcast, OnBroadcastCallback, callbackPtr);
+        if (sendBroadcastCallback == null)
+        {
+            sendBroadcastCallback = OnBroadcastCallback;
+        }
+        NimbleBridge_InboxService_sendBroadcastMessage(broadcast, sendBroadcastCallback, callbackPtr);
     }
 
     /// <summary>
@@ -136,7 +148,11 @@ public class NimbleBridge_InboxService
     public void FetchBroadcast(String broadcastId, BroadcastCallback callback)
     {
         IntPtr callbackPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        NimbleBridge_InboxService_fetchBroadcast(broadcastId, OnBroadcastCallback, callbackPtr);
+        if (fetchBroadcastCallback == null)
+        {
+            fetchBroadcastCallback = OnBroadcastCallback;
+        }
+        NimbleBridge_InboxService_fetchBroadcast(broadcastId, fetchBroadcastCallback, callbackPtr);
     }
 
     /// <summary>
