@@ -63,7 +63,7 @@ public class NimbleBridge_MessagingConnectionService
         helper.RunOnMainThread(
             callbackDataPtr,
             () => {
-            callback(error);
+            if (callback != null) callback(error);
         });
     }
 
