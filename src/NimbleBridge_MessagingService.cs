@@ -207,13 +207,17 @@ public class NimbleBridge_MessagingService
     /// </summary>
     struct BridgeMessagingNotificationListener
     {
+        // Held in static fields so the function pointers given to native code stay valid.
+        private static readonly BridgeOnConnectionErrorCallback connectionErrorDelegate = OnConnectionErrorCallback;
+        private static readonly BridgeOnDisconnectedCallback disconnectedDelegate = OnDisconnectedCallback;
+
         // Constructor for the listener taking a callback data handle
         public BridgeMessagingNotificationListener(IntPtr cbPtr)
         {
-            // The delegates made here are not stored anywhere, so only their function pointers go
+            // The delegates are kept in static fields, and only their function pointers go
             // to native code.
-            onConnectionError = Marshal.GetFunctionPointerForDelegate((BridgeOnConnectionErrorCallback)OnConnectionErrorCallback);
-            onDisconnected = Marshal.GetFunctionPointerForDelegate((BridgeOnDisconnectedCallback)OnDisconnectedCallback);
+            onConnectionError = Marshal.GetFunctionPointerForDelegate(connectionErrorDelegate);
+            onDisconnected = Marshal.GetFunctionPointerForDelegate(disconnectedDelegate);
             // Handle from MakeCallbackData that points to the managed notification listener. The
             // two static callbacks resolve it through GetData.
             data = cbPtr;
@@ -470,7 +474,7 @@ public class NimbleBridge_MessagingService
         // registers two listeners.
         IntPtr callbackDataPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
 
-        return new ChatInvitationReceivedListener(NimbleBridge_MessagingService_addChatInvitationReceivedListener(OnChatInvitationReceivedCallback, callbackDataPtr));
+        return new ChatInvitationReceivedListener(NimbleBridge_MessagingService_addChatInvitationReceivedListener(chatInvitationReceivedDelegate, callbackDataPtr));
     }
 
     /// <summary>
@@ -498,7 +502,7 @@ public class NimbleBridge_MessagingService
         // registers two listeners.
         IntPtr callbackDataPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
 
-        return new MessageReceivedListener(NimbleBridge_MessagingService_addMessageReceivedListener(OnMessageReceivedCallback, callbackDataPtr));
+        return new MessageReceivedListener(NimbleBridge_MessagingService_addMessageReceivedListener(messageReceivedDelegate, callbackDataPtr));
     }
 
     /// <summary>
@@ -529,7 +533,7 @@ public class NimbleBridge_MessagingService
         // and disconnect, plus the listener's data handle.
         var bridgeListener = new BridgeMessagingNotificationListener(callbackHelper.MakeCallbackData(listener));
 
-        NimbleBridge_MessagingService_connect(OnConnectCallback, callbackDataPtr, bridgeListener);
+        NimbleBridge_MessagingService_connect(connectDelegate, callbackDataPtr, bridgeListener);
     }
 
     /// <summary>
@@ -569,7 +573,7 @@ public class NimbleBridge_MessagingService
 
         // It reuses OnConnectCallback, so results arrive in the same shape as the channel list
         // from Connect.
-        NimbleBridge_MessagingService_fetchChannelList(OnConnectCallback, callbackDataPtr);
+        NimbleBridge_MessagingService_fetchChannelList(connectDelegate, callbackDataPtr);
     }
 
     /// <summary>
@@ -582,7 +586,7 @@ public class NimbleBridge_MessagingService
         // Converts the user id list into a native array pointer that is handed to the native call.
         IntPtr arrayPtr = MarshalUtility.ConvertArrayToPtr(userIds);
 
-        NimbleBridge_MessagingService_initiateChat(arrayPtr, OnGenericCallback, callbackDataPtr);
+        NimbleBridge_MessagingService_initiateChat(arrayPtr, genericDelegate, callbackDataPtr);
     }
 
     /// <summary>
@@ -594,7 +598,7 @@ public class NimbleBridge_MessagingService
 
         // The request struct is marshalled by value, and a shardIndex of -1 leaves the shard
         // choice to the SDK.
-        NimbleBridge_MessagingService_assignWorldChat(worldChatAssignRequest, OnWorldChatAssignCallback, callbackDataPtr);
+        NimbleBridge_MessagingService_assignWorldChat(worldChatAssignRequest, worldChatAssignDelegate, callbackDataPtr);
     }
 
     /// <summary>
@@ -605,7 +609,7 @@ public class NimbleBridge_MessagingService
         IntPtr callbackDataPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
         // The result reaches OnWorldChatConfigCallback, which passes the config and the error on
         // to the main thread.
-        NimbleBridge_MessagingService_fetchWorldChatConfig(OnWorldChatConfigCallback, callbackDataPtr);
+        NimbleBridge_MessagingService_fetchWorldChatConfig(worldChatConfigDelegate, callbackDataPtr);
     }
 
     /// <summary>
@@ -617,7 +621,7 @@ public class NimbleBridge_MessagingService
         IntPtr callbackDataPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
         // worldName is marshalled by the runtime for the native call, and the result arrives
         // through OnFetchShardsCallback.
-        NimbleBridge_MessagingService_fetchWorldChatShards(worldName, startIndex, count, OnFetchShardsCallback, callbackDataPtr);
+        NimbleBridge_MessagingService_fetchWorldChatShards(worldName, startIndex, count, fetchShardsDelegate, callbackDataPtr);
     }
 
     /// <summary>
@@ -629,7 +633,7 @@ public class NimbleBridge_MessagingService
 
         // The message object is passed to native code as it is, and the result only reports
         // success or an error.
-        NimbleBridge_MessagingService_sendMessage(message, OnGenericCallback, callbackDataPtr);
+        NimbleBridge_MessagingService_sendMessage(message, genericDelegate, callbackDataPtr);
     }
 
     /// <summary>
@@ -685,6 +689,15 @@ public class NimbleBridge_MessagingService
 	/// </summary>
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 	private delegate void BridgeWorldChatConfigCallback(MessagingConfig config, IntPtr errorPtr, IntPtr callbackDataPtr);
+
+    // Held in static fields so the delegates passed to native code stay reachable.
+    private static readonly BridgeChatInvitationReceivedCallback chatInvitationReceivedDelegate = OnChatInvitationReceivedCallback;
+    private static readonly BridgeMessageReceivedCallback messageReceivedDelegate = OnMessageReceivedCallback;
+    private static readonly BridgeConnectCallback connectDelegate = OnConnectCallback;
+    private static readonly BridgeGenericCallback genericDelegate = OnGenericCallback;
+    private static readonly BridgeWorldChatAssignCallback worldChatAssignDelegate = OnWorldChatAssignCallback;
+    private static readonly BridgeWorldChatConfigCallback worldChatConfigDelegate = OnWorldChatConfigCallback;
+    private static readonly BridgeFetchShardsCallback fetchShardsDelegate = OnFetchShardsCallback;
 
 
 	// A DLL import
