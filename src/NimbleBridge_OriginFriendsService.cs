@@ -72,12 +72,16 @@ public class NimbleBridge_OriginFriendsService
 	private delegate void BridgeUserSearchCallback(IntPtr usersPtr, IntPtr errorPtr,
 		IntPtr callbackDataPtr);
 
+	private static readonly BridgeUserSearchCallback s_userSearchCallback = OnUserSearchCallback;
+
 	/// <summary>
 	/// Delegate type used to bridge the native callback for sending a friend invitation
 	/// </summary>
 	[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 	private delegate void BridgeFriendInvitationCallback(bool sentSuccessfully, IntPtr errorPtr,
 		IntPtr callbackDataPtr);
+
+	private static readonly BridgeFriendInvitationCallback s_friendInvitationCallback = OnFriendInvitationCallback;
 
 	/// <summary>
 	/// The attribute lets Mono under AOT accept this static method as a native function pointer.
@@ -137,9 +141,9 @@ public class NimbleBridge_OriginFriendsService
 		// the native side hands back in the reply.
 		IntPtr callbackData = calbackHelper.MakeCallbackData(callback);
 
-		// A static method group is passed here. The resulting delegate must stay reachable while
-		// native code holds the pointer.
-		NimbleBridge_OriginFriendsService_searchUserByEmail(email,OnUserSearchCallback, callbackData);
+		// The delegate is held in a static field, so it stays reachable while native code holds
+		// the pointer.
+		NimbleBridge_OriginFriendsService_searchUserByEmail(email,s_userSearchCallback, callbackData);
 	}
 
 	/// <summary>
@@ -153,7 +157,7 @@ public class NimbleBridge_OriginFriendsService
 		IntPtr callbackData = calbackHelper.MakeCallbackData(callback);
 
 		// namePrefix is marshalled as a string parameter of the native call.
-		NimbleBridge_OriginFriendsService_searchUserByDisplayName(namePrefix,OnUserSearchCallback, callbackData);
+		NimbleBridge_OriginFriendsService_searchUserByDisplayName(namePrefix,s_userSearchCallback, callbackData);
 	}
 
 	/// <summary>
@@ -166,7 +170,7 @@ public class NimbleBridge_OriginFriendsService
 		IntPtr callbackData = calbackHelper.MakeCallbackData(callback);
 
 		// The reply uses the same user-array callback shape as the search calls.
-		NimbleBridge_OriginFriendsService_listFriendInvitationsSent(OnUserSearchCallback, callbackData);
+		NimbleBridge_OriginFriendsService_listFriendInvitationsSent(s_userSearchCallback, callbackData);
 	}
 
 	/// <summary>
@@ -179,7 +183,7 @@ public class NimbleBridge_OriginFriendsService
 		IntPtr callbackData = calbackHelper.MakeCallbackData(callback);
 
 		// The reply uses the same user-array callback shape as the search calls.
-		NimbleBridge_OriginFriendsService_listFriendInvitationsReceived(OnUserSearchCallback, callbackData);
+		NimbleBridge_OriginFriendsService_listFriendInvitationsReceived(s_userSearchCallback, callbackData);
 	}
 
 	/// <summary>
@@ -196,7 +200,7 @@ public class NimbleBridge_OriginFriendsService
 
 		// Both strings are marshalled by the default P/Invoke string marshalling for the duration
 		// of the call.
-		NimbleBridge_OriginFriendsService_sendFriendInvitation(pid, comment, OnFriendInvitationCallback,
+		NimbleBridge_OriginFriendsService_sendFriendInvitation(pid, comment, s_friendInvitationCallback,
 			callbackData);
 	}
 
@@ -210,7 +214,7 @@ public class NimbleBridge_OriginFriendsService
 		var calbackHelper = NimbleBridge_CallbackHelper.Get();
 		IntPtr callbackData = calbackHelper.MakeCallbackData(callback);
 
-		NimbleBridge_OriginFriendsService_acceptFriendInvitation(pid, OnFriendInvitationCallback,
+		NimbleBridge_OriginFriendsService_acceptFriendInvitation(pid, s_friendInvitationCallback,
 			callbackData);
 	}
 
@@ -224,7 +228,7 @@ public class NimbleBridge_OriginFriendsService
 		var calbackHelper = NimbleBridge_CallbackHelper.Get();
 		IntPtr callbackData = calbackHelper.MakeCallbackData(callback);
 
-		NimbleBridge_OriginFriendsService_declineFriendInvitation(pid, OnFriendInvitationCallback,
+		NimbleBridge_OriginFriendsService_declineFriendInvitation(pid, s_friendInvitationCallback,
 			callbackData);
 	}
 }
