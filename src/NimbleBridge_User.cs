@@ -19,6 +19,9 @@ public class NimbleBridge_User : SafeHandle
 	[DllImport("NimbleCInterface")]
 	static extern void NimbleBridge_User_dispose(NimbleBridge_User wrapper);
 
+	[DllImport("NimbleCInterface")]
+	static extern void NimbleBridge_User_dispose(IntPtr wrapper);
+
 	/// <summary>
 	/// When the return type is String, the default marshaller converts the native char pointer and
 	/// releases the native buffer with the platform's task allocator.
@@ -75,7 +78,7 @@ public class NimbleBridge_User : SafeHandle
 	protected override bool ReleaseHandle()
 	{
 		// This runs once per valid handle, either on Dispose or during finalization.
-		NimbleBridge_User_dispose(this);
+		NimbleBridge_User_dispose(handle);
 		return true;
 	}
 
