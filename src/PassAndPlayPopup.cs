@@ -178,9 +178,7 @@ public class PassAndPlayPopupView : GameSetupPopupView {
 
         EnableSFXSignals = true;
 
-        UISignals.Instance.CloseAvailablePopups.AddListener(() => {
-            Close();
-        });
+        UISignals.Instance.CloseAvailablePopups.AddListener(OnCloseAvailablePopups);
 
         base.OnCreate();
     }
@@ -194,11 +192,13 @@ public class PassAndPlayPopupView : GameSetupPopupView {
         // Serialize data back
         Serializer.SerializeGameSetup(MatchMode.gameModePassAndPlay, _setupData);
 
-        UISignals.Instance.CloseAvailablePopups.RemoveListener(() => {
-            Close();
-        });
+        UISignals.Instance.CloseAvailablePopups.RemoveListener(OnCloseAvailablePopups);
 
         base.OnDestroy();
+    }
+
+    private void OnCloseAvailablePopups() {
+        Close();
     }
 
     public void SetNoAds(bool noAdsForCoins) {
