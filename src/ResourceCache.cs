@@ -48,6 +48,11 @@ public class ResourceCache : SingletonMonoBehaviour<ResourceCache>
             for (int i = objects.Count; --i > -1; ) // iterate from end
             {
                 GameObject go = objects[i];
+                if (go == null) // already destroyed elsewhere:
+                {
+                    objects.RemoveAt(i);
+                    continue;
+                }
                 if (go.activeSelf == false) // means we can delete it:
                 {
                     objects.RemoveAt(i);
