@@ -351,8 +351,8 @@ public class ScoreCountAnimation : MonoBehaviour, UI.ISkippableAnimation
 
 			if (tileGameObject == null)
 			{
-				// Leaving here skips the badge and the completion call to the delegate.
-				yield break;
+				// A tile with no object is passed over; the rest, the badge and the completion still run.
+				continue;
 			}
 
 			Point tileCoordinate = new Point (tile.Column, tile.Row);
