@@ -179,8 +179,12 @@ public class SpeedPlayPopupView : ResizablePopupView, ILoggable
             }
         }
         var buttonsNumber = result.Count;
-        // Assumes all buttons share the first one's width; First() throws when no speed is
-        // enabled.
+        // Assumes all buttons share the first one's width; with no speed enabled there is
+        // nothing to place.
+        if (buttonsNumber == 0)
+        {
+            return result;
+        }
         var buttonWidth = result.First().GetComponent<RectTransform>().rect.width;
         var spaceWidth = (Handler.PlayButtons.rect.width - buttonWidth * buttonsNumber) / (buttonsNumber + 1);
         for (var i = 0; i < buttonsNumber; i++)
