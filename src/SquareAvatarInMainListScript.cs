@@ -59,6 +59,9 @@ public class SquareAvatarInMainListScript : MonoBehaviour, INetworkTextureUpdate
 	{
 		Avatar.SetName(userName);
 
+		//  remove requests
+		Singleton<WebImageCache>.Instance.RemoveRequests(_networkSpriteListener);
+
 		if (SocialIcon != null)
 		{
 			SocialIcon.SetGameObjectActive(false);
