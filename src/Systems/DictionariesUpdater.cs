@@ -744,6 +744,10 @@ namespace Systems
             if (_state == DownloadState.Cancelled_GetHash)
             {
                 _state = DownloadState.Get_Hash;
+                if (AllChecksumAreDownloaded())
+                {
+                    LoadDictionaries();
+                }
             }
             else if (_state == DownloadState.Cancelled_GetDics)
             {
