@@ -61,7 +61,7 @@ public class GameSettings : Singleton<GameSettings>, IInitializable, ILoggable
         { 
             _enableShareUsage = value;
             // Runs on every assignment, including each one made while loading.
-            RiverManager.Instance.UserTrackingOptOut(value);
+            RiverManager.Instance.UserTrackingOptOut(!value);
         }
     }
     private bool _enableShareUsage = false;
@@ -145,9 +145,10 @@ public class GameSettings : Singleton<GameSettings>, IInitializable, ILoggable
             // SetEnabled is called only when the plugin state differs, which avoids redundant
             // native calls.
             bool isTrackingEnabled = NimbleBridge_Tracking.GetComponent().IsEnabled();
-            if (isTrackingEnabled != EnableShareUsage)
+            bool shouldTrack = EnableShareUsage && Singleton<LegalAgreementManager>.Instance.HasAcceptedTerms();
+            if (isTrackingEnabled != shouldTrack)
             {
-                NimbleBridge_Tracking.GetComponent().SetEnabled(EnableShareUsage);
+                NimbleBridge_Tracking.GetComponent().SetEnabled(shouldTrack);
             }
 
             // Stored as a short code rather than the enum value. The code must round-trip through
