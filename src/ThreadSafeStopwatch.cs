@@ -164,7 +164,7 @@ public sealed class ThreadSafeStopwatch : IDisposable {
             if (watch.IsRunning) {
                 // Several threads may add to the shared total at once, so the add is atomic. The
                 // reset stops the same span from being counted twice.
-                Interlocked.Add(ref this.ticks, watch.ElapsedTicks);
+                Interlocked.Add(ref this.ticks, watch.Elapsed.Ticks);
                 watch.Reset();
 
                 // now that the current thread is stopping its watch, it can
@@ -182,7 +182,7 @@ public sealed class ThreadSafeStopwatch : IDisposable {
         Stopwatch watch = GetWatch();
         if (watch != null) {
             if (watch.IsRunning) {
-                Interlocked.Add(ref this.ticks, watch.ElapsedTicks);
+                Interlocked.Add(ref this.ticks, watch.Elapsed.Ticks);
                 watch.Reset();
                 // Restarted so that the next read counts only time after this one.
                 watch.Start();

@@ -99,6 +99,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheComputersThinkingClockCountsRealMilliseconds()
+        {
+            // The computer ends its search after 3000 ms on this clock, so it must count real
+            // time where the system timer ticks finer than TimeSpan ticks.
+            ThreadSafeStopwatch clock = new ThreadSafeStopwatch();
+            clock.Start();
+            System.Threading.Thread.Sleep(100);
+            clock.Stop();
+            Assert.InRange(clock.ElapsedMilliseconds, 90f, 1000f);
+        }
+
+        [Fact]
         public void AWordNotInTheDictionaryShowsItsErrorAndScoresNothingAndShuffleAndRecallRearrangeTheRack()
         {
             using (Boot.StartServer())
