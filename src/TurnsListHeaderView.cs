@@ -324,6 +324,16 @@ public class TurnsListHeaderView : ModalView
                         _turnInfoViews[foundMatchIndex - 1].IsLastItem = true;
                     }
                 }
+                else if (_onlineMatches.Empty())
+                {
+                    if(OnMatchRemoved != null)
+                    {
+                        OnMatchRemoved();
+                    }
+
+                    ClearTurnInfoViews();
+                    PrefabObject.SetActive(false);
+                }
             }
 
             RefreshLayoutHack();
