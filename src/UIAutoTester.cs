@@ -305,7 +305,10 @@ public class UIAutoTester : MonoBehaviour, ILoggable
           _fetchScreenshotsFile.Close();
           _fetchScreenshotsFile = null;
         }
-        UpdateFolder(Application.persistentDataPath);
+        if (Application.platform == RuntimePlatform.Android)
+        {
+          UpdateFolder(Application.persistentDataPath);
+        }
         // Set before the popup so Log stops writing to the closed file and Update returns early
         // from now on.
         _quitPending = true;
