@@ -174,10 +174,10 @@ namespace Utils
 
             parent.ScreenPointToLocalPoint(screenRect.center, out clonePosition, cam);
             Vector2 min = Vector2.zero;
-            // The corner conversions pass no camera, unlike the centre conversion.
-            parent.ScreenPointToLocalPoint(screenRect.min, out min);
+            // The corner conversions use the same camera as the centre conversion.
+            parent.ScreenPointToLocalPoint(screenRect.min, out min, cam);
             Vector2 max = Vector2.zero;
-            parent.ScreenPointToLocalPoint(screenRect.max, out max);            
+            parent.ScreenPointToLocalPoint(screenRect.max, out max, cam);            
             cloneRect.localPosition = clonePosition;
 
             // The size is set in the original's own units, and the scale then makes up the
