@@ -61,11 +61,20 @@ namespace Utils
                     if (!entryPath.StartsWith(baseDir, StringComparison.Ordinal))
                         throw new IOException("Zip entry is outside the target directory: " + entity.FileName);
 
+                    if (entity.IsDirectory)
+                    {
+                        Directory.CreateDirectory(entryPath);
+                        continue;
+                    }
+
+                    Directory.CreateDirectory(Path.GetDirectoryName(entryPath));
+
                     using (FileStream fs = File.Open(entryPath,
                             FileMode.Create, FileAccess.Write))
                     {
-                        zs.Read(bufferZip, 0, (int)entity.UncompressedSize);
-                        fs.Write(bufferZip, 0, (int)entity.UncompressedSize);
+                        int readSize;
+                        while ((readSize = zs.Read(bufferZip, 0, bufferZip.Length)) > 0)
+                            fs.Write(bufferZip, 0, readSize);
 
                         fs.Flush();
                         fs.Close();
