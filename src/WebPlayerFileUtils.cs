@@ -33,7 +33,13 @@ public class WebPlayerFileUtils : IFileUtils, ILoggable {
 				} else {
 				// A name whose parent directory is missing, or that is already in the tree, makes
 				// this call throw.
+				try {
 				_root.CreateFileWithData(iter.Current, data);
+				} catch (Exception ex) {
+				if (this.IsLogEnabled()) {
+				this.LogError("ReadFileCycle exception: " + ex.ToString());
+				}
+				}
 				}
 				ReadFileCycle(iter);
 				});
