@@ -81,7 +81,7 @@ namespace Widgets
             else
             {
                 userName = StringManager.Instance.Localize(userName, true).Replace(" ", string.Empty);
-                _letter = userName.ToUpper()[0];
+                _letter = userName.Length == 0 ? ' ' : userName.ToUpper()[0];
             }
 
             TileId = Utils.LetterDefines.GetLetterSpriteIndex(_letter);
