@@ -52,8 +52,8 @@ namespace Widgets
                 // Counts tiles still in flight; WaitForAllTilesPlaced waits for it to reach 0.
                 _tilesToBePlaced = 0;
 
-				StartCoroutine(ShowBestWord(bestWord));
                 _isAnimationGoing = true;
+				StartCoroutine(ShowBestWord(bestWord));
             }
 
         }
