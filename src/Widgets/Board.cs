@@ -1739,7 +1739,7 @@ namespace Widgets
 
                   case QuaterDiagonal.Right:
                     direction = _quater == Quater.BottomRight
-                      ? Direction.TopRight : Direction.TopLeft;
+                      ? Direction.TopRight : Direction.BottomRight;
                     break;
                 }
               }
