@@ -260,6 +260,7 @@ namespace Widgets
 				_scaleBase = _scale;
 				_sourceScale = _scale;
 				_targetScale = _scale;
+				_lastZoomFactor = 1;
 
 				_scaleStateChanging = false;
 				SetScrollRectEnabled (false);
@@ -326,6 +327,7 @@ namespace Widgets
 			}
 			else if(CanBeScaled)
 			{
+				_lastZoomFactor = zoomFactor;
 				float tmpVal = Mathf.Clamp (zoomFactor * _scaleBase, _normalScale, _zoomScale);
 
 				SetScale(board.GetNormalizedLocalPoint(center), tmpVal);
