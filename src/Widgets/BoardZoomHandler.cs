@@ -213,7 +213,7 @@ namespace Widgets
                 }
                 DoneRaycastData();
             }
-            else if (_active)
+            else if (_active && !_scrollZooming)
             {
                 StopZoom();
             }
