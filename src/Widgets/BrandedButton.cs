@@ -178,6 +178,7 @@ namespace Widgets {
 
             bool groupAllowInteraction = true;
             Transform t = transform;
+            bool stopWalk = false;
             while (t != null) {
                 t.GetComponents(_canvasGroupCache);
                 for (var i = 0; i < _canvasGroupCache.Count; i++) {
@@ -187,9 +188,13 @@ namespace Widgets {
                         groupAllowInteraction = false;
                         break;
                     }
-                    if (_canvasGroupCache[i].ignoreParentGroups)
+                    if (_canvasGroupCache[i].ignoreParentGroups) {
+                        stopWalk = true;
                         break;
+                    }
                 }
+                if (stopWalk)
+                    break;
                 t = t.parent;
             }
             // Visuals are reapplied only when the combined result flips, not on every group
