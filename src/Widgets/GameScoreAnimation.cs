@@ -72,6 +72,7 @@ namespace Widgets {
         private bool _skipAnimation;
         private bool _showBingo;
         private bool _playerCardAnimationComplete;
+        private bool _speedSignalHeld;
         private Vector3 _startScale;
         private Vector3 _startPosition;
         private PlayerBackScript _playerBack;
@@ -136,6 +137,8 @@ namespace Widgets {
                 // With no card or no score text, the card side counts as finished so only the
                 // badge animation gates completion.
                 if ( _playerBack == null || _playerBack.Score == null ) {
+                    if ( _playerBack != null )
+                        _finalScore = _playerBack.UserScore + score;
                     _playerCardAnimationComplete = true;
                 } else {
                     RectTransform scoreTextTransform = _playerBack.Score.rectTransform;
@@ -176,6 +179,11 @@ namespace Widgets {
 
             if (_skipAnimation && _isAnimationGoing) {
                 ResetAnimation();
+            }
+
+            if ( _speedSignalHeld ) {
+                Game.ActivityManager.ManualSpeedSignal.Send(false);
+                _speedSignalHeld = false;
             }
         }
 
@@ -251,6 +259,7 @@ namespace Widgets {
           int startScore, int finalScore) {
 
             Game.ActivityManager.ManualSpeedSignal.Send(true);
+            _speedSignalHeld = true;
 
             RectTransform scoreTextTransform = (playerBack.Score as Graphic).rectTransform;
             Vector3 maxScale = startScale;
@@ -320,6 +329,7 @@ namespace Widgets {
             }
 
             Game.ActivityManager.ManualSpeedSignal.Send(false);
+            _speedSignalHeld = false;
             _playerCardAnimationComplete = true;
 
         }
