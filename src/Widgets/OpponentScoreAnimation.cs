@@ -87,6 +87,10 @@ namespace Widgets
             // reset.
             if (IsAnimationGoing)
             {
+                StopAllCoroutines();
+                // Tiles still in flight were parented to this widget and are not placed now.
+                foreach (Tile flying in GetComponentsInChildren<Tile>(true))
+                    Destroy(flying.gameObject);
                 DestroyMoveMessage();
                 _isAnimationGoing = false;
             }
@@ -365,7 +369,7 @@ namespace Widgets
 
             float currentTime = 0;
             Vector3 startPosition = moveMessageTransform.localPosition;
-            Vector2 targetPosition = boardCenter;
+            Vector2 targetPosition = moveMessageTransform.parent.InverseTransformPoint(Board.transform.TransformPoint(boardCenter));
 
             // The animation is read from the loaded prefab, not from the instance created above.
             Animation moveMessageAnim = moveMessagePrefab.GetComponent<Animation>();
