@@ -30,6 +30,7 @@ namespace Widgets
         }
 
         private float _dragBeginNormalizedPosition = 0;
+        private float _dragBeginTime = 0;
 
         public int PageCount
         {
@@ -39,13 +40,13 @@ namespace Widgets
             }
 
             // Anchors spread evenly over 0 to 1; four pages give 0, 0.333, 0.667 and 1. A single
-            // page divides 0 by 0 and gives NaN.
+            // page sits at 0.
             set
             {
                 _panelsAnchors.Clear ();
                 for (int i = 0; i < value; i++)
                 {
-                    _panelsAnchors.Add ((float)i / ((float)value - 1));
+                    _panelsAnchors.Add (value > 1 ? (float)i / ((float)value - 1) : 0f);
                 }
                 Pager.PageCount = value;
             }
@@ -101,6 +102,7 @@ namespace Widgets
         public void DragBegin ()
         {
             _dragBeginNormalizedPosition = Scroll.horizontalNormalizedPosition;
+            _dragBeginTime = Time.time;
         }
 
         /// <summary>
@@ -126,10 +128,11 @@ namespace Widgets
             var currentNormalizedPosition = Scroll.horizontalNormalizedPosition;
             // The normalized delta times the page count gives the distance in page widths. A swipe
             // counts when it covers more than 0.2 pages or moves faster than 0.8 pages per second;
-            // the speed uses the time elapsed since the last snap started.
+            // the speed uses the time elapsed since the drag began.
+            var dragDuration = Time.time - _dragBeginTime;
             if (
                 Mathf.Abs (currentNormalizedPosition - _dragBeginNormalizedPosition) * PageCount > MIN_SCREEN_DISTANCE_TO_ACTIVATE_SWIPE ||
-                Mathf.Abs (currentNormalizedPosition - _dragBeginNormalizedPosition) * PageCount / _currentSnapDuration > MIN_SPEED_SCREEN_WIDTH_PER_SECONDS_SWIPE
+                (dragDuration > 0 && Mathf.Abs (currentNormalizedPosition - _dragBeginNormalizedPosition) * PageCount / dragDuration > MIN_SPEED_SCREEN_WIDTH_PER_SECONDS_SWIPE)
                 )
             {
                 return currentNormalizedPosition > _dragBeginNormalizedPosition ? SwipeDirection.Right : SwipeDirection.Left;
