@@ -34,14 +34,14 @@ namespace Widgets
             for (int i = 0; i < _panelHandlers.Count; i++)
             {
                 var panel = _panelHandlers [i];
-                panel.gameObject.SetActive (i == _activePanelId);
+                panel.gameObject.SetActive (panel.transform.GetSiblingIndex () == _activePanelId);
 
                 // Notify panels about changes
                 var switchedPanel = panel as ISwitchedPanel;
 
                 if (switchedPanel != null)
                 {
-                    bool newValue = i == _activePanelId;
+                    bool newValue = panel.transform.GetSiblingIndex () == _activePanelId;
                     if (switchedPanel.Shown != newValue)
                     {
                         if (newValue == true)
