@@ -385,9 +385,12 @@ namespace Widgets
             // Pages sit side by side, so the reported layout width is one page width per page.
             _layoutWidth = pageWidth * _pageCount;
 
-            if (_rects != null && columns > 0 && rows > 0)
+            if (_rects != null)
             {
                 _rects.Clear();
+            }
+            if (_rects != null && columns > 0 && rows > 0)
+            {
                 for (int page = 0; page < _pageCount; page++)
                 {
                     int first = cellsPerPage * page;
