@@ -73,11 +73,12 @@ namespace Widgets
         private IEnumerator ShowTeacherWord(List<ScrabbleWord> words, LangID language)
         {
             // Scores are reset before the empty check, so an empty word list still clears the
-            // badges. In that case OnComplete never fires and IsAnimationGoing stays true.
+            // badges. In that case the animation completes at once.
             Board.ResetScores();
 
             if (words.Empty())
             {
+                OnScoreCountAnimationComplete();
                 yield break;
             }
 
