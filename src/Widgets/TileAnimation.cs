@@ -115,11 +115,15 @@ namespace Widgets
 
             if(newParent != null)
             {
-                _oldParent = transform.parent;
+                Transform currentParent = transform.parent;
+                if(_oldParent == null)
+                {
+                    _oldParent = currentParent;
+                }
                 // Both points are converted through world space into the new parent's local space,
                 // because the curves drive localPosition.
-                newPosition = newParent.InverseTransformPoint(_oldParent.TransformPoint(newPosition));
-                startPos = newParent.InverseTransformPoint(_oldParent.TransformPoint(startPos));
+                newPosition = newParent.InverseTransformPoint(currentParent.TransformPoint(newPosition));
+                startPos = newParent.InverseTransformPoint(currentParent.TransformPoint(startPos));
                 // Keeps the world position so the tile does not jump when reparented mid-flight.
                 transform.SetParent(newParent, true);
             }
@@ -155,14 +159,17 @@ namespace Widgets
                 }
 
                 _animRunning     = false;
-                OnShuffleFinished();
 
-                // The callback runs before the curves and callback are cleared; a callback that
-                // starts a new shuffle sets new curves that these lines then null.
+                // The curves are cleared before the callback runs, so a callback that starts a new
+                // shuffle keeps its new curves and callback.
                 _xCurve     = null;
                 _yCurve     = null;
                 _rCurve     = null;
-                _onFinish   = null;
+                OnShuffleFinished();
+                if(!_animRunning)
+                {
+                    _onFinish   = null;
+                }
             }
         }
 
