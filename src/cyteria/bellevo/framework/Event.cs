@@ -291,7 +291,7 @@ namespace cyteria.bellevo.framework
 		{
 			if (_actions != null)
 			{
-				foreach (IActionInvoker iai in _actions)
+				foreach (IActionInvoker iai in _actions.ToArray())
 				{
 					iai.Invoke(list);
 				}
