@@ -165,7 +165,7 @@ namespace cyteria.bellevo.framework
             if (auth == Authenticator.FACEBOOK)
             {
                 // Facebook friends are matched by UserID and Origin friends by NucleusID. The pass
-                // below checks map keys against the same set.
+                // below matches map entries the same way.
                 _friends.RemoveAll(x => x.Authenticator == auth && !ids.Contains(x.UserID));
             }
             else if (auth == Authenticator.ORIGIN)
@@ -180,7 +180,7 @@ namespace cyteria.bellevo.framework
             {
                 var info = newDictionary[i];
 
-                if (auth == info.Value.Authenticator && !ids.Contains(info.Key))
+                if (auth == info.Value.Authenticator && !ids.Contains(auth == Authenticator.ORIGIN ? info.Value.NucleusID : info.Key))
                 {
                     _friendsHashMap.Remove(info.Key);
                 }
