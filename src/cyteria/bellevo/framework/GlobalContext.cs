@@ -139,6 +139,7 @@ namespace cyteria.bellevo.framework
         {
             // Runs once all bindings exist, so the screen is measured with every service in place.
             Singleton<DisplayManager>.Instance.RecalculateScreen(false);
+            base.postBindings();
         }
 
         private static GlobalContext _context = null;
