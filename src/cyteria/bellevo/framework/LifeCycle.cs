@@ -145,7 +145,7 @@ namespace cyteria.bellevo.framework
         /// </summary>
         private void DisableView()
         {
-            if (Camera.current != null && Camera.current.cullingMask != 0)
+            if (Camera.main != null && Camera.main.cullingMask != 0)
             {
                 if(Game.DefineConstants.IsFree && Singleton<Ads.AdSignals>.Instance != null)
                 {
@@ -153,22 +153,22 @@ namespace cyteria.bellevo.framework
                 }
                 if (Game.DefineConstants.IsCalvirel)
                 {
-                    Camera.current.backgroundColor = new Color(5f / 255f, 48f / 255f, 22f / 255f);
+                    Camera.main.backgroundColor = new Color(5f / 255f, 48f / 255f, 22f / 255f);
                 }                
                 else if (Game.DefineConstants.IsRalrelia)
                 {
-                    Camera.current.backgroundColor = new Color(73f / 255f, 0f / 255f, 7f / 255f);
+                    Camera.main.backgroundColor = new Color(73f / 255f, 0f / 255f, 7f / 255f);
                 }
-                Camera.current.cullingMask = 0;
-                Camera.current.clearFlags = CameraClearFlags.SolidColor;
+                Camera.main.cullingMask = 0;
+                Camera.main.clearFlags = CameraClearFlags.SolidColor;
             }
         }
         private void EnableView()
         {
-            if (Camera.current != null && Camera.current.cullingMask == 0)
+            if (Camera.main != null && Camera.main.cullingMask == 0)
             {
                 // Sets layers 0 to 15 only, not all 32.
-                Camera.current.cullingMask = 65535;
+                Camera.main.cullingMask = 65535;
                 if (Game.DefineConstants.IsFree)
                 {
                     Singleton<Ads.AdSignals>.Instance.TemporaryDisableAds.Post(false);
