@@ -54,7 +54,8 @@ namespace cyteria.bellevo.framework
 		#endregion // public properties
 
 		/// <summary>
-		/// Writes one "Name: value" line per field, each ending in a newline. A null string prints
+		/// Writes one "Name: value" line per field, each ending in a newline, with the FacebookToken
+		/// value masked when set. A null string prints
 		/// as an empty value after its label. LastActivity and SignupTime print their defaults (a
 		/// zero span and the minimum date) when never set.
 		/// </summary>
@@ -66,7 +67,7 @@ namespace cyteria.bellevo.framework
 			b.Append("UserID: ").Append(UserID).Append("\n");
 			b.Append("DisplayName: ").Append(DisplayName).Append("\n");
 			b.Append("FacebookID: ").Append(FacebookID).Append("\n");
-			b.Append("FacebookToken: ").Append(FacebookToken).Append("\n");
+			b.Append("FacebookToken: ").Append(string.IsNullOrEmpty(FacebookToken) ? FacebookToken : "***").Append("\n");
 			b.Append("GameCenterID: ").Append(GameCenterID).Append("\n");
 			b.Append("LastLogin: ").Append(LastLogin).Append("\n");
 			b.Append("NucleusID: ").Append(NucleusID).Append("\n");
