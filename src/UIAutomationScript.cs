@@ -147,7 +147,8 @@ public class UITAEventContainer
 		using(var stream = new StreamWriter(path, false, encoding))
 			serializer.Serialize(stream, this);
 		// Runs only after the writer is disposed, so the file is complete when passed on.
-		UIAutoTester.UpdateFile(path);
+		if (Application.platform == RuntimePlatform.Android)
+			UIAutoTester.UpdateFile(path);
 	}
 	
 	public static UITAEventContainer Load(string path)
