@@ -32,9 +32,9 @@ public class UIAvatarScrabble : MonoBehaviour, IResourceCacheElement
     else
     {
       // Spaces are stripped first so a name like " Ann" still yields A; a name of only spaces
-      // would leave nothing to index.
-      _letter = StringManager.Instance.Localize(userName, true).Replace(" ", string.Empty)[0];
-      _letter = char.ToUpper(_letter);
+      // gives the blank letter.
+      string letters = StringManager.Instance.Localize(userName, true).Replace(" ", string.Empty);
+      _letter = letters.Length == 0 ? ' ' : char.ToUpper(letters[0]);
     }
 
     // An empty name maps the blank letter to a tile sprite index.
