@@ -14,7 +14,7 @@ public class NimbleBridge_Authenticator : SafeHandle
     internal static extern void NimbleBridge_IdentityAuthenticator_deleteAuthenticatorArray(IntPtr array);
     // Dispose the unmanaged object.
     [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_IdentityAuthenticator_dispose")]
-    private static extern void NimbleBridge_IdentityAuthenticator_dispose(NimbleBridge_Authenticator wrapper);
+    private static extern void NimbleBridge_IdentityAuthenticator_dispose(IntPtr wrapper);
 
     // Call the corresponding member function for the unmanaged object.
     [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_IdentityAuthenticator_getAuthenticatorId")]
@@ -199,7 +199,7 @@ public class NimbleBridge_Authenticator : SafeHandle
     /// </summary>
     protected override bool ReleaseHandle()
     {
-        NimbleBridge_IdentityAuthenticator_dispose(this);
+        NimbleBridge_IdentityAuthenticator_dispose(handle);
         return true;
     }
 

@@ -57,7 +57,7 @@ public class NimbleBridge_FriendsList : SafeHandle
 	internal static extern void NimbleBridge_FriendsList_deleteStringArray (IntPtr array);
 
 	[DllImport ("NimbleCInterface", EntryPoint="NimbleBridge_FriendsList_dispose", CallingConvention=CallingConvention.Cdecl)]
-	private static extern void NimbleBridge_FriendsList_dispose (NimbleBridge_FriendsList wrapper);
+	private static extern void NimbleBridge_FriendsList_dispose (IntPtr wrapper);
 	
 	[DllImport ("NimbleCInterface", EntryPoint="NimbleBridge_FriendsList_isNull", CallingConvention=CallingConvention.Cdecl)]
 	private static extern bool NimbleBridge_FriendsList_isNull (NimbleBridge_FriendsList wrapper);
@@ -178,7 +178,7 @@ public class NimbleBridge_FriendsList : SafeHandle
 	// will call back into bridge API to release any native resources.
 	protected override bool ReleaseHandle()
 	{
-		NimbleBridge_FriendsList_dispose(this);
+		NimbleBridge_FriendsList_dispose(handle);
 		return true;
 	}
 

@@ -8,7 +8,7 @@ public class NimbleBridge_FriendsRefreshResult : SafeHandle
 	////////////////////////////////////////////////////////////////////////////////
 	#region PInvoke
 	[DllImport ("NimbleCInterface", EntryPoint="NimbleBridge_FriendsRefreshResult_dispose", CallingConvention=CallingConvention.Cdecl)]
-	private static extern void NimbleBridge_FriendsRefreshResult_dispose (NimbleBridge_FriendsRefreshResult wrapper);
+	private static extern void NimbleBridge_FriendsRefreshResult_dispose (IntPtr wrapper);
 	
 	[DllImport ("NimbleCInterface", EntryPoint="NimbleBridge_FriendsRefreshResult_isSuccess", CallingConvention=CallingConvention.Cdecl)]
 	private static extern bool NimbleBridge_FriendsRefreshResult_isSuccess (NimbleBridge_FriendsRefreshResult wrapper);
@@ -51,7 +51,7 @@ public class NimbleBridge_FriendsRefreshResult : SafeHandle
 	// will call back into bridge API to release any native resources.
 	protected override bool ReleaseHandle()
 	{
-		NimbleBridge_FriendsRefreshResult_dispose(this);
+		NimbleBridge_FriendsRefreshResult_dispose(handle);
 		return true;
 	}
 	

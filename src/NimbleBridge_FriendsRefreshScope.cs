@@ -7,7 +7,7 @@ public class NimbleBridge_FriendsRefreshScope : SafeHandle
 	////////////////////////////////////////////////////////////////////////////////
 	#region PInvoke
 	[DllImport ("NimbleCInterface", EntryPoint="NimbleBridge_FriendsRefreshScope_dispose", CallingConvention=CallingConvention.Cdecl)]
-	private static extern void NimbleBridge_FriendsRefreshScope_dispose (NimbleBridge_FriendsRefreshScope wrapper);
+	private static extern void NimbleBridge_FriendsRefreshScope_dispose (IntPtr wrapper);
 	#endregion //PInvoke
 
 
@@ -54,7 +54,7 @@ public class NimbleBridge_FriendsRefreshScope : SafeHandle
 	// will call back into bridge API to release any native resources.
 	protected override bool ReleaseHandle()
 	{
-		NimbleBridge_FriendsRefreshScope_dispose(this);
+		NimbleBridge_FriendsRefreshScope_dispose(handle);
 		return true;
 	}
 	#endregion //Public Methods

@@ -13,7 +13,7 @@ public class NimbleBridge_FriendsUser : SafeHandle
     #region DllImports
 
     [DllImport("NimbleCInterfaceFriends2")]
-    private static extern void NimbleBridge_FriendsUser_dispose(NimbleBridge_FriendsUser wrapper);
+    private static extern void NimbleBridge_FriendsUser_dispose(IntPtr wrapper);
     [DllImport("NimbleCInterfaceFriends2")]
     private static extern string NimbleBridge_FriendsUser_getUserId(NimbleBridge_FriendsUser wrapper);
     [DllImport("NimbleCInterfaceFriends2")]
@@ -39,9 +39,8 @@ public class NimbleBridge_FriendsUser : SafeHandle
 
     protected override bool ReleaseHandle()
     {
-        // The wrapper itself is passed rather than the raw pointer; the marshaller hands the
-        // native side the handle it holds.
-        NimbleBridge_FriendsUser_dispose(this);
+        // The raw handle is passed: the wrapper is already closed here and can't be marshalled.
+        NimbleBridge_FriendsUser_dispose(handle);
         // Returning true tells the runtime the release succeeded.
         return true;
     }

@@ -9,7 +9,7 @@ public class NimbleBridge_GenericLoginResolver : SafeHandle
 {
     // Dispose the unmanaged object.
     [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_GenericLoginResolver_dispose")]
-    private static extern void NimbleBridge_GenericLoginResolver_dispose(NimbleBridge_GenericLoginResolver wrapper);
+    private static extern void NimbleBridge_GenericLoginResolver_dispose(IntPtr wrapper);
 
     // Call the corresponding member function for the unmanaged object.
     [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_GenericLoginResolver_getLoggedInAuthenticatorIds")]
@@ -54,7 +54,7 @@ public class NimbleBridge_GenericLoginResolver : SafeHandle
 
     protected override bool ReleaseHandle()
     {
-        NimbleBridge_GenericLoginResolver_dispose(this);
+        NimbleBridge_GenericLoginResolver_dispose(handle);
         return true;
     }
 

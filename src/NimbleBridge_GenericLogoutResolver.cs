@@ -9,7 +9,7 @@ public class NimbleBridge_GenericLogoutResolver : SafeHandle
 {
     // Dispose the unmanaged object.
     [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_GenericLogoutResolver_dispose")]
-    private static extern void NimbleBridge_GenericLogoutResolver_dispose(NimbleBridge_GenericLogoutResolver wrapper);
+    private static extern void NimbleBridge_GenericLogoutResolver_dispose(IntPtr wrapper);
 
     // Call the corresponding member function for the unmanaged object.
     [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_GenericLogoutResolver_getStillLoggedInAuthenticatorIds")]
@@ -42,7 +42,7 @@ public class NimbleBridge_GenericLogoutResolver : SafeHandle
 
     protected override bool ReleaseHandle()
     {
-        NimbleBridge_GenericLogoutResolver_dispose(this);
+        NimbleBridge_GenericLogoutResolver_dispose(handle);
         return true;
     }
 

@@ -316,7 +316,7 @@ public class NimbleBridge_LoginParams : SafeHandle {
     }
 
     [DllImport("NimbleCInterface")]
-    private static extern void NimbleBridge_IdentityLoginParams_dispose(NimbleBridge_LoginParams wrapper);
+    private static extern void NimbleBridge_IdentityLoginParams_dispose(IntPtr wrapper);
 
     public NimbleBridge_LoginParams() : this(NimbleBridge_IdentityLoginParams_LoginParams()) {}
 
@@ -336,7 +336,7 @@ public class NimbleBridge_LoginParams : SafeHandle {
     /// runtime.
     /// </summary>
     protected override bool ReleaseHandle() {
-        NimbleBridge_IdentityLoginParams_dispose(this);
+        NimbleBridge_IdentityLoginParams_dispose(handle);
         return true;
     }
 }
@@ -437,14 +437,14 @@ public class NimbleBridge_MigrationLoginResolver : SafeHandle {
     }
 
     [DllImport("NimbleCInterface")]
-    private static extern void NimbleBridge_MigrationLoginResolver_dispose(NimbleBridge_MigrationLoginResolver wrapper);
+    private static extern void NimbleBridge_MigrationLoginResolver_dispose(IntPtr wrapper);
 
     public override bool IsInvalid {
         get { return IsClosed || handle == IntPtr.Zero; }
     }
 
     protected override bool ReleaseHandle() {
-        NimbleBridge_MigrationLoginResolver_dispose(this);
+        NimbleBridge_MigrationLoginResolver_dispose(handle);
         return true;
     }
 
@@ -501,14 +501,14 @@ public class NimbleBridge_MigrationLogoutResolver : SafeHandle {
     }
 
     [DllImport("NimbleCInterface")]
-    private static extern void NimbleBridge_MigrationLogoutResolver_dispose(NimbleBridge_MigrationLogoutResolver wrapper);
+    private static extern void NimbleBridge_MigrationLogoutResolver_dispose(IntPtr wrapper);
 
     public override bool IsInvalid {
         get { return IsClosed || handle == IntPtr.Zero; }
     }
 
     protected override bool ReleaseHandle() {
-        NimbleBridge_MigrationLogoutResolver_dispose(this);
+        NimbleBridge_MigrationLogoutResolver_dispose(handle);
         return true;
     }
 

@@ -6,7 +6,7 @@ public class NimbleBridge_InboxCursor : SafeHandle
     [DllImport("NimbleCInterfaceMessaging", CallingConvention = CallingConvention.Cdecl)]
     static private extern void NimbleBridge_MessagingInboxCursor_Dispose
     (
-        NimbleBridge_InboxCursor wrapper
+        IntPtr wrapper
     );
 
     [DllImport("NimbleCInterfaceMessaging", CallingConvention = CallingConvention.Cdecl)]
@@ -34,7 +34,7 @@ public class NimbleBridge_InboxCursor : SafeHandle
 
     protected override bool ReleaseHandle()
     {
-        NimbleBridge_MessagingInboxCursor_Dispose(this);
+        NimbleBridge_MessagingInboxCursor_Dispose(handle);
         // Always reports success, whatever the native dispose does.
         return true;
     }

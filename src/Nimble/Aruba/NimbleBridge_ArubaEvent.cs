@@ -13,7 +13,7 @@ namespace Nimble.Aruba
     {
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaErrorEvent_Dispose(ArubaErrorEvent wrapper);
+        private static extern void NimbleBridge_ArubaErrorEvent_Dispose(IntPtr wrapper);
 
         [DllImport("NimbleCInterface")]
         private static extern NimbleBridge_Error NimbleBridge_ArubaErrorEvent_getError(ArubaErrorEvent wrapper);
@@ -69,12 +69,12 @@ namespace Nimble.Aruba
             }
 
             /// <summary>
-            /// The wrapper itself is passed to native code, which receives its raw handle.
+            /// The raw handle is passed, since the closed wrapper can't be marshalled.
             /// Returning true tells the runtime that the release succeeded.
             /// </summary>
             protected override bool ReleaseHandle()
             {
-                NimbleBridge_ArubaErrorEvent_Dispose(this);
+                NimbleBridge_ArubaErrorEvent_Dispose(handle);
                 return true;
             }
 
@@ -91,7 +91,7 @@ namespace Nimble.Aruba
         }
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaLoadCompleteEvent_Dispose(ArubaLoadCompleteEvent wrapper);
+        private static extern void NimbleBridge_ArubaLoadCompleteEvent_Dispose(IntPtr wrapper);
 
         [DllImport("NimbleCInterface")]
         private static extern NimbleBridge_ArubaResponse NimbleBridge_ArubaLoadCompleteEvent_getResponse(ArubaLoadCompleteEvent wrapper);
@@ -127,7 +127,7 @@ namespace Nimble.Aruba
 
             protected override bool ReleaseHandle()
             {
-                NimbleBridge_ArubaLoadCompleteEvent_Dispose(this);
+                NimbleBridge_ArubaLoadCompleteEvent_Dispose(handle);
                 return true;
             }
 
@@ -139,7 +139,7 @@ namespace Nimble.Aruba
         }
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaMessageReadyEvent_Dispose(ArubaMessageReadyEvent wrapper);
+        private static extern void NimbleBridge_ArubaMessageReadyEvent_Dispose(IntPtr wrapper);
 
         [DllImport("NimbleCInterface")]
         private static extern NimbleBridge_ArubaMessage NimbleBridge_ArubaMessageReadyEvent_getMessage(ArubaMessageReadyEvent wrapper);
@@ -171,7 +171,7 @@ namespace Nimble.Aruba
 
             protected override bool ReleaseHandle()
             {
-                NimbleBridge_ArubaMessageReadyEvent_Dispose(this);
+                NimbleBridge_ArubaMessageReadyEvent_Dispose(handle);
                 return true;
             }
 
@@ -183,7 +183,7 @@ namespace Nimble.Aruba
         }
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaMultipleMessagesEvent_Dispose(ArubaMultipleMessagesEvent wrapper);
+        private static extern void NimbleBridge_ArubaMultipleMessagesEvent_Dispose(IntPtr wrapper);
 
         [DllImport("NimbleCInterface")]
         private static extern NimbleBridge_ArubaMessageArray NimbleBridge_ArubaMultipleMessagesEvent_getMessages(ArubaMultipleMessagesEvent wrapper);
@@ -219,7 +219,7 @@ namespace Nimble.Aruba
 
             protected override bool ReleaseHandle()
             {
-                NimbleBridge_ArubaMultipleMessagesEvent_Dispose(this);
+                NimbleBridge_ArubaMultipleMessagesEvent_Dispose(handle);
                 return true;
             }
 
@@ -255,7 +255,7 @@ namespace Nimble.Aruba
         }
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaShowCompleteEvent_Dispose(ArubaShowCompleteEvent wrapper);
+        private static extern void NimbleBridge_ArubaShowCompleteEvent_Dispose(IntPtr wrapper);
 
         public delegate void ArubaShowCompleteEventCallback(ArubaShowCompleteEvent showCompleteEvent);
 
@@ -289,13 +289,13 @@ namespace Nimble.Aruba
 
             protected override bool ReleaseHandle()
             {
-                NimbleBridge_ArubaShowCompleteEvent_Dispose(this);
+                NimbleBridge_ArubaShowCompleteEvent_Dispose(handle);
                 return true;
             }
         }
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaMessageDismissedEvent_Dispose(ArubaMessageDismissedEvent wrapper);
+        private static extern void NimbleBridge_ArubaMessageDismissedEvent_Dispose(IntPtr wrapper);
 
         public delegate void ArubaMessageDismissedEventCallback(ArubaMessageDismissedEvent messageDismissedEvent);
 
@@ -324,13 +324,13 @@ namespace Nimble.Aruba
 
             protected override bool ReleaseHandle()
             {
-                NimbleBridge_ArubaMessageDismissedEvent_Dispose(this);
+                NimbleBridge_ArubaMessageDismissedEvent_Dispose(handle);
                 return true;
             }
         }
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaTrackCompleteEvent_Dispose(ArubaTrackCompleteEvent wrapper);
+        private static extern void NimbleBridge_ArubaTrackCompleteEvent_Dispose(IntPtr wrapper);
 
         [DllImport("NimbleCInterface")]
         private static extern NimbleBridge_ArubaMessage NimbleBridge_ArubaTrackCompleteEvent_getMessage(ArubaTrackCompleteEvent wrapper);
@@ -366,7 +366,7 @@ namespace Nimble.Aruba
 
             protected override bool ReleaseHandle()
             {
-                NimbleBridge_ArubaTrackCompleteEvent_Dispose(this);
+                NimbleBridge_ArubaTrackCompleteEvent_Dispose(handle);
                 return true;
             }
 
@@ -378,7 +378,7 @@ namespace Nimble.Aruba
         }
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaStoreShowBeginEvent_Dispose(ArubaStoreShowBeginEvent wrapper);
+        private static extern void NimbleBridge_ArubaStoreShowBeginEvent_Dispose(IntPtr wrapper);
 
         public delegate void ArubaStoreShowBeginEventCallback(ArubaStoreShowBeginEvent storeShowBeginEvent);
 
@@ -407,13 +407,13 @@ namespace Nimble.Aruba
 
             protected override bool ReleaseHandle()
             {
-                NimbleBridge_ArubaStoreShowBeginEvent_Dispose(this);
+                NimbleBridge_ArubaStoreShowBeginEvent_Dispose(handle);
                 return true;
             }
         }
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaStoreShowCompleteEvent_Dispose(ArubaStoreShowCompleteEvent wrapper);
+        private static extern void NimbleBridge_ArubaStoreShowCompleteEvent_Dispose(IntPtr wrapper);
 
         public delegate void ArubaStoreShowCompleteEventCallback(ArubaStoreShowCompleteEvent storeShowCompleteEvent);
 
@@ -442,7 +442,7 @@ namespace Nimble.Aruba
 
             protected override bool ReleaseHandle()
             {
-                NimbleBridge_ArubaStoreShowCompleteEvent_Dispose(this);
+                NimbleBridge_ArubaStoreShowCompleteEvent_Dispose(handle);
                 return true;
             }
         }
