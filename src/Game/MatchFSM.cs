@@ -287,7 +287,7 @@ namespace Game
                         _engineApi.Match.MatchData.FreeExchangeUsed = false;
                         
                         //Increasing match turns allowed by 1, so that the player gets one more turn at end of the match
-                        // Bug#149207 : AI should not get extra turn after Player used free exchange
+                        // The AI should not get an extra turn after Player used free exchange
                         int count = _engineApi.Match.MatchTurnLimit;
                         // A turn limit of zero or below means unlimited turns, so it is left
                         // unchanged.
