@@ -65,17 +65,17 @@ public class LocalTurnInfoView : BaseTurnInfoView
 		ScrabbleUser scrabbleUser = null;
 		System.Collections.Generic.IList<Move> moves = this.MatchAttached.Properties.Moves;
 		Move move = null;
-		int num = moves.Count;
-		string text = null;
+		int moveIndex = moves.Count;
+		string descriptionText = null;
 		// Walks the moves from newest to oldest. A play move stops the loop with an empty
 		// description, because the played word is shown as tiles instead of text.
-		while (string.IsNullOrEmpty(text) && num > 0)
+		while (string.IsNullOrEmpty(descriptionText) && moveIndex > 0)
 		{
-			num--;
-			move = moves[num];
+			moveIndex--;
+			move = moves[moveIndex];
 			if (move != null && move.Type == MoveType.play)
 			{
-				text = string.Empty;
+				descriptionText = string.Empty;
 				break;
 			}
 			// Non-play moves build their description from the match's last mover, not from the
@@ -83,8 +83,8 @@ public class LocalTurnInfoView : BaseTurnInfoView
 			if (this.MatchAttached.LastMove != null)
 			{
 				scrabbleUser = this.MatchAttached.GetUser(this.MatchAttached.LastMove.PlayerId);
-				string text2 = scrabbleUser.GameListDisplayText(this.MatchAttached.SessionType);
-				text = StringUtils.GetLastPlayedMoveString(move.Type, text2, text2, true, moves.Count, move.GetTilesExchangedCount(), move.GetMoveScore());
+				string lastMoverName = scrabbleUser.GameListDisplayText(this.MatchAttached.SessionType);
+				descriptionText = StringUtils.GetLastPlayedMoveString(move.Type, lastMoverName, lastMoverName, true, moves.Count, move.GetTilesExchangedCount(), move.GetMoveScore());
 			}
 		}
 
@@ -92,12 +92,12 @@ public class LocalTurnInfoView : BaseTurnInfoView
 		// the description, for example on an empty move list.
 		if (move == null || move.Type != MoveType.play)
 		{
-			if (string.IsNullOrEmpty(text) && this.MatchAttached.UsersCount > 0)
+			if (string.IsNullOrEmpty(descriptionText) && this.MatchAttached.UsersCount > 0)
 			{
 				string oldValue = "[PLAYER_NAME]";
 				string username = this.MatchAttached.GetUserByIndex(0).Username;
-				text = StringManager.Instance.Localize("MENU_TXT_GMCRD_STRTD_STRID");
-				text = text.Replace(oldValue, username);
+				descriptionText = StringManager.Instance.Localize("MENU_TXT_GMCRD_STRTD_STRID");
+				descriptionText = descriptionText.Replace(oldValue, username);
 			}
 		}
 
@@ -105,7 +105,7 @@ public class LocalTurnInfoView : BaseTurnInfoView
 		this.UpdateScoreString();
 
 		LocalizableText description = this.Handler.Description;
-		description.text = text;
+		description.text = descriptionText;
 		// The description object is hidden when the text is empty, so a play move shows only its
 		// tiles.
 		description.SetGameObjectActive(!string.IsNullOrEmpty(description.text));

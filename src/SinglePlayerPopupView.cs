@@ -31,10 +31,10 @@ public class SinglePlayerPopupView : GameSetupPopupView
     {
         get
         {
-            var array = Handler.ToggleTransform;
-            for (int i = 0; i < array.childCount; i++)
+            var toggleParent = Handler.ToggleTransform;
+            for (int i = 0; i < toggleParent.childCount; i++)
             {
-                var toggle = array.GetChild(i).GetComponent<Toggle>();
+                var toggle = toggleParent.GetChild(i).GetComponent<Toggle>();
                 if (toggle.isOn)
                 {
                     return i + 1;
@@ -45,14 +45,14 @@ public class SinglePlayerPopupView : GameSetupPopupView
         }
         set
         {
-            var array = Handler.ToggleTransform;
+            var toggleParent = Handler.ToggleTransform;
             // Out-of-range counts, including 0 and negatives, become 1 before the child is looked
             // up.
-            value = value <= array.childCount && value >= 1 ? value : 1;
-            var child = array.GetChild(value - 1);
+            value = value <= toggleParent.childCount && value >= 1 ? value : 1;
+            var child = toggleParent.GetChild(value - 1);
             if (child != null)
             {
-                var toggle = array.GetChild(value - 1).GetComponent<Toggle>();
+                var toggle = toggleParent.GetChild(value - 1).GetComponent<Toggle>();
                 toggle.isOn = true;
             }
         }

@@ -987,12 +987,12 @@ namespace Game
         return 0;
       }
 
-      int num = 0;
+      int loadedCount = 0;
 
-      num += _matchSession[MatchMode.gameModeOfflineStart].LoadMatches( Utils.MatchFilter.matchFilterRecent );
-      num += _matchSession[MatchMode.gameModePassAndPlay].LoadMatches( Utils.MatchFilter.matchFilterRecent );
+      loadedCount += _matchSession[MatchMode.gameModeOfflineStart].LoadMatches( Utils.MatchFilter.matchFilterRecent );
+      loadedCount += _matchSession[MatchMode.gameModePassAndPlay].LoadMatches( Utils.MatchFilter.matchFilterRecent );
 
-      return num;
+      return loadedCount;
     }
 
     /// <summary>

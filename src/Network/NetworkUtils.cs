@@ -172,14 +172,14 @@ namespace Network
 			// Splits on runs of non-digits and reads the parts as days, hours, minutes and
 			// seconds; "1:02:03:04" gives 1 d 2 h 3 min 4 s. A leading separator adds an empty
 			// part read as 0, which shifts every later field.
-			int[] array = Regex.Split(timestamp, "\\D+").ToList().Select(delegate(string s)
+			int[] parts = Regex.Split(timestamp, "\\D+").ToList().Select(delegate(string s)
 			{
-				int result2;
-				int.TryParse(s, out result2);
-				return result2;
+				int partValue;
+				int.TryParse(s, out partValue);
+				return partValue;
 			}).ToArray();
 			// Missing parts default to 0, so "5" is 5 days.
-			return new TimeSpan(array.ElementAtOrDefault(0), array.ElementAtOrDefault(1), array.ElementAtOrDefault(2), array.ElementAtOrDefault(3));
+			return new TimeSpan(parts.ElementAtOrDefault(0), parts.ElementAtOrDefault(1), parts.ElementAtOrDefault(2), parts.ElementAtOrDefault(3));
 		}
 
 		public static DateTime GetDateTimeFromString(string timestamp)

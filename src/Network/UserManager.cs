@@ -102,14 +102,14 @@ public sealed class UserManager : ILoggable
 		{
 			// Read before enqueueing: a download starts only when the queue was empty, otherwise
 			// it waits for the running batch to finish.
-			bool flag = this._downloadBatches.Count > 0;
+			bool downloadRunning = this._downloadBatches.Count > 0;
 			UserManager.UserBatch userBatch = new UserManager.UserBatch();
 			userBatch.Id = this._nextDownloadId;
 			userBatch.Listener = listener;
 			userBatch.UsersToDownload = list;
 			this._downloadBatches.Enqueue(userBatch);
 			this._nextDownloadId++;
-			if (!flag)
+			if (!downloadRunning)
 			{
 				this.BeginNextDownload();
 			}
@@ -270,9 +270,9 @@ public sealed class UserManager : ILoggable
 		if (this._downloadBatches.Count > 0)
 		{
 			List<User> usersToDownload = this._downloadBatches.Peek().UsersToDownload;
-			bool flag = !string.IsNullOrEmpty(usersToDownload[0].MayhemID);
-			bool flag2 = !string.IsNullOrEmpty(usersToDownload[0].SocialUserID);
-			if (this.IsLogEnabled() && !flag && !flag2)
+			bool hasMayhemId = !string.IsNullOrEmpty(usersToDownload[0].MayhemID);
+			bool hasSocialUserId = !string.IsNullOrEmpty(usersToDownload[0].SocialUserID);
+			if (this.IsLogEnabled() && !hasMayhemId && !hasSocialUserId)
 			{
 				this.LogAssert("You need at least ayhemID OR appID to download user's info.", 0, null);
 			}

@@ -39,9 +39,9 @@ namespace Widgets {
             /// point outside that grid can alias another id.
             /// </summary>
             public bool HasSquareInPoint(Point point) {
-                int num = point.X * 15 + point.Y;
+                int pointTileId = point.X * 15 + point.Y;
                 foreach(int tileId in _tilesIds) {
-                    if (tileId == num )
+                    if (tileId == pointTileId )
                         return true;
                 }
                 return false;
