@@ -45,7 +45,7 @@ namespace AI
 
       if (LogExtensions.IsLogEnabled(this))
       {
-        if (columnIdx >= 15 || rowIdx >= 15)
+        if (columnIdx >= BoardDefines.kBoardDimension || rowIdx >= BoardDefines.kBoardDimension)
         {
           this.LogError("Board::SetTileOnBoard(Tile* tile, Point position), invalid position.");
         }
@@ -105,7 +105,7 @@ namespace AI
     {
       if (LogExtensions.IsLogEnabled(this))
       {
-        if (columnIdx >= 15 || rowIdx >= 15)
+        if (columnIdx >= BoardDefines.kBoardDimension || rowIdx >= BoardDefines.kBoardDimension)
         {
           this.LogError("AIBoard::IsSquareAnAnchor: invalid position.");
         }
@@ -120,7 +120,7 @@ namespace AI
     {
       if (LogExtensions.IsLogEnabled(this))
       {
-        if (columnIdx >= 15 || rowIdx >= 15)
+        if (columnIdx >= BoardDefines.kBoardDimension || rowIdx >= BoardDefines.kBoardDimension)
         {
           this.LogError("AIBoard::IsSquareACrossCheckAnchor: invalid position.");
         }
@@ -214,9 +214,9 @@ namespace AI
       // started in.
       for(int i = 0 ; i < 2 ; i++)
       {
-        for (posColumn = 0; posColumn < 15; posColumn++)
+        for (posColumn = 0; posColumn < BoardDefines.kBoardDimension; posColumn++)
         {
-          for (posRow = 0; posRow < 15; posRow++)
+          for (posRow = 0; posRow < BoardDefines.kBoardDimension; posRow++)
           {
             if (HasTileAt(new Point(posColumn, posRow)))
             {
@@ -360,7 +360,7 @@ namespace AI
 
       // A run that ends on the last row has no empty square below it, so the invalid point is
       // returned.
-      if (rowIdx < (int)BoardDefines.kBoardDimension - 1)
+      if (rowIdx < BoardDefines.kBoardDimension - 1)
       {
         rowIdx++;
 
@@ -374,7 +374,7 @@ namespace AI
     {
       // One slot more than the board width, so a full-length word still has room for its '#'
       // terminator.
-      int bufferSize = (int)BoardDefines.kBoardDimension + 1;
+      int bufferSize = BoardDefines.kBoardDimension + 1;
       char[] word = new char[bufferSize];
       char[] tempPrefix = new char[bufferSize];
       int[] wordValue = new int[bufferSize];
@@ -458,9 +458,9 @@ namespace AI
     //---------------------------------------
     private static void ConcatenateWords(char[] leftWord, int rightLetter, ref char[] resultingWord, int bufferSize)
     {
-      char[] rightWord = new char[(int)BoardDefines.kBoardDimension];
+      char[] rightWord = new char[BoardDefines.kBoardDimension];
       rightWord[0] = (char)rightLetter;
-      for (int i = 1; i < (int)BoardDefines.kBoardDimension; ++i)
+      for (int i = 1; i < BoardDefines.kBoardDimension; ++i)
       {
         rightWord[i] = '#';
       }

@@ -111,7 +111,7 @@ namespace Dictionary
 			int currentNodeIdx = _initialState;
 
 			// The walk stops at the '#' marker or at the end of the array, whichever comes first.
-			while (i < wordToCheck.Length && wordToCheck[i] != '#')
+			while (i < wordToCheck.Length && wordToCheck[i] != Constants.INVALID_LETTER_CHAR)
 			{
 				currentNodeIdx = GetNodeIdxFromLetter(currentNodeIdx, wordToCheck[i]);
 				i++;
@@ -211,7 +211,7 @@ namespace Dictionary
 		//	Return the letter (int)
 		public int GetLetterOfEdge(int edgeAddress)
 		{	
-			int letter = '#';
+			int letter = Constants.INVALID_LETTER_CHAR;
 			
 			if(edgeAddress == -1)
 			{
@@ -316,7 +316,7 @@ namespace Dictionary
 			{
 				if(this.IsLogEnabled()) { this.LogError("GetLetterEdgeAddressFromNodeAddress was called with an invalid nodeAddress"); }
 			}
-			if(letter == '#')
+			if(letter == Constants.INVALID_LETTER_CHAR)
 			{
 				if(this.IsLogEnabled()) { this.LogError("GetLetterEdgeAddressFromNodeAddress was called with INVALID_LETTER"); }
 			}
@@ -446,7 +446,7 @@ namespace Dictionary
 		// This expects the values to be a 5 bit so the first 26 letters should be fine
 		public static int GetLetterWithAlphabetValueOnly(int letter)
 		{
-			return (letter & 0x3F); // we only keep the 6 lower bits
+			return (letter & Constants.LETTER_ALPHABET_VALUE_MASK); // we only keep the 6 lower bits
 		}
 
 		//

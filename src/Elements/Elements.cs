@@ -35,7 +35,7 @@ namespace Elements
         /// </summary>
         public static bool IsBoardPositionValid(int column, int row)
         {
-            return ((column >= 0) && (row >= 0) && (column < 15) && (row < 15));
+            return ((column >= 0) && (row >= 0) && (column < Defines.COLUMN_COUNT) && (row < Defines.ROW_COUNT));
         }
 
         /// <summary>
@@ -189,9 +189,9 @@ namespace Elements
         {
             // Each bound test runs before its HasTileAt call, so only squares inside the 0..14
             // range are looked up.
-            return  (((column + 1 < 15) && board.HasTileAt(new Point(column + 1, row))) ||
+            return  (((column + 1 < Defines.COLUMN_COUNT) && board.HasTileAt(new Point(column + 1, row))) ||
                      ((column > 0) && board.HasTileAt(new Point(column - 1, row))) ||
-                     ((row + 1 < 15) && board.HasTileAt(new Point(column, row + 1))) ||
+                     ((row + 1 < Defines.ROW_COUNT) && board.HasTileAt(new Point(column, row + 1))) ||
                      ((row > 0) && board.HasTileAt(new Point(column, row - 1))));
         }
     }
@@ -221,7 +221,7 @@ namespace Elements
             if (this.IsLogEnabled())
             {
                 if ((column < 0)              || (row < 0) ||
-                    (column >= 15) || (row >= 15))
+                    (column >= Defines.COLUMN_COUNT) || (row >= Defines.ROW_COUNT))
                 {
                     this.LogError("PlayData.ctor: Invalid position.");
                 }
@@ -419,7 +419,7 @@ namespace Elements
             if (this.IsLogEnabled())
             {
                 // Exceeding seven tiles is only logged; the tile is still added.
-                if (_rackData.RackTiles.Count + 1 > 7)
+                if (_rackData.RackTiles.Count + 1 > Defines.MAX_RACK_SIZE)
                 {
                     this.LogError("AddTile: Too many tiles on Rack");
                 }

@@ -142,14 +142,14 @@ namespace Engine
 			}
 			// A bingo with no word points gets no bonus, so the result stays 0 or ScoresOfMove.
 			if(score != 0 && IsBingo) {
-				score = score + 50;
+				score = score + BonusDefines.BINGO_POINTS_BONUS;
 			}
 
 			return Math.Max(score, ScoresOfMove);
 		}
 
 		public bool IsBingo {
-			get { return _moveType == MoveType.play && PlayDataList.Count == 7; }
+			get { return _moveType == MoveType.play && PlayDataList.Count == BonusDefines.BINGO_PLAYING_TILES_COUNT; }
 		}
 
 		public override string ToString() {

@@ -68,7 +68,7 @@ namespace Engine
 				returnVal = ValidationError.moveTypeInvalid;
 			}
 			// It's necessary to place at least one tile, or it's an illegal move
-			else if (moveTileCount == 0 || moveTileCount > 7)
+			else if (moveTileCount == 0 || moveTileCount > Defines.MAX_RACK_SIZE)
 			{
 				if (this.IsLogEnabled()) this.LogError("Rules.GetTilePlacementError: the move contains an invalid amount of PlayData.");
 				returnVal = ValidationError.playingTilesCountInvalid;
@@ -119,7 +119,7 @@ namespace Engine
 		public bool CanExchange
 		{
 			// An exchange needs at least a full rack's worth of tiles in the bag.
-			get { return _matchData.Bag.Size >= 7; }
+			get { return _matchData.Bag.Size >= EngineDefines.MIN_BAG_SIZE_TO_EXCHANGE; }
 		}
 		public bool CanPlay
 		{
@@ -247,7 +247,7 @@ namespace Engine
 			// Add bingo bonus if is valid to do so
 			if (move.IsBingo && returnVal != 0)
 			{
-				returnVal += 50;
+				returnVal += BonusDefines.BINGO_POINTS_BONUS;
 			}
 
 			wordList.Clear();
@@ -416,19 +416,19 @@ namespace Engine
 				}
 
 				// Checks if Rounds Reached
-				if ((matchMode == MatchSetupMode.setup8Round && _movesList.Count >= (8 * _matchData.PlayerCount)) ||
-					(matchMode == MatchSetupMode.setup12Round && _movesList.Count >= (12 * _matchData.PlayerCount)))
+				if ((matchMode == MatchSetupMode.setup8Round && _movesList.Count >= (EngineDefines.SETUP_8_ROUNDS_LIMIT * _matchData.PlayerCount)) ||
+					(matchMode == MatchSetupMode.setup12Round && _movesList.Count >= (EngineDefines.SETUP_12_ROUNDS_LIMIT * _matchData.PlayerCount)))
 				{
 					returnVal = EndGameCondition.roundsReached;
 				}
 				// Checks if Points Reached
-				else if ((matchMode == MatchSetupMode.setup75Points && HasScoreLimitBeenReached(75)) ||
-					(matchMode == MatchSetupMode.setup150Points && HasScoreLimitBeenReached(150)))
+				else if ((matchMode == MatchSetupMode.setup75Points && HasScoreLimitBeenReached(EngineDefines.SETUP_75_POINTS_SCORE_LIMIT)) ||
+					(matchMode == MatchSetupMode.setup150Points && HasScoreLimitBeenReached(EngineDefines.SETUP_150_POINTS_SCORE_LIMIT)))
 				{
 					returnVal = EndGameCondition.pointsReached;
 				}
 				// Checks if Scoreless Turns Limit Reached
-				else if (ScorelessTurnsLimitReached(6))
+				else if (ScorelessTurnsLimitReached(EngineDefines.SCORELESS_TURNS_END_GAME_COUNT))
 				{
 					returnVal = EndGameCondition.scorelessPlays;
 				}
@@ -606,7 +606,7 @@ namespace Engine
 				int tileColumn = playTileData.Column;
 				int tileRow = playTileData.Row;
 
-				if (tileColumn == 7 && tileRow == 7)
+				if (tileColumn == Defines.BOARD_CENTER_COLUMN && tileRow == Defines.BOARD_CENTER_ROW)
 				{
 					return true;
 				}
@@ -810,7 +810,7 @@ namespace Engine
 		{
 			// The first word must cover the center, so an occupied center means at least one word
 			// has been played.
-			return !(IsSquareEmpty(7, 7, null, board));
+			return !(IsSquareEmpty(Defines.BOARD_CENTER_COLUMN, Defines.BOARD_CENTER_ROW, null, board));
 		}
 
 		// GetTileAt receives a column, row and an optional Move play.
@@ -993,12 +993,12 @@ namespace Engine
 					{
 						case SquareType.squareDoubleLetter:
 						{
-							letterMultiplier = 2;
+							letterMultiplier = BonusDefines.DOUBLE_LETTER_MULTIPLIER;
 							break;
 						}
 						case SquareType.squareTripleLetter:
 						{
-							letterMultiplier = 3;
+							letterMultiplier = BonusDefines.TRIPLE_LETTER_MULTIPLIER;
 							break;
 						}
 						case SquareType.squareDoubleWord:
@@ -1006,12 +1006,12 @@ namespace Engine
 							// Word multipliers stack. Two double-word squares give x4. They are
 							// applied after the letter sum, so letters 1+2 plus a tripled 3 gives
 							// 12, and with one double word that becomes 24.
-							wordMultiplier = wordMultiplier * 2;
+							wordMultiplier = wordMultiplier * BonusDefines.DOUBLE_WORD_MULTIPLIER;
 							break;
 						}
 						case SquareType.squareTripleWord:
 						{
-							wordMultiplier = wordMultiplier * 3;
+							wordMultiplier = wordMultiplier * BonusDefines.TRIPLE_WORD_MULTIPLIER;
 							break;
 						}
 						default:
