@@ -17,9 +17,6 @@ public class NimbleBridge_User : SafeHandle
 	}
 
 	[DllImport("NimbleCInterface")]
-	static extern void NimbleBridge_User_dispose(NimbleBridge_User wrapper);
-
-	[DllImport("NimbleCInterface")]
 	static extern void NimbleBridge_User_dispose(IntPtr wrapper);
 
 	/// <summary>

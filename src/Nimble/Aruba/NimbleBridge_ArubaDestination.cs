@@ -7,10 +7,7 @@ namespace Nimble.Aruba
     public class NimbleBridge_ArubaDestination : SafeHandle
     {
         [DllImport("NimbleCInterface")]
-        static extern void NimbleBridge_ArubaDestination_Dispose(NimbleBridge_ArubaDestination wrapper);
-
-        [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_ArubaDestination_Dispose")]
-        static extern void NimbleBridge_ArubaDestination_DisposeHandle(IntPtr handle);
+        static extern void NimbleBridge_ArubaDestination_Dispose(IntPtr wrapper);
 
         [DllImport("NimbleCInterface")]
         static extern string NimbleBridge_ArubaDestination_ToString(NimbleBridge_ArubaDestination wrapper);
@@ -38,7 +35,7 @@ namespace Nimble.Aruba
 
         protected override bool ReleaseHandle()
         {
-            NimbleBridge_ArubaDestination_DisposeHandle(handle);
+            NimbleBridge_ArubaDestination_Dispose(handle);
             return true;
         }
         

@@ -89,10 +89,7 @@ namespace Nimble.Aruba
         }
 
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaMessage_Dispose(NimbleBridge_ArubaMessage wrapper);
-
-        [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_ArubaMessage_Dispose")]
-        private static extern void NimbleBridge_ArubaMessage_DisposeHandle(IntPtr wrapper);
+        private static extern void NimbleBridge_ArubaMessage_Dispose(IntPtr wrapper);
 
         [DllImport("NimbleCInterface")]
         private static extern bool NimbleBridge_ArubaMessage_isEmpty(NimbleBridge_ArubaMessage wrapper);
@@ -159,7 +156,7 @@ namespace Nimble.Aruba
 
         protected override bool ReleaseHandle()
         {
-            NimbleBridge_ArubaMessage_DisposeHandle(handle);
+            NimbleBridge_ArubaMessage_Dispose(handle);
             return true;
         }
 

@@ -4,9 +4,6 @@ using System.Runtime.InteropServices;
 namespace Nimble.Aruba {
     public class NimbleBridge_ArubaResponse : SafeHandle {
         [DllImport("NimbleCInterface")]
-        private static extern void NimbleBridge_ArubaResponse_Dispose(NimbleBridge_ArubaResponse wrapper);
-
-        [DllImport("NimbleCInterface", EntryPoint = "NimbleBridge_ArubaResponse_Dispose")]
         private static extern void NimbleBridge_ArubaResponse_Dispose(IntPtr wrapper);
 
         [DllImport("NimbleCInterface")]
