@@ -49,10 +49,13 @@ namespace Game.Tests
 
         /// <summary>
         /// True once it is the player's turn after the given number of moves; meanwhile the
-        /// opponent's move animation is skipped with the Skip button, as a player may.
+        /// opponent's move animation is skipped with the Skip button, as a player may, and the
+        /// bingo and best-word congratulations of the player's word are closed.
         /// </summary>
         private static bool AwaitingLocalInput(int moves)
         {
+            Boot.Popup<BingoPopupHandler>()?.Close();
+            Boot.Popup<BestWordPopupHandler>()?.Close();
             if (GameWindowState.Instance.CurrentState == GameWindowState.State.SkippableAnimation && Engine.CurrentPlayerIndex != 0)
             {
                 ((GameWindowHandler) GameWindow.ViewHandler).OnSkipPressed();
