@@ -42,9 +42,9 @@ public class NimbleBridge_GroupNotificationService
     /// <summary>
     /// These static fields keep the delegates handed to native code reachable.
     /// </summary>
-    private static BridgeConnectCallback connectCallback;
-    private static BridgeNotificationCallback notificationCallback;
-    private static BridgeDisconnectedCallback disconnectedCallback;
+    private static BridgeConnectCallback connectCallback = OnConnectCallback;
+    private static BridgeNotificationCallback notificationCallback = OnNotificationCallback;
+    private static BridgeDisconnectedCallback disconnectedCallback = OnDisconnectedCallback;
 
     /// @brief Callback invoked when connecting to notification service has completed
     public delegate void ConnectCallback(NimbleBridge_Error error);
@@ -79,7 +79,7 @@ public class NimbleBridge_GroupNotificationService
         // The managed callback travels to native code as an opaque pointer and is resolved again
         // in OnConnectCallback.
         IntPtr data = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        NimbleBridge_GroupNotificationService_connect(connectCallback ?? (connectCallback = OnConnectCallback), data);
+        NimbleBridge_GroupNotificationService_connect(connectCallback, data);
     }
 
     /// @brief Terminates the connection with the notification service
@@ -107,7 +107,7 @@ public class NimbleBridge_GroupNotificationService
         IntPtr data = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
         // The returned handle must be kept and passed to RemoveGroupNotificationListener to stop
         // delivery.
-        return new NotificationListener(NimbleBridge_GroupNotificationService_addGroupNotificationListener(notificationCallback ?? (notificationCallback = OnNotificationCallback), data));
+        return new NotificationListener(NimbleBridge_GroupNotificationService_addGroupNotificationListener(notificationCallback, data));
     }
 
     /// @brief Stop listening for group notifications
@@ -128,7 +128,7 @@ public class NimbleBridge_GroupNotificationService
     public DisconnectedListener AddGroupDisconnectedListener(DisconnectedCallback callback)
     {
         IntPtr data = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        return new DisconnectedListener(NimbleBridge_GroupNotificationService_addGroupDisconnectedListener(disconnectedCallback ?? (disconnectedCallback = OnDisconnectedCallback), data));
+        return new DisconnectedListener(NimbleBridge_GroupNotificationService_addGroupDisconnectedListener(disconnectedCallback, data));
     }
 
     /// @brief Stop listening for group disconnect events

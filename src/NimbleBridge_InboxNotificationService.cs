@@ -83,9 +83,9 @@ public class NimbleBridge_InboxNotificationService
         IntPtr listener
     );
 
-    static private BridgeConnectCallback ConnectCB;
-    static private BridgeNotificationCallback NotificationCB;
-    static private BridgeDisconnectedCallback DisconnectedCB;
+    static private BridgeConnectCallback ConnectCB = OnConnectCallback;
+    static private BridgeNotificationCallback NotificationCB = OnNotificationCallback;
+    static private BridgeDisconnectedCallback DisconnectedCB = OnDisconnectedCallback;
     private NimbleBridge_InboxNotificationService() { }
 
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
@@ -142,10 +142,6 @@ public class NimbleBridge_InboxNotificationService
         // The managed callback is stored with the helper. The returned pointer comes back as
         // callbackDataPtr in OnConnectCallback.
         IntPtr callbackData = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        if (ConnectCB == null)
-        {
-            ConnectCB = OnConnectCallback;
-        }
         NimbleBridge_InboxNotificationService_connect(ConnectCB, callbackData);
     }
 
@@ -169,10 +165,6 @@ public class NimbleBridge_InboxNotificationService
         // Each call makes a new helper entry. Keep the returned listener to remove the
         // registration later.
         IntPtr callbackData = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        if (NotificationCB == null)
-        {
-            NotificationCB = OnNotificationCallback;
-        }
         return new NotificationListener(NimbleBridge_InboxNotificationService_addInboxNotificationListener(NotificationCB, callbackData));
     }
 
@@ -191,10 +183,6 @@ public class NimbleBridge_InboxNotificationService
     public DisconnectedListener AddInboxDisconnectedListener([NotNull] DisconnectedCallback callback)
     {
         IntPtr callbackData = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        if (DisconnectedCB == null)
-        {
-            DisconnectedCB = OnDisconnectedCallback;
-        }
         return new DisconnectedListener(NimbleBridge_InboxNotificationService_addInboxDisconnectedListener(DisconnectedCB, callbackData));
     }
 

@@ -96,10 +96,6 @@ public class NimbleBridge_InboxService
         IntPtr callbackPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
         // The static method OnFetchInboxCallback is passed rather than the caller's delegate, so
         // native code only ever receives a function marked for reverse P/Invoke.
-        if (fetchInboxCallback == null)
-        {
-            fetchInboxCallback = OnFetchInboxCallback;
-        }
         NimbleBridge_InboxService_fetchInboxMessages(maxResults,
             fetchInboxCallback, callbackPtr);
     }
@@ -115,10 +111,6 @@ public class NimbleBridge_InboxService
         IntPtr callbackPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
         // The cursor marks where fetching resumes. The cursor handed to FetchInboxCallback can be
         // passed back here to fetch the next page.
-        if (fetchInboxWithCursorCallback == null)
-        {
-            fetchInboxWithCursorCallback = OnFetchInboxCallback;
-        }
         NimbleBridge_InboxService_fetchInboxMessagesWithCursor(cursor, maxResults,
             fetchInboxWithCursorCallback, callbackPtr);
     }
@@ -133,10 +125,6 @@ public class NimbleBridge_InboxService
         IntPtr callbackPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
         // Sending and fetching broadcasts share OnBroadcastCallback, so both report results as an
         // array of broadcast messages plus an error.
-        if (sendBroadcastCallback == null)
-        {
-            sendBroadcastCallback = OnBroadcastCallback;
-        }
         NimbleBridge_InboxService_sendBroadcastMessage(broadcast, sendBroadcastCallback, callbackPtr);
     }
 
@@ -148,10 +136,6 @@ public class NimbleBridge_InboxService
     public void FetchBroadcast(String broadcastId, BroadcastCallback callback)
     {
         IntPtr callbackPtr = NimbleBridge_CallbackHelper.Get().MakeCallbackData(callback);
-        if (fetchBroadcastCallback == null)
-        {
-            fetchBroadcastCallback = OnBroadcastCallback;
-        }
         NimbleBridge_InboxService_fetchBroadcast(broadcastId, fetchBroadcastCallback, callbackPtr);
     }
 
@@ -169,8 +153,8 @@ public class NimbleBridge_InboxService
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     private delegate void BridgeFetchInboxCallback(NimbleBridge_MessagingInboxMessageArray messageArray,
         IntPtr cursorPtr, IntPtr errorPtr, IntPtr callbackDataPtr);
-    static BridgeFetchInboxCallback fetchInboxCallback;
-    static BridgeFetchInboxCallback fetchInboxWithCursorCallback;
+    static BridgeFetchInboxCallback fetchInboxCallback = OnFetchInboxCallback;
+    static BridgeFetchInboxCallback fetchInboxWithCursorCallback = OnFetchInboxCallback;
 
     /// <summary>
     /// OnInboxCallback matches BridgeInboxCallback, the callback type that the delete and
@@ -218,8 +202,8 @@ public class NimbleBridge_InboxService
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     private delegate void BridgeBroadcastCallback(NimbleBridge_MessagingBroadcastMessageArray messageArray,
         IntPtr errorPtr, IntPtr callbackDataPtr);
-    static BridgeBroadcastCallback sendBroadcastCallback;
-    static BridgeBroadcastCallback fetchBroadcastCallback;
+    static BridgeBroadcastCallback sendBroadcastCallback = OnBroadcastCallback;
+    static BridgeBroadcastCallback fetchBroadcastCallback = OnBroadcastCallback;
 
     /// <summary>
     /// The native struct type is converted into the public message type element by element. Both
