@@ -273,10 +273,7 @@ public class AvatarSquareScript : MonoBehaviour, INetworkTextureUpdatedHandler<s
 	private void OnDestroy()
 	{
 		// Pending requests are removed before the pooled tile goes back to the pool.
-		if (Singleton<WebImageCache>.Instance != null)
-		{
-			Singleton<WebImageCache>.Instance.RemoveRequests(_networkSpriteListener);
-		}
+		CancelPendingImageRequest();
 
 		ReleaseResources();
 	}
