@@ -205,6 +205,14 @@ namespace AI
             if (_disposed)
                 throw new ObjectDisposedException(this.GetType().Name);
 
+            // Like the teacher request, waits for a running search (the precompute of the
+            // player's turn) to end, so two searches never share the board, rack and results.
+            if (IsThinking == true)
+            {
+                CoroutineCreator.Instance.DelayAction(() => FindCheatBestWord(bestScoreLimit), 0.01f);
+                return;
+            }
+
             // The current best-word state is saved and replaced with an empty one; PlayTurn posts
             // the cheat result and then restores this saved state.
             _cachedBestWordMove = _bestWordFoundMove;
