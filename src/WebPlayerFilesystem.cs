@@ -77,8 +77,8 @@ public class WebPlayerFilesystem : MonoBehaviour, ILoggable
 
 	/// <summary>
 	/// Pending writes are keyed by file name until the page returns a write key; after that they
-	/// live in _writes under that key. A second write to the same file before the first begins
-	/// makes Add throw.
+	/// live in _writes under that key. A second write or read of the same file waits in _tasks
+	/// until the first has begun.
 	/// </summary>
 	Dictionary<string, WriteInfo> _begunWrites = new Dictionary<string, WriteInfo>();
 	Dictionary<string, WriteInfo> _writes = new Dictionary<string, WriteInfo>();
@@ -237,6 +237,11 @@ public class WebPlayerFilesystem : MonoBehaviour, ILoggable
 
 	void Write(WriteInfo info)
 	{
+		if (_begunWrites.ContainsKey(info.FileName))
+		{
+			_tasks.Enqueue(() => Write(info));
+			return;
+		}
 		_begunWrites.Add(info.FileName, info);
 		CallJS("beginWrite", _dbKey, info.FileName, gameObject.name);
 	}
@@ -273,6 +278,11 @@ public class WebPlayerFilesystem : MonoBehaviour, ILoggable
 
 	void Read(ReadInfo info)
 	{
+		if (_begunReads.ContainsKey(info.FileName))
+		{
+			_tasks.Enqueue(() => Read(info));
+			return;
+		}
 		_begunReads.Add(info.FileName, info);
 		CallJS("beginRead", _dbKey, info.FileName, gameObject.name);
 	}
