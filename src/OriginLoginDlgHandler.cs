@@ -34,16 +34,15 @@ public class OriginLoginDlgHandler : BaseViewHandler, ILoggable
         if (!string.IsNullOrEmpty(EmailField.text) && !string.IsNullOrEmpty(PasswordField.text))
         {
             ErrorMessage.gameObject.SetActive(false);
+            // Shown only when a request is sent; its success or failure signal hides it.
+            Singleton<MatchSessionManager>.Instance.SetLoadingOverlay(
+                true, LoadingOverlayCaptionType.loadingCaptionType);
             NimbleManager.Login(Authenticator.ORIGIN, EmailField.text, PasswordField.text);
         }
         else
         {
             ErrorMessage.gameObject.SetActive(true);
         }
-        // The overlay is shown even when validation fails and no request is sent, and only the
-        // success or failure signals hide it.
-        Singleton<MatchSessionManager>.Instance.SetLoadingOverlay(
-            true, LoadingOverlayCaptionType.loadingCaptionType);
     }
 
     public void OnExit()
