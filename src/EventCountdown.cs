@@ -92,8 +92,8 @@ public class EventCountdown : MonoBehaviour
 
     // A negative time makes the next UpdateTimer take the end-of-event path.
     _remainingTime = -1;
-    // _stopped is still false here, so this text comes from the old pattern; the end text is only
-    // set below, after UpdateTimer flags the stop.
+    // _stopped is still false here, so this text comes from the old pattern; UpdateTimer then
+    // flags the stop and draws the end text.
     SetCountdownText(GetTimeRemainingString());
     UpdateTimer();
   }
@@ -161,8 +161,8 @@ public class EventCountdown : MonoBehaviour
     // set amount of minutes
     int minutesLeft = (int)_remainingTime / MINUTES_IN_HOUR;
 
-    // update only when minutes are changed
-		if (_minutesLeft != minutesLeft)
+    // update only when minutes are changed, or once when the stop was just flagged
+		if (_minutesLeft != minutesLeft || _stopped)
 		{
 		  _minutesLeft = minutesLeft;
 		  SetCountdownText(GetTimeRemainingString());
