@@ -381,8 +381,8 @@ public class UIAutoTester : MonoBehaviour, ILoggable
 
   /// <summary>
   /// First looks for an exact full-path match. Unless strictSearch is set, it then tries ever
-  /// shorter path endings, e.g. "/A/B/C", then "/B/C", then "/C". Each pass adds at most one
-  /// object.
+  /// shorter path endings, e.g. "/A/B/C", then "/B/C", then "/C", and stops at the first pass
+  /// that finds an object.
   /// </summary>
   private List<GameObject> FindGameObject(string objectName, bool strictSearch = false)
   {
@@ -408,9 +408,9 @@ public class UIAutoTester : MonoBehaviour, ILoggable
       return goList;
     }
 
-    //second - partial search by last part of path
+    //second - partial search by last part of path, longest suffix first, until one matches
     string objectNameEnd = objectName;
-    while (true)
+    while (goList.Count == 0)
     {
       for (int i = 0; i < goArray.Length; i++)
       {
