@@ -52,10 +52,10 @@ namespace Game
             SaveManager.Instance.AddDelegate(this);
 
             // The render toggles are looked up by name through reflection. If either is absent,
-            // idle lowers the frame rate instead.
+            // idle lowers the frame rate instead, as it does when the type itself is absent.
             var t = new UnityEngine.Debug().GetType().Assembly.GetType("UnityEngine.CanvasRenderer");
-            _stopRender = t.GetMethod("DisableRender");
-            _startRender = t.GetMethod("EnableRender");
+            _stopRender = t?.GetMethod("DisableRender");
+            _startRender = t?.GetMethod("EnableRender");
 
             _renderDisabled = false;
 
@@ -77,6 +77,10 @@ namespace Game
             SaveManager.Instance.RemoveDelegate(this);
 
             TargetFPS = MAX_FPS;
+            if (_renderDisabled)
+            {
+                _startRender.Invoke(null, null);
+            }
 
             _forceSpeedUp = false;
             _activeTimeInMilliseconds = 0;
