@@ -30,9 +30,7 @@ public class ContactUsPopupHandler : BasePopupHandler
 	public void OnBackPressed()
 	{
 		OnButtonPressed (ButtonType.Close);
-		// OnClose also runs again from Close, so the remove-gray-mask signal is sent twice on
-		// back.
-		ContactUsView.OnClose ();
+		// Close calls OnClose, which removes the gray mask once.
         Close();
     }
 

@@ -30,8 +30,7 @@ public class DoYouLoveAppPopupHandler : BasePopupHandler
     public void OnBackPressed()
     {
         OnButtonPressed(ButtonType.Close);
-        // Close calls OnClose again, so the mask removal signal goes out twice on back.
-        DoYouLoveAppView.OnClose();
+        // Close calls OnClose, which removes the mask once.
         Close();
     }
 
